@@ -247,8 +247,8 @@ namespace HwndSourceMain
             TObjectHelper.Free(this);
         }
 
-        [return: TAliasType(typeof(Elrevia.Delphi.h))]
-        public Elrevia.Delphi.h ClassType()
+        [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+        public Elrevia.Delphi.TMetaClass ClassType()
         {
             return TObjectHelper.ClassType(this);
         }
@@ -266,8 +266,8 @@ namespace HwndSourceMain
         }
 
         [TMethodAttribute(4u)]
-        [return: TAliasType(typeof(Elrevia.Delphi.h))]
-        public static Elrevia.Delphi.h ClassParent(TXpsViewerHwnd.ViewerClassRef Self)
+        [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+        public static Elrevia.Delphi.TMetaClass ClassParent(TXpsViewerHwnd.ViewerClassRef Self)
         {
             return TObjectHelper.ClassParent(Self);
         }
@@ -279,7 +279,7 @@ namespace HwndSourceMain
         }
 
         [TMethodAttribute(4u)]
-        public static bool InheritsFrom(TXpsViewerHwnd.ViewerClassRef Self, Elrevia.Delphi.h AClass)
+        public static bool InheritsFrom(TXpsViewerHwnd.ViewerClassRef Self, Elrevia.Delphi.TMetaClass AClass)
         {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }
@@ -308,7 +308,7 @@ namespace HwndSourceMain
 
         [ComVisible(false)]
         [CLSCompliant(false)]
-        public class ViewerClassRef : Elrevia.Delphi.h
+        public class ViewerClassRef : Elrevia.Delphi.TMetaClass
         {
             public ViewerClassRef()
             {

@@ -12,7 +12,7 @@ namespace Elrevia.Delphi
   {
     [ComVisible(false)]
     [CLSCompliant(false)]
-    public class ERangeErrorFactory : ClassFactory
+    public class ERangeErrorFactory : TMetaClass
     {
       public static ERangeErrorFactory Instance;
       /// <summary>

@@ -33,7 +33,7 @@ namespace Elrevia.Delphi
 		}
 
 		[ComVisible(false), global::System.CLSCompliant(false)]
-		public class AliasAttributeFactory : ClassFactory
+		public class AliasAttributeFactory : TMetaClass
 		{
 			public static Elrevia.Delphi.TAliasAttribute.AliasAttributeFactory Instance;
 			public AliasAttributeFactory () : base()

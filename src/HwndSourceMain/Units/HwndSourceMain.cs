@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Interop;
 using Elrevia.Delphi;
 using Elrevia.Vcl;
-using Elrevia.Vcl.Forms;
 
 namespace HwndSourceMain.Units
 {

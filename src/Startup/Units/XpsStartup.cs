@@ -6,7 +6,6 @@ using System.Windows.Xps.Serialization;
 using System.Runtime.CompilerServices;
 using Elrevia.Delphi;
 using Elrevia.Vcl;
-using Elrevia.Vcl.Classes;
 using HwndSourceMain.Units;
 using WPFUtil.Units;
 

@@ -1,0 +1,4 @@
+using Xunit;
+
+// The window stand-in is one process-wide state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
