@@ -6,7 +6,7 @@ using Elrevia.Delphi;
 namespace Elrevia.Vcl.Units
 {
 	[TUnitName("Elrevia.Vcl.Windows")]
-	public sealed class Windows
+	public sealed partial class Windows
 	{
 		static Windows()
 		{
