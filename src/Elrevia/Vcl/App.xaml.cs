@@ -149,7 +149,7 @@ namespace Elrevia.Vcl
             string Format;
             // Default caption comes from a format resource filled with ID + 1, so the first item
             // (ID 0) is numbered 1.
-            Format = Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:STaskDlgButtonCaption");
+            Format = Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:STaskDlgButtonCaption");
             System.Object[] Args;
             Args = new System.Object[] {
                 ID + 1

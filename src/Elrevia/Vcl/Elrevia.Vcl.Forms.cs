@@ -9,7 +9,7 @@ namespace Elrevia.Vcl
     using System.Security.Permissions;
 
     [TUnitName("Elrevia.Vcl.Forms")]
-    public class TCustomForm : TScrollingWinControl, IMDIForm, System.IServiceProvider
+    public partial class TCustomForm : TScrollingWinControl, IMDIForm, System.IServiceProvider
     {
         internal TWinControl FActiveControl;
         internal TWinControl FFocusedControl;
@@ -353,7 +353,7 @@ namespace Elrevia.Vcl
                     Windows.SendMessage(this.Handle, 0x80, (IntPtr) 1, this.GetIconHandle());
                 }
             }
-            else if ((int) Forms.IsIconic(this.Handle) != 0)
+            else if ((int) Windows.IsIconic(this.Handle) != 0)
             {
                 ((TWinControl) this).Invalidate();
             }
@@ -492,7 +492,7 @@ namespace Elrevia.Vcl
                 {
                     if ((object.Equals(Control, this) || !object.Equals(Forms.GetRealParentForm(Control, true), this)) || (((TComponentHelper.get_ComponentState(this) & TComponentState.csLoading) == 0) && !Control.CanFocus()))
                     {
-                        throw new EInvalidOperation(Elrevia.Delphi.Units.System.byq(typeof(Consts), "Elrevia.Vcl.Consts:SCannotFocus"));
+                        throw new EInvalidOperation(Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:SCannotFocus"));
                     }
                 }
                 this.FActiveControl = Control;
@@ -863,8 +863,8 @@ namespace Elrevia.Vcl
                 {
                     if (object.Equals(Forms.Screen.get_Forms(num).Menu, Value) && !object.Equals(Forms.Screen.get_Forms(num), this))
                     {
-                        EInvalidOperation.mx bfn = EInvalidOperation.mx.bfn;
-                        string resourceString = Elrevia.Delphi.Units.System.byq(typeof(Consts), "Elrevia.Vcl.Consts:SDuplicateMenus");
+                        EInvalidOperation.InvalidOperationKind bfn = EInvalidOperation.InvalidOperationKind.bfn;
+                        string resourceString = Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:SDuplicateMenus");
                         object[] Args = new object[] { Value.Name };
                         throw EInvalidOperation.CreateFmt(bfn, resourceString, Args);
                     }
@@ -1190,11 +1190,11 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(15)]
-        public virtual void WMPaint(ref TWMPaint Message)
+        public override void WMPaint(ref TWMPaint Message)
         {
             tagPAINTSTRUCT ps = new tagPAINTSTRUCT();
             ps.__Initialize__();
-            if ((int) Forms.IsIconic(this.Handle) == 0)
+            if ((int) Windows.IsIconic(this.Handle) == 0)
             {
                 this.ControlState |= TControlState.csCustomPaint;
                 base.WMPaint(ref Message);
@@ -1209,7 +1209,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0x85)]
-        public virtual void WMNCPaint(ref TWMNCPaint Message)
+        public override void WMNCPaint(ref TWMNCPaint Message)
         {
             base.WMNCPaint(ref Message);
             if ((this.FDesigner != null) && (this.Parent != null))
@@ -1222,9 +1222,9 @@ namespace Elrevia.Vcl
         /// A minimized form's erase is sent as the icon erase message.
         /// </summary>
         [MessageMethod(20)]
-        public virtual void WMEraseBkgnd(ref TWMEraseBkgnd Message)
+        public override void WMEraseBkgnd(ref TWMEraseBkgnd Message)
         {
-            if ((int) Forms.IsIconic(this.Handle) == 0)
+            if ((int) Windows.IsIconic(this.Handle) == 0)
             {
                 base.WMEraseBkgnd(ref Message);
             }
@@ -1279,7 +1279,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0x84)]
-        public virtual void WMNCHitTest(ref TWMPosition Message)
+        public override void WMNCHitTest(ref TWMPosition Message)
         {
             if (((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0) && (this.Parent != null))
             {
@@ -1298,9 +1298,9 @@ namespace Elrevia.Vcl
         /// double-click to keep system handling.
         /// </summary>
         [MessageMethod(0xa1)]
-        public virtual void WMNCLButtonDown(ref TWMNCHitMessage Message)
+        public override void WMNCLButtonDown(ref TWMNCHitMessage Message)
         {
-            if ((Message.HitTest == (IntPtr) 2) && (this.DragKind == TDragKind.dkDock) && ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0) && ((int) Forms.IsIconic(this.Handle) == 0))
+            if ((Message.HitTest == (IntPtr) 2) && (this.DragKind == TDragKind.dkDock) && ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0) && ((int) Windows.IsIconic(this.Handle) == 0))
             {
                 Windows.SetWindowPos(this.Handle, IntPtr.Zero, 0, 0, 0, 0, 7);
                 Windows.PostMessage(this.Handle, 0xa2, Messages.UnwrapMessage(Message).WParam, Messages.UnwrapMessage(Message).LParam);
@@ -1320,7 +1320,7 @@ namespace Elrevia.Vcl
         /// from the dying handle before base handling.
         /// </summary>
         [MessageMethod(2)]
-        public virtual void WMDestroy(ref TWMNoParams Message)
+        public override void WMDestroy(ref TWMNoParams Message)
         {
             TList recreateChildren = this.GetRecreateChildren();
             if (this.FPopupChildren != null)
@@ -1387,7 +1387,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0x111)]
-        public virtual void WMCommand(ref TWMCommand Message)
+        public override void WMCommand(ref TWMCommand Message)
         {
             if ((Message.Ctl != IntPtr.Zero) || (this.Menu == null) || !this.Menu.DispatchCommand(Message.ItemID))
             {
@@ -1483,7 +1483,7 @@ namespace Elrevia.Vcl
         /// swallowed, except when minimized.
         /// </summary>
         [MessageMethod(0x112)]
-        public virtual void WMSysCommand(ref TWMSysCommand Message)
+        public override void WMSysCommand(ref TWMSysCommand Message)
         {
             long command = (long) Message.CmdType & 0xfff0L;
             if ((command == 0xf020L) && object.Equals(Forms.Application.MainForm, this))
@@ -1517,7 +1517,7 @@ namespace Elrevia.Vcl
             switch ((int) Message.Status.ToInt64())
             {
                 case 1:
-                    if ((int) Forms.IsIconic(this.Handle) != 0)
+                    if ((int) Windows.IsIconic(this.Handle) != 0)
                     {
                         this.FShowAction = TShowAction.saMinimize;
                     }
@@ -1673,7 +1673,7 @@ namespace Elrevia.Vcl
         /// part of the client uncovered by glass that resizing reveals.
         /// </summary>
         [MessageMethod(70)]
-        public virtual void WMWindowPosChanging(ref TWMWindowPosMsg Message)
+        public override void WMWindowPosChanging(ref TWMWindowPosMsg Message)
         {
             tagWINDOWPOS windowPos = Message.WindowPos;
             if ((windowPos.flags & 0x8000) == 0x8000)
@@ -1750,7 +1750,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0x83)]
-        public virtual void WMNCCalcSize(ref TWMNCCalcSize Message)
+        public override void WMNCCalcSize(ref TWMNCCalcSize Message)
         {
             base.WMNCCalcSize(ref Message);
             if (((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0) && (this.Parent != null) && (this.Menu != null) && (this.Menu.Items != null) && (this.Menu.Items.Count > 0))
@@ -1777,7 +1777,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0xb03c)]
-        public virtual void CMBiDiModeChanged(ref TMessage Message)
+        public override void CMBiDiModeChanged(ref TMessage Message)
         {
             base.CMBiDiModeChanged(ref Message);
             if (this.HandleAllocated())
@@ -1801,7 +1801,7 @@ namespace Elrevia.Vcl
         /// parent and are consumed when there is no active control.
         /// </summary>
         [MessageMethod(0xb005)]
-        public virtual void CMDialogKey(ref TWMKey Message)
+        public override void CMDialogKey(ref TWMKey Message)
         {
             bool handled = false;
             if (Windows.GetKeyState(18) >= 0)
@@ -1834,7 +1834,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0xb00d)]
-        public virtual void CMColorChanged(ref TMessage Message)
+        public override void CMColorChanged(ref TMessage Message)
         {
             base.CMColorChanged(ref Message);
             if (this.FCanvas != null)
@@ -1844,7 +1844,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0xb010)]
-        public virtual void CMCtl3DChanged(ref TMessage Message)
+        public override void CMCtl3DChanged(ref TMessage Message)
         {
             base.CMCtl3DChanged(ref Message);
             if (this.Ctl3D)
@@ -1861,7 +1861,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0xb00e)]
-        public virtual void CMFontChanged(ref TMessage Message)
+        public override void CMFontChanged(ref TMessage Message)
         {
             base.CMFontChanged(ref Message);
             if (this.FCanvas != null)
@@ -1893,7 +1893,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0xb012)]
-        public virtual void CMTextChanged(ref TMessage Message)
+        public override void CMTextChanged(ref TMessage Message)
         {
             base.CMTextChanged(ref Message);
             if ((this.FormStyle == TFormStyle.fsMDIChild) && (Forms.Application.MainForm != null) && (Forms.Application.MainForm.ClientHandle != IntPtr.Zero))
@@ -1915,7 +1915,7 @@ namespace Elrevia.Vcl
         /// The guard stops re-entry when setting BiDiMode causes this message to be sent again.
         /// </summary>
         [MessageMethod(0xb03d)]
-        public virtual void CMParentBiDiModeChanged(ref TMessage Message)
+        public override void CMParentBiDiModeChanged(ref TMessage Message)
         {
             if (!this.FInCMParentBiDiModeChanged)
             {
@@ -1943,7 +1943,7 @@ namespace Elrevia.Vcl
         }
 
         [MessageMethod(0xb108)]
-        public virtual void CMParentFontChanged(ref TCMParentFontChanged Message)
+        public override void CMParentFontChanged(ref TCMParentFontChanged Message)
         {
             if (this.ParentFont)
             {
@@ -2398,10 +2398,10 @@ namespace Elrevia.Vcl
             catch (System.Exception exception)
             {
                 object wrappedException = (exception is RuntimeWrappedException) ? ((RuntimeWrappedException) exception).WrappedException : exception;
-                Elrevia.Delphi.Units.System.byp = wrappedException;
+                Elrevia.Delphi.Units.System.CurrentException = wrappedException;
                 this.ModalResult = (TModalResult) 0;
                 Forms.Application.HandleException(this);
-                Elrevia.Delphi.Units.System.byp = null;
+                Elrevia.Delphi.Units.System.CurrentException = null;
             }
         }
 
@@ -2480,7 +2480,7 @@ namespace Elrevia.Vcl
                             {
                                 // An iconic, hidden or disabled active window is a poor owner, so
                                 // it is dropped and the fallback owner below is used.
-                                if (((int) Forms.IsIconic(Params.WndParent) != 0) || ((int) Windows.IsWindowVisible(Params.WndParent) == 0) || ((int) Windows.IsWindowEnabled(Params.WndParent) == 0))
+                                if (((int) Windows.IsIconic(Params.WndParent) != 0) || ((int) Windows.IsWindowVisible(Params.WndParent) == 0) || ((int) Windows.IsWindowEnabled(Params.WndParent) == 0))
                                 {
                                     Params.WndParent = IntPtr.Zero;
                                 }
@@ -2837,12 +2837,12 @@ namespace Elrevia.Vcl
                 catch (System.Exception exception)
                 {
                     object wrappedException = (exception is RuntimeWrappedException) ? ((RuntimeWrappedException) exception).WrappedException : exception;
-                    Elrevia.Delphi.Units.System.byp = wrappedException;
+                    Elrevia.Delphi.Units.System.CurrentException = wrappedException;
                     if (!this.HandleCreateException())
                     {
                         throw;
                     }
-                    Elrevia.Delphi.Units.System.byp = null;
+                    Elrevia.Delphi.Units.System.CurrentException = null;
                 }
             }
             if ((this.FFormState & TFormState.fsVisible) != 0)
@@ -2862,9 +2862,9 @@ namespace Elrevia.Vcl
                 catch (System.Exception exception)
                 {
                     object wrappedException = (exception is RuntimeWrappedException) ? ((RuntimeWrappedException) exception).WrappedException : exception;
-                    Elrevia.Delphi.Units.System.byp = wrappedException;
+                    Elrevia.Delphi.Units.System.CurrentException = wrappedException;
                     Forms.Application.HandleException(this);
-                    Elrevia.Delphi.Units.System.byp = null;
+                    Elrevia.Delphi.Units.System.CurrentException = null;
                 }
             }
         }
@@ -3014,7 +3014,7 @@ namespace Elrevia.Vcl
         protected internal override TRect GetClientRect()
         {
             TRect rect;
-            if ((int) Forms.IsIconic(this.Handle) != 0)
+            if ((int) Windows.IsIconic(this.Handle) != 0)
             {
                 Windows.SetRect(out rect, 0, 0, 0, 0);
                 Windows.AdjustWindowRectEx(ref rect, (uint) Windows.GetWindowLong(this.Handle, -16), (LongBool) ((this.Menu != null) ? -1 : 0), (uint) Windows.GetWindowLong(this.Handle, -20));
@@ -3200,7 +3200,7 @@ namespace Elrevia.Vcl
                 for (num = 0; num <= num2; num++)
                 {
                     Component comp = TComponentHelper.get_Components(this, num);
-                    if (!(Elrevia.Delphi.Units.System.caa(comp, typeof(TComponentHelper)) as w).HasParent())
+                    if (!(Elrevia.Delphi.Units.System.caa(comp, typeof(TComponentHelper)) as IVclComponent).HasParent())
                     {
                         Proc(comp);
                     }
@@ -3377,7 +3377,7 @@ namespace Elrevia.Vcl
                 {
                     if (((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0) || !this.HandleAllocated())
                     {
-                        throw new EInvalidOperation(Elrevia.Delphi.Units.System.byq(typeof(Consts), "Elrevia.Vcl.Consts:SCannotFocus"));
+                        throw new EInvalidOperation(Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:SCannotFocus"));
                     }
                 }
                 this.SetWindowFocus();
@@ -3437,14 +3437,14 @@ namespace Elrevia.Vcl
                             Forms.Screen.FFocusedForm = null;
                             if (!Forms.SendFocusMessage(focusedForm, 0xb001))
                             {
-                                Elrevia.Delphi.Units.System.byp = null;
+                                Elrevia.Delphi.Units.System.CurrentException = null;
                                 return false;
                             }
                         }
                         Forms.Screen.FFocusedForm = this;
                         if (!Forms.SendFocusMessage(this.Handle, 0xb000))
                         {
-                            Elrevia.Delphi.Units.System.byp = null;
+                            Elrevia.Delphi.Units.System.CurrentException = null;
                             return false;
                         }
                     }
@@ -3462,7 +3462,7 @@ namespace Elrevia.Vcl
                             this.FFocusedControl = this.FFocusedControl.Parent;
                             if (!Forms.SendFocusMessage(focusedForm, 0xb01b))
                             {
-                                Elrevia.Delphi.Units.System.byp = null;
+                                Elrevia.Delphi.Units.System.CurrentException = null;
                                 return false;
                             }
                         }
@@ -3478,7 +3478,7 @@ namespace Elrevia.Vcl
                             this.FFocusedControl = parent;
                             if (!Forms.SendFocusMessage(parent.Handle, 0xb01a))
                             {
-                                Elrevia.Delphi.Units.System.byp = null;
+                                Elrevia.Delphi.Units.System.CurrentException = null;
                                 return false;
                             }
                         }
@@ -3608,7 +3608,7 @@ namespace Elrevia.Vcl
             this.FGlassFrame.set_OnChange(new TNotifyEvent(this.UpdateGlassFrame));
             this.FRefreshGlassFrame = false;
             this.FPrintScale = TPrintScale.poProportional;
-            this.FloatingDockSiteClass = this.ClassType() as TWinControl.og;
+            this.FloatingDockSiteClass = this.ClassType() as TWinControl.ControlFactory;
             this.FAlphaBlendValue = 0xff;
             this.FTransparentColorValue = 0;
             this.Visible = false;
@@ -3928,7 +3928,7 @@ namespace Elrevia.Vcl
                 int num2 = TComponentHelper.get_ComponentCount(this) - 1;
                 for (int i = 0; i <= num2; i++)
                 {
-                    if (!(Elrevia.Delphi.Units.System.caa(TComponentHelper.get_Components(this, i), typeof(TComponentHelper)) as w).HasParent())
+                    if (!(Elrevia.Delphi.Units.System.caa(TComponentHelper.get_Components(this, i), typeof(TComponentHelper)) as IVclComponent).HasParent())
                     {
                         index++;
                         if (index == Order)
@@ -4033,7 +4033,7 @@ namespace Elrevia.Vcl
         {
             if (((this.FormStyle == TFormStyle.fsMDIChild) && this.Visible) && (this.Parent == null))
             {
-                throw new EInvalidOperation(Elrevia.Delphi.Units.System.byq(typeof(Consts), "Elrevia.Vcl.Consts:SMDIChildNotVisible"));
+                throw new EInvalidOperation(Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:SMDIChildNotVisible"));
             }
         }
 
@@ -4390,8 +4390,8 @@ namespace Elrevia.Vcl
 
         protected internal new bool Ctl3D
         {
-            get { return base.Ctl3D; }
-            set { base.Ctl3D = value; }
+            get { return base.get_Ctl3D(); }
+            set { base.set_Ctl3D(value); }
         }
 
         protected internal new bool stored_Ctl3D()

@@ -93,7 +93,7 @@ namespace Elrevia.Vcl
 			catch (System.Exception E)
 			{
 				object tempAux = E;
-				Elrevia.Delphi.Units.System.byp = tempAux;
+				Elrevia.Delphi.Units.System.CurrentException = tempAux;
 				Elrevia.Vcl.Units.Graphics.InternalDeletePalette(NewPalette);
 				if (! Handle.Equals((System.IntPtr) (0)))
 				{
@@ -291,7 +291,7 @@ namespace Elrevia.Vcl
 				catch (System.Exception E)
 				{
 					object tempAux = E;
-					Elrevia.Delphi.Units.System.byp = tempAux;
+					Elrevia.Delphi.Units.System.CurrentException = tempAux;
 					// If building the new image fails, only the palette that was handed over is
 					// deleted. The Value handle stays with the caller.
 					Elrevia.Vcl.Units.Graphics.InternalDeletePalette(NewPalette);
@@ -483,7 +483,7 @@ namespace Elrevia.Vcl
 				{
 					// With no cached bytes, the DIB is re-encoded in the stored ImageFormat, or as
 					// BMP when none is set.
-					System.Drawing.Image Graphic = System.Drawing.Bitmap.FromHbitmap(this.FImage.FDIBHandle);
+					System.Drawing.Image Graphic = Elrevia.Vcl.Units.Windows.FromHbitmap(this.FImage.FDIBHandle);
 					System.Drawing.Imaging.ImageFormat Format = default(System.Drawing.Imaging.ImageFormat);
 					if (this.FImage.FImageFormat == null)
 					{
@@ -523,7 +523,9 @@ namespace Elrevia.Vcl
 			System.IntPtr result = default(System.IntPtr);
 			// Changing runs before the pointer is returned, so a shared image is copied and the
 			// save stream is dropped. Otherwise writes through the pointer would reach other
-			// bitmaps or a stale saved copy.
+			// bitmaps or a stale saved copy. A dormant image is decoded from that stream first,
+			// as GetHandle does, or dropping the stream would lose it.
+			this.HandleNeeded();
 			this.Changing(this);
 			fixed (tagBITMAP* Bm = &this.FImage.FDIB.dsBm)
 			{
@@ -531,7 +533,7 @@ namespace Elrevia.Vcl
 				// built.
 				if (Row < 0 || Row >= (*Bm).bmHeight)
 				{
-					Elrevia.Vcl.Units.Graphics.InvalidOperation(Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SScanLine"));
+					Elrevia.Vcl.Units.Graphics.InvalidOperation(Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SScanLine"));
 				}
 				this.DIBNeeded();
 				// Pending GDI drawing is flushed first, so the pointer handed out shows pixels
@@ -863,7 +865,7 @@ namespace Elrevia.Vcl
 					catch (System.Exception E)
 					{
 						object tempAux = E;
-						Elrevia.Delphi.Units.System.byp = tempAux;
+						Elrevia.Delphi.Units.System.CurrentException = tempAux;
 						Elrevia.Vcl.Units.Windows.DeleteObject(Handle);
 						throw;
 					}
@@ -1038,7 +1040,7 @@ namespace Elrevia.Vcl
  		// InvalidGraphic.
  		if (AFormat != 2 || AData.Equals((System.IntPtr) (0)))
 			{
-				Elrevia.Vcl.Units.Graphics.InvalidGraphic(Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SUnknownClipboardFormat"));
+				Elrevia.Vcl.Units.Graphics.InvalidGraphic(Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SUnknownClipboardFormat"));
 			}
 			this.FreeContext();
 			Elrevia.Vcl.Units.Windows.GetObject(AData, System.Runtime.InteropServices.Marshal.SizeOf(((System.Object) DIB).GetType()), out DIB);
@@ -1083,7 +1085,7 @@ namespace Elrevia.Vcl
 			catch (System.Exception E)
 			{
 				object tempAux = E;
-				Elrevia.Delphi.Units.System.byp = tempAux;
+				Elrevia.Delphi.Units.System.CurrentException = tempAux;
 				Elrevia.Vcl.Units.Graphics.InternalDeletePalette(Palette);
 				if (! Copy.Equals((System.IntPtr) (0)))
 				{
@@ -1158,7 +1160,7 @@ namespace Elrevia.Vcl
 			catch (System.Exception E)
 			{
 				object tempAux = E;
-				Elrevia.Delphi.Units.System.byp = tempAux;
+				Elrevia.Delphi.Units.System.CurrentException = tempAux;
 				Elrevia.Vcl.Units.Windows.DeleteObject(Data);
 				throw;
 			}

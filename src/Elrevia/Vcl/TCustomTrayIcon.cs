@@ -15,11 +15,11 @@ namespace Elrevia.Vcl
 {
 	[Elrevia.Delphi.TUnitName("Elrevia.Vcl.ExtCtrls")]
 	[RootDesignerSerializer("", "", false)]
-	public class TCustomTrayIcon : Component, IDisposable, w, ae
+	public class TCustomTrayIcon : Component, IDisposable, IVclComponent, IPersistStream
 	{
 		[ComVisible(false)]
 		[CLSCompliant(false)]
-		public class MetaClass : Elrevia.Delphi.h
+		public class MetaClass : Elrevia.Delphi.TMetaClass
 		{
 			public static MetaClass Instance;
 
@@ -212,12 +212,12 @@ namespace Elrevia.Vcl
 						// started in that case.
 						if (!Refresh(0))
 						{
-							throw new EOutOfResources(Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:STrayIconCreateError"));
+							throw new EOutOfResources(Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:STrayIconCreateError"));
 						}
 					}
 					else if ((TComponentHelper.get_ComponentState(this) & TComponentState.csLoading) == 0 && !Refresh(2))
 					{
-						throw new EOutOfResources(Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:STrayIconRemoveError"));
+						throw new EOutOfResources(Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:STrayIconRemoveError"));
 					}
 					if (FAnimate)
 					{
@@ -937,7 +937,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.SetName(this, NewName);
 		}
 
-		void w.SetName(string NewName)
+		void IVclComponent.SetName(string NewName)
 		{
 			SetName(NewName);
 		}
@@ -991,7 +991,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.DefineProperties(this, Filer);
 		}
 
-		void ae.DefineProperties(TFiler Filer)
+		void IPersistStream.DefineProperties(TFiler Filer)
 		{
 			DefineProperties(Filer);
 		}
@@ -1001,7 +1001,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.GetChildren(this, Proc, Root);
 		}
 
-		void w.GetChildren(TGetChildProc Proc, Component Root)
+		void IVclComponent.GetChildren(TGetChildProc Proc, Component Root)
 		{
 			GetChildren(Proc, Root);
 		}
@@ -1011,7 +1011,7 @@ namespace Elrevia.Vcl
 			return TComponentHelper.GetChildOwner(this);
 		}
 
-		Component w.GetChildOwner()
+		Component IVclComponent.GetChildOwner()
 		{
 			Component childOwner = GetChildOwner();
 			return childOwner;
@@ -1022,7 +1022,7 @@ namespace Elrevia.Vcl
 			return TComponentHelper.GetChildParent(this);
 		}
 
-		Component w.GetChildParent()
+		Component IVclComponent.GetChildParent()
 		{
 			Component childParent = GetChildParent();
 			return childParent;
@@ -1033,7 +1033,7 @@ namespace Elrevia.Vcl
 			return TComponentHelper.GetOwner(this);
 		}
 
-		System.MarshalByRefObject ae.GetOwner()
+		System.MarshalByRefObject IPersistStream.GetOwner()
 		{
 			System.MarshalByRefObject owner = GetOwner();
 			return owner;
@@ -1054,7 +1054,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.Loaded(this);
 		}
 
-		void w.Loaded()
+		void IVclComponent.Loaded()
 		{
 			Loaded();
 		}
@@ -1064,7 +1064,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.Notification(this, AComponent, Operation);
 		}
 
-		void w.Notification(Component AComponent, TOperation Operation)
+		void IVclComponent.Notification(Component AComponent, TOperation Operation)
 		{
 			Notification(AComponent, Operation);
 		}
@@ -1074,7 +1074,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.PaletteCreated(this);
 		}
 
-		void w.PaletteCreated()
+		void IVclComponent.PaletteCreated()
 		{
 			PaletteCreated();
 		}
@@ -1084,7 +1084,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.ReadState(this, Reader);
 		}
 
-		void w.ReadState(TReader Reader)
+		void IVclComponent.ReadState(TReader Reader)
 		{
 			ReadState(Reader);
 		}
@@ -1114,7 +1114,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.SetChildOrder(this, Child, Order);
 		}
 
-		void w.SetChildOrder(Component Child, int Order)
+		void IVclComponent.SetChildOrder(Component Child, int Order)
 		{
 			SetChildOrder(Child, Order);
 		}
@@ -1124,7 +1124,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.Updating(this);
 		}
 
-		void w.Updating()
+		void IVclComponent.Updating()
 		{
 			Updating();
 		}
@@ -1134,7 +1134,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.Updated(this);
 		}
 
-		void w.Updated()
+		void IVclComponent.Updated()
 		{
 			Updated();
 		}
@@ -1144,7 +1144,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.ValidateRename(this, AComponent, CurName, NewName);
 		}
 
-		void w.ValidateRename(Component AComponent, string CurName, string NewName)
+		void IVclComponent.ValidateRename(Component AComponent, string CurName, string NewName)
 		{
 			ValidateRename(AComponent, CurName, NewName);
 		}
@@ -1154,7 +1154,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.ValidateContainer(this, AComponent);
 		}
 
-		void w.ValidateContainer(Component AComponent)
+		void IVclComponent.ValidateContainer(Component AComponent)
 		{
 			ValidateContainer(AComponent);
 		}
@@ -1164,7 +1164,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.ValidateInsert(this, AComponent);
 		}
 
-		void w.ValidateInsert(Component AComponent)
+		void IVclComponent.ValidateInsert(Component AComponent)
 		{
 			ValidateInsert(AComponent);
 		}
@@ -1174,7 +1174,7 @@ namespace Elrevia.Vcl
 			TComponentHelper.WriteState(this, Writer);
 		}
 
-		void w.WriteState(TWriter Writer)
+		void IVclComponent.WriteState(TWriter Writer)
 		{
 			WriteState(Writer);
 		}
@@ -1279,7 +1279,7 @@ namespace Elrevia.Vcl
 			TPersistentHelper.AssignTo(this, Dest);
 		}
 
-		void ae.AssignTo(System.MarshalByRefObject Dest)
+		void IPersistStream.AssignTo(System.MarshalByRefObject Dest)
 		{
 			AssignTo(Dest);
 		}
@@ -1299,8 +1299,8 @@ namespace Elrevia.Vcl
 			Elrevia.Delphi.TObjectHelper.Free(this);
 		}
 
-		[return: TAliasType(typeof(Elrevia.Delphi.h))]
-		public Elrevia.Delphi.h ClassType()
+		[return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+		public Elrevia.Delphi.TMetaClass ClassType()
 		{
 			return Elrevia.Delphi.TObjectHelper.ClassType(this);
 		}
@@ -1318,8 +1318,8 @@ namespace Elrevia.Vcl
 		}
 
 		[TMethod(4u)]
-		[return: TAliasType(typeof(Elrevia.Delphi.h))]
-		public static Elrevia.Delphi.h ClassParent(MetaClass Self)
+		[return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+		public static Elrevia.Delphi.TMetaClass ClassParent(MetaClass Self)
 		{
 			return Elrevia.Delphi.TObjectHelper.ClassParent(Self);
 		}
@@ -1331,7 +1331,7 @@ namespace Elrevia.Vcl
 		}
 
 		[TMethod(4u)]
-		public static bool InheritsFrom(MetaClass Self, Elrevia.Delphi.h AClass)
+		public static bool InheritsFrom(MetaClass Self, Elrevia.Delphi.TMetaClass AClass)
 		{
 			return Elrevia.Delphi.TObjectHelper.InheritsFrom(Self, AClass);
 		}

@@ -478,7 +478,7 @@ namespace Elrevia.Vcl
 		{
 			TObjectHelper.Free(this);
 		}
-		[return: TAliasType(typeof(Elrevia.Delphi.h))]
+		[return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
 		public h ClassType()
 		{
 			return TObjectHelper.ClassType(this);
@@ -494,7 +494,7 @@ namespace Elrevia.Vcl
 			return TObjectHelper.ClassNameIs(Self, Name);
 		}
 		 [TMethodAttribute((ushort)4)]
-		[return: TAliasType(typeof(Elrevia.Delphi.h))]
+		[return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
 		public static h ClassParent(Meta Self)
 		{
 			return TObjectHelper.ClassParent(Self);
@@ -533,7 +533,7 @@ namespace Elrevia.Vcl
 		}
 		[CLSCompliant(false)]
 		[ComVisible(false)]
-		public class Meta : Elrevia.Delphi.h
+		public class Meta : Elrevia.Delphi.TMetaClass
 		{
 			public static Meta Instance;
 			public Meta() : base()

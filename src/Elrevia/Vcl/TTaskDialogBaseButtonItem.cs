@@ -88,7 +88,7 @@ namespace Elrevia.Vcl
             {
                 if (Elrevia.Delphi.Units.System.cbq(Value, "") == 0)
                 {
-                    throw ExceptionHelper.CreateRes(Elrevia.Delphi.Units.System.cac(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SInvalidTaskDlgButtonCaption"));
+                    throw ExceptionHelper.CreateRes(Elrevia.Delphi.Units.System.cac(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SInvalidTaskDlgButtonCaption"));
                 }
                 FCaption = Value;
             }

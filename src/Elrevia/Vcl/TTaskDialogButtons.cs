@@ -177,7 +177,7 @@ namespace Elrevia.Vcl
                 if (Button.ModalResult == AModalResult)
                 {
                     Result = Button;
-                    Elrevia.Delphi.Units.System.byp = null;
+                    Elrevia.Delphi.Units.System.CurrentException = null;
                     break;
                 }
             }

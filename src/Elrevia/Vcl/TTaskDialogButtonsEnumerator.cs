@@ -12,7 +12,7 @@ namespace Elrevia.Vcl
     {
         [System.CLSCompliant(false)]
         [System.Runtime.InteropServices.ComVisible(false)]
-        public class ael : Elrevia.Delphi.h
+        public class ael : Elrevia.Delphi.TMetaClass
         {
             public static ael bwu = new ael();
             public ael() 
@@ -87,8 +87,8 @@ namespace Elrevia.Vcl
         #endregion Free
 
         #region ClassType
-        [return: TAliasType(typeof(Elrevia.Delphi.h))]
-        public Elrevia.Delphi.h ClassType()
+        [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+        public Elrevia.Delphi.TMetaClass ClassType()
         {
             return TObjectHelper.ClassType(this);
         }
@@ -112,8 +112,8 @@ namespace Elrevia.Vcl
 
         #region ClassParent
         [TMethod((System.UInt32) (4))]
-        [return: TAliasType(typeof(Elrevia.Delphi.h))]
-        public static Elrevia.Delphi.h ClassParent(ael Self)
+        [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+        public static Elrevia.Delphi.TMetaClass ClassParent(ael Self)
         {
             return TObjectHelper.ClassParent(Self);
         }
@@ -129,7 +129,7 @@ namespace Elrevia.Vcl
 
         #region InheritsFrom
         [TMethod((System.UInt32) (4))]
-        public static System.Boolean InheritsFrom(ael Self, Elrevia.Delphi.h AClass)
+        public static System.Boolean InheritsFrom(ael Self, Elrevia.Delphi.TMetaClass AClass)
         {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }

@@ -10,11 +10,11 @@ namespace Elrevia.Vcl
     /// the 1024 flag bit picks which settings are forwarded.
     /// </summary>
     [Elrevia.Delphi.TUnitName("Elrevia.Vcl.Dialogs")]
-    public class TTaskDialogProgressBar : System.MarshalByRefObject, ae
+    public class TTaskDialogProgressBar : System.MarshalByRefObject, IPersistStream
     {
         [System.Runtime.InteropServices.ComVisible(false)]
         [System.CLSCompliant(false)]
-        public class aem : Elrevia.Delphi.h
+        public class aem : Elrevia.Delphi.TMetaClass
         {
             public static aem bwv = new aem();
             public aem() 
@@ -73,7 +73,7 @@ namespace Elrevia.Vcl
 
                 if (Value < FMin)
                 {
-                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.mx.bfn, Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
+                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
                         ClassName((object) Elrevia.Delphi.Units.System.cad(this) as TTaskDialogProgressBar.aem)
                     });
                 }
@@ -105,7 +105,7 @@ namespace Elrevia.Vcl
 
                 if (Value > FMax)
                 {
-                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.mx.bfn, Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
+                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
                         ClassName((object) Elrevia.Delphi.Units.System.cad(this) as TTaskDialogProgressBar.aem)
                     });
                 }
@@ -132,7 +132,7 @@ namespace Elrevia.Vcl
             {
                 if (Value < 0 || Value > 65535)
                 {
-                    throw ExceptionHelper.CreateResFmt(Elrevia.Delphi.Units.System.cac(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SOutOfRange"), new System.Object[] {
+                    throw ExceptionHelper.CreateResFmt(Elrevia.Delphi.Units.System.cac(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SOutOfRange"), new System.Object[] {
                         (System.Byte) (0),
                         (System.UInt16) (65535)
                     });
@@ -267,7 +267,7 @@ namespace Elrevia.Vcl
         }
 
         #region Ae.AssignTo
-        void ae.AssignTo(System.MarshalByRefObject Dest)
+        void IPersistStream.AssignTo(System.MarshalByRefObject Dest)
         {
             this.AssignTo(Dest);
         }
@@ -278,7 +278,7 @@ namespace Elrevia.Vcl
         }
 
         #region Ae.DefineProperties
-        void ae.DefineProperties(TFiler Filer)
+        void IPersistStream.DefineProperties(TFiler Filer)
         {
             this.DefineProperties(Filer);
         }
@@ -289,7 +289,7 @@ namespace Elrevia.Vcl
         }
 
         #region Ae.GetOwner
-        System.MarshalByRefObject ae.GetOwner()
+        System.MarshalByRefObject IPersistStream.GetOwner()
         {
             return this.GetOwner();
         }
@@ -341,8 +341,8 @@ namespace Elrevia.Vcl
         }
 
         #region ClassType
-        [return: TAliasType(typeof(Elrevia.Delphi.h))]
-        public Elrevia.Delphi.h ClassType()
+        [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+        public Elrevia.Delphi.TMetaClass ClassType()
         {
             return TObjectHelper.ClassType(this);
         }
@@ -366,8 +366,8 @@ namespace Elrevia.Vcl
 
         #region ClassParent
         [TMethod((System.UInt32) (4))]
-        [return: TAliasType(typeof(Elrevia.Delphi.h))]
-        public static Elrevia.Delphi.h ClassParent(aem Self)
+        [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
+        public static Elrevia.Delphi.TMetaClass ClassParent(aem Self)
         {
             return TObjectHelper.ClassParent(Self);
         }
@@ -383,7 +383,7 @@ namespace Elrevia.Vcl
 
         #region InheritsFrom
         [TMethod((System.UInt32) (4))]
-        public static System.Boolean InheritsFrom(aem Self, Elrevia.Delphi.h AClass)
+        public static System.Boolean InheritsFrom(aem Self, Elrevia.Delphi.TMetaClass AClass)
         {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }

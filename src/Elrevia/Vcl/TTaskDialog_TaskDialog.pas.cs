@@ -85,10 +85,10 @@ namespace Elrevia.Vcl
 						// The caught exception is published while ShowHelpException runs and
 						// cleared afterwards, so help failures are shown rather than passed on to
 						// the caller.
-						Elrevia.Delphi.Units.System.byp = Ex;
+						Elrevia.Delphi.Units.System.CurrentException = Ex;
 						E = Ex;
 						ShowHelpException(E);
-						Elrevia.Delphi.Units.System.byp = null;
+						Elrevia.Delphi.Units.System.CurrentException = null;
 					}
 				}
 			}

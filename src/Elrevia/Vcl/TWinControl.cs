@@ -793,7 +793,7 @@ namespace Elrevia.Vcl
 					// If the showing change fails, FShowing is set back so a later call tries
 					// again instead of believing the change already happened.
 					object TempObject = E is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) E).WrappedException : E;
-					Elrevia.Delphi.Units.System.byp = TempObject;
+					Elrevia.Delphi.Units.System.CurrentException = TempObject;
 					FShowing = ! LShowing;
 					throw;
 				}
@@ -987,7 +987,7 @@ namespace Elrevia.Vcl
 		/// place, so no frame pixels are left behind.
 		/// </summary>
 		[Elrevia.Delphi.MessageMethod(71)]
-		public virtual void WMWindowPosChanged(ref TWMWindowPosMsg Message)
+		public override void WMWindowPosChanged(ref TWMWindowPosMsg Message)
 		{
 			bool LDoFrame;
 			bool LMoved;
@@ -1429,7 +1429,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(123)]
-		public virtual void WMContextMenu(ref TWMContextMenu Message)
+		public override void WMContextMenu(ref TWMContextMenu Message)
 		{
 			// A graphic child under the cursor gets the context menu first. Only if it leaves the
 			// result at zero does base handling run.
@@ -1488,7 +1488,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45067)]
-		public virtual void CMVisibleChanged(ref TMessage Message)
+		public override void CMVisibleChanged(ref TMessage Message)
 		{
 			if (! (FVisible) && Parent != default(TWinControl))
 				RemoveFocus(false);
@@ -1497,7 +1497,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45068)]
-		public virtual void CMEnabledChanged(ref TMessage Message)
+		public override void CMEnabledChanged(ref TMessage Message)
 		{
 			if (! (Enabled) && Parent != default(TWinControl))
 				RemoveFocus(false);
@@ -1506,7 +1506,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45069)]
-		public virtual void CMColorChanged(ref TMessage Message)
+		public override void CMColorChanged(ref TMessage Message)
 		{
 			base.CMColorChanged(ref Message);
 			FBrush.Color = FColor;
@@ -1514,7 +1514,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45070)]
-		public virtual void CMFontChanged(ref TMessage Message)
+		public override void CMFontChanged(ref TMessage Message)
 		{
 			base.CMFontChanged(ref Message);
 			if (HandleAllocated())
@@ -1615,7 +1615,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45084)]
-		public virtual void CMDesignHitTest(ref TWMMouse Message)
+		public override void CMDesignHitTest(ref TWMMouse Message)
 		{
 			if (! (IsControlMouseMsg(ref Message)))
 				base.CMDesignHitTest(ref Message);
@@ -1630,7 +1630,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45109)]
-		public virtual void CMSysFontChanged(ref TMessage Message)
+		public override void CMSysFontChanged(ref TMessage Message)
 		{
 			base.CMSysFontChanged(ref Message);
 			object LMessage = Message;
@@ -1817,7 +1817,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45116)]
-		public virtual void CMBiDiModeChanged(ref TMessage Message)
+		public override void CMBiDiModeChanged(ref TMessage Message)
 		{
 			base.CMBiDiModeChanged(ref Message);
 			if (Elrevia.Vcl.Units.SysUtils.SysLocale.MiddleEast && Message.WParam == System.IntPtr.Zero)
@@ -1826,7 +1826,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.MessageMethod(45074)]
-		public virtual void CMTextChanged(ref TMessage Message)
+		public override void CMTextChanged(ref TMessage Message)
 		{
 			object LMessage = Message;
 			DefaultHandler(ref LMessage);
@@ -2296,7 +2296,7 @@ namespace Elrevia.Vcl
 				if (LOwner != null && ((ushort) TComponentHelper.get_ComponentState(LOwner) & 2) != 0 && (object) LOwner is TWinControl)
 					LParams.WndParent = ((object) LOwner as TWinControl).Handle;
 				else
-					throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
+					throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
 			}
 			// Subclassed controls clear WndProc in CreateSubClass, so the class's own procedure
 			// becomes the default one.
@@ -2898,9 +2898,9 @@ namespace Elrevia.Vcl
 			catch (System.Exception E)
 			{
 				object TempObject = E is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) E).WrappedException : E;
-				Elrevia.Delphi.Units.System.byp = TempObject;
+				Elrevia.Delphi.Units.System.CurrentException = TempObject;
 				Elrevia.Vcl.Units.Forms.Application.HandleException(this);
-				Elrevia.Delphi.Units.System.byp = null;
+				Elrevia.Delphi.Units.System.CurrentException = null;
 			}
 		}
 
@@ -3579,7 +3579,7 @@ namespace Elrevia.Vcl
 			else
 				Result = Elrevia.Vcl.Units.Windows.GetDC(Handle);
 			if (Result == System.IntPtr.Zero)
-				throw EOutOfResources.CreateRes(EOutOfResources.OutOfResourcesKind.bge, Elrevia.Delphi.Units.System.byq(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SWindowDCError"));
+				throw EOutOfResources.CreateRes(EOutOfResources.OutOfResourcesKind.bge, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SWindowDCError"));
 			WindowHandle = FHandle;
 			return Result;
 		}
