@@ -27,6 +27,9 @@ namespace Elrevia.Vcl.Units
 		public const string sInvalidRowIndex = "Row index %d out of range";
 		public const string sCellRow = "Row %d";
 		public const string sCannotDeleteRow = "Only an empty row can be deleted";
+		public const string SNoCanvasHandle = "Canvas does not allow drawing";
+		public const string SInvalidPixelFormat = "Invalid pixel format";
+		public const string SOutOfResources = "Out of system resources";
 
 		static Consts()
 		{

@@ -171,6 +171,15 @@ namespace Elrevia.Vcl
 	}
 
 	[TUnitName("Elrevia.Vcl.Controls")]
+	public enum TBiDiMode : byte
+	{
+		bdLeftToRight = 0,
+		bdRightToLeft = 1,
+		bdRightToLeftNoAlign = 2,
+		bdRightToLeftReadingOnly = 3
+	}
+
+	[TUnitName("Elrevia.Vcl.Controls")]
 	public enum THelpType : byte
 	{
 		htKeyword = 0,

@@ -483,7 +483,7 @@ public partial class TCustomControlBar : TCustomControl
 		return Result;
 	}
 	[Elrevia.Delphi.MessageMethod(45084)]
-	public virtual void CMDesignHitTest(ref TWMMouse Message)
+	public override void CMDesignHitTest(ref TWMMouse Message)
 	{
 		TWMMouse LMessage;
 		LMessage = Message;
@@ -491,7 +491,7 @@ public partial class TCustomControlBar : TCustomControl
 		LMessage.Result = unchecked((IntPtr)((FDragControl != null || HitTest(Message.XPos, Message.YPos) != null) ? 1 : 0));
 	}
 	[Elrevia.Delphi.MessageMethod(48384)]
-	public virtual void CNKeyDown(ref TWMKey Message)
+	public override void CNKeyDown(ref TWMKey Message)
 	{
 		TDockPos LDockPos;
 		TPoint LPos;
@@ -510,7 +510,7 @@ public partial class TCustomControlBar : TCustomControl
 		}
 	}
 	[Elrevia.Delphi.MessageMethod(45108)]
-	public virtual void CMInvalidate(ref TMessage Message)
+	public override void CMInvalidate(ref TMessage Message)
 	{
 		int i;
 		// A zero WParam marks an invalidate of this control only, so children are invalidated too
@@ -533,7 +533,7 @@ public partial class TCustomControlBar : TCustomControl
 		base.CMInvalidate(ref Message);
 	}
 	[Elrevia.Delphi.MessageMethod(20)]
-	public virtual void WMEraseBkgnd(ref TWMEraseBkgnd Message)
+	public override void WMEraseBkgnd(ref TWMEraseBkgnd Message)
 	{
 		TRect LRect;
 		bool LOldDrawing;

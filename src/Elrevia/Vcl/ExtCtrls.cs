@@ -23,11 +23,12 @@ namespace Elrevia.Vcl
         internal TExpandStyle          FExpandStyle;
 
         [MessageMethod(71 /* WM_WINDOWPOSCHANGED */)]
-        public virtual void WMWindowPosChanged(ref TWMWindowPosMsg /* var */ Message)
+        public override void WMWindowPosChanged(ref TWMWindowPosMsg /* var */ Message)
         {
-            base.WMWindowPosChanged(ref /* var */ Message);
-            // Every move or resize marks the sizes for recomputation at the next layout.
+            // Every move or resize marks the sizes for recomputation before the inherited
+            // handler, whose WM_SIZE lays the panel out again at its new size.
             FRecalcCellSizes = true;
+            base.WMWindowPosChanged(ref /* var */ Message);
         }
 
         internal int GetCellCount()
@@ -568,6 +569,8 @@ namespace Elrevia.Vcl
         {
             // This guard makes a second call to Dispose do nothing.
             if (!Disposed_) {
+                // Marked as destroying first, so the rows go even when they still hold controls.
+                Destroying();
                 object Obj = FRowCollection;
                 SysUtils.FreeAndNil(ref Obj);
                 FRowCollection = Obj as TRowCollection;

@@ -46,11 +46,11 @@ namespace Elrevia.Vcl
 				// mode still finds the active form as its owner.
 				this.HandleNeeded();
 				windowList = Forms.DisableTaskWindows(this.Handle);
+				this.ModalResult = TModalResult.mrNone;
 				this.Show();
 				try
 				{
 					Windows.SendMessage(this.Handle, 0xb000, IntPtr.Zero, IntPtr.Zero);
-					this.ModalResult = TModalResult.mrNone;
 					do
 					{
 						Forms.Application.HandleMessage();

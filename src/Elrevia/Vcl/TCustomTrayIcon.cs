@@ -86,7 +86,7 @@ namespace Elrevia.Vcl
 
 		internal TBalloonFlags FBalloonFlags;
 
-		internal static uint RM_TaskbarCreated;
+		internal static uint RM_TaskbarCreated => Forms.RM_TaskbarCreated;
 
 		protected internal bool Disposed_;
 

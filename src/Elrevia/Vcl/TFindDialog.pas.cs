@@ -177,6 +177,95 @@ namespace Elrevia.Vcl
 			}
 			return Result;
 		}
+		/// <summary>
+		/// Opens the modeless dialog owned by ParentWnd, or brings the open one to the front. The
+		/// FINDREPLACE block gets the options, FFRDH as its hook and buffers of FindBufferLength
+		/// characters holding FindText and ReplaceText; the owner's window procedure is hooked so
+		/// the dialog's find message reaches MessageHook.
+		/// </summary>
+		public override bool Execute([THandle] IntPtr ParentWnd)
+		{
+			bool Result;
+			if ((FResources != null) && (FResources.FFindHandle != IntPtr.Zero))
+			{
+				Elrevia.Vcl.Units.Windows.SetWindowPos(FResources.FFindHandle, IntPtr.Zero, 0, 0, 0, 0, 1 | 2);
+				Result = true;
+			} else
+			{
+				tagFINDREPLACE FindReplace = new tagFINDREPLACE();
+				int BufferSize = FindBufferLength * Marshal.SystemDefaultCharSize;
+				FResources = new TFindDlgResources();
+				FindReplace.lStructSize = (uint)Marshal.SizeOf(typeof(tagFINDREPLACE));
+				FindReplace.hwndOwner = ParentWnd;
+				FindReplace.hInstance = Elrevia.Vcl.Units.WinUtils.HInstance();
+				// 0x100 is FR_ENABLEHOOK.
+				FindReplace.Flags = Elrevia.Vcl.Units.Dialogs.FindOptionsToFlags(FOptions) | 0x100U;
+				FindReplace.lpstrFindWhat = AllocFindBuffer(FFindText, BufferSize);
+				FindReplace.wFindWhatLen = (ushort)BufferSize;
+				FindReplace.lpstrReplaceWith = AllocFindBuffer(FReplaceText, BufferSize);
+				FindReplace.wReplaceWithLen = (ushort)BufferSize;
+				FindReplace.lpfnHook = FFRDH;
+				FResources.FFindReplacePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(tagFINDREPLACE)));
+				Marshal.StructureToPtr(FindReplace, FResources.FFindReplacePtr, false);
+				HookOwner(ParentWnd);
+				FResources.FObjectInstance = FObjectInstance;
+				Result = LaunchDialog(FResources.FFindReplacePtr);
+				if (!Result)
+				{
+					// Nothing was opened: the owner and the memory are given back at once.
+					UnhookOwner();
+					Elrevia.Vcl.Units.WinUtils.FreeObjectInstance(FResources.FObjectInstance);
+					FObjectInstance = null;
+					Marshal.FreeHGlobal(FindReplace.lpstrFindWhat);
+					Marshal.FreeHGlobal(FindReplace.lpstrReplaceWith);
+					Marshal.FreeHGlobal(FResources.FFindReplacePtr);
+					FResources = null;
+				}
+			}
+			return Result;
+		}
+		/// <summary>The length of the find and replace buffers in characters, the terminating zero included.</summary>
+		internal const int FindBufferLength = 256;
+		/// <summary>A zeroed buffer of Size bytes holding S in the platform's characters, cut to leave room for the terminating zero.</summary>
+		internal static IntPtr AllocFindBuffer(string S, int Size)
+		{
+			IntPtr Result = Marshal.AllocHGlobal(Size);
+			byte[] Bytes = new byte[Size];
+			byte[] Text = (Marshal.SystemDefaultCharSize == 2) ? System.Text.Encoding.Unicode.GetBytes(S ?? "") : System.Text.Encoding.Default.GetBytes(S ?? "");
+			Array.Copy(Text, Bytes, Math.Min(Text.Length, Size - Marshal.SystemDefaultCharSize));
+			Marshal.Copy(Bytes, 0, Result, Size);
+			return Result;
+		}
+		/// <summary>
+		/// The owner's messages: the registered find message about this dialog's block copies the
+		/// dialog's text and options into FindText, ReplaceText and Options, then Find Next fires
+		/// Find and the replace buttons Replace; at the dialog's end the owner is unhooked.
+		/// </summary>
+		protected override bool MessageHook(ref TMessage Message)
+		{
+			bool Result = false;
+			if ((Message.Msg == FFindMsg) && (FResources != null) && (Message.LParam == FResources.FFindReplacePtr))
+			{
+				tagFINDREPLACE FindReplace = (tagFINDREPLACE)Marshal.PtrToStructure(FResources.FFindReplacePtr, typeof(tagFINDREPLACE));
+				FFindText = Marshal.PtrToStringAuto(FindReplace.lpstrFindWhat);
+				FReplaceText = Marshal.PtrToStringAuto(FindReplace.lpstrReplaceWith);
+				FOptions = Elrevia.Vcl.Units.Dialogs.FlagsToFindOptions(FindReplace.Flags);
+				// 0x8 FR_FINDNEXT, 0x10 FR_REPLACE, 0x20 FR_REPLACEALL, 0x40 FR_DIALOGTERM.
+				if ((FindReplace.Flags & 0x8U) != 0)
+				{
+					Find();
+				} else if ((FindReplace.Flags & (0x10U | 0x20U)) != 0)
+				{
+					Replace();
+				} else if ((FindReplace.Flags & 0x40U) != 0)
+				{
+					UnhookOwner();
+				}
+				Message.Result = IntPtr.Zero;
+				Result = true;
+			}
+			return Result;
+		}
 		public TFindDialog(Component AOwner) : base(AOwner)
 		{
 			FOptions = TFindOptions.frDown;
@@ -196,11 +285,14 @@ namespace Elrevia.Vcl
 			if (!Disposed_)
 			{
 				// WM_CLOSE (0x10) is sent synchronously so the window is gone before its buffers
-				// are freed below.
+				// are freed below. Its WM_NCDESTROY has usually freed them and FResources already.
 				if ((FResources != null) && (FResources.FFindHandle != IntPtr.Zero))
 				{
 					Elrevia.Vcl.Units.Windows.SendMessage(FResources.FFindHandle, 0x10U, IntPtr.Zero, IntPtr.Zero);
-					FResources.FFindHandle = IntPtr.Zero;
+					if (FResources != null)
+					{
+						FResources.FFindHandle = IntPtr.Zero;
+					}
 				}
 				if (FResources != null)
 				{
@@ -479,7 +571,7 @@ namespace Elrevia.Vcl
 			TObjectHelper.Free(this);
 		}
 		[return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
-		public h ClassType()
+		public Elrevia.Delphi.TMetaClass ClassType()
 		{
 			return TObjectHelper.ClassType(this);
 		}
@@ -495,7 +587,7 @@ namespace Elrevia.Vcl
 		}
 		 [TMethodAttribute((ushort)4)]
 		[return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
-		public static h ClassParent(Meta Self)
+		public static Elrevia.Delphi.TMetaClass ClassParent(Meta Self)
 		{
 			return TObjectHelper.ClassParent(Self);
 		}
@@ -505,7 +597,7 @@ namespace Elrevia.Vcl
 			return TObjectHelper.ClassInfo(Self);
 		}
 		 [TMethodAttribute((ushort)4)]
-		public static bool InheritsFrom(Meta Self, h AClass)
+		public static bool InheritsFrom(Meta Self, Elrevia.Delphi.TMetaClass AClass)
 		{
 			return TObjectHelper.InheritsFrom(Self, AClass);
 		}

@@ -137,20 +137,20 @@ namespace Elrevia.Vcl
 		}
 		[ComVisible(false)]
 		[CLSCompliant(false)]
-		public class Meta : TCustomTaskDialog.aeh
+		public class Meta : TCustomTaskDialog.MetaClass
 		{
 			public static Meta Instance;
 			public Meta() : base()
 			{
 				FInstanceTypeHandle = typeof(TPositionedTaskDialog).TypeHandle;
-				FClassParent = TCustomTaskDialog.aeh.bwq;
+				FClassParent = TCustomTaskDialog.MetaClass.Instance;
 			}
 			static Meta()
 			{
 				Instance = new Meta();
 				RuntimeHelpers.RunClassConstructor(typeof(TPositionedTaskDialog).TypeHandle);
 			}
-			public override object bby(Component AOwner)
+			public override object Create(Component AOwner)
 			{
 				object Result = new TPositionedTaskDialog(AOwner);
 				return Result;

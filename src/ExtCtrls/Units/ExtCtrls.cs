@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.CompilerServices;
+using Elrevia.Delphi;
+
+namespace Elrevia.Vcl.Units
+{
+	/// <summary>The ExtCtrls unit: panels, the grid panel, the control bar and the timer.</summary>
+	[TUnitName("Elrevia.Vcl.ExtCtrls")]
+	public sealed partial class ExtCtrls
+	{
+		static ExtCtrls()
+		{
+			RuntimeHelpers.RunClassConstructor(typeof(Graphics).TypeHandle);
+		}
+	}
+}
