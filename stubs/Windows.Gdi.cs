@@ -11,7 +11,7 @@ using System.Drawing.Text;
 using System.Runtime.InteropServices;
 using Elrevia.Delphi;
 
-namespace Elrevia.Vcl.Units
+namespace Elrevia.Vcl
 {
 	[StructLayout(LayoutKind.Sequential)]
 	public struct tagBITMAP
@@ -131,7 +131,10 @@ namespace Elrevia.Vcl.Units
 		public IntPtr hbmMask;
 		public IntPtr hbmColor;
 	}
+}
 
+namespace Elrevia.Vcl.Units
+{
 	public sealed partial class Windows
 	{
 		public const uint BDR_RAISEDINNER = 4;
@@ -207,7 +210,7 @@ namespace Elrevia.Vcl.Units
 			public IntPtr Bitmap, Brush, Pen, Font, Palette;
 			public uint TextColor, BkColor;
 			public int BkMode, StretchMode;
-			public Point BrushOrg, PenPos, Origin;
+			public Point BrushOrg, PenPos, Origin, WindowOrg;
 			public Region Clip;
 		}
 
@@ -218,7 +221,7 @@ namespace Elrevia.Vcl.Units
 			public uint BkColor = 0xFFFFFF;
 			public int BkMode = 2;
 			public int StretchMode = 1;
-			public Point BrushOrg, PenPos, Origin;
+			public Point BrushOrg, PenPos, Origin, WindowOrg;
 			/// <summary>The clip region in device coordinates; null clips nothing.</summary>
 			public Region Clip;
 			public GraphicsPath Path;
@@ -923,7 +926,7 @@ namespace Elrevia.Vcl.Units
 			{
 				return 0;
 			}
-			D.Saved.Add(new GdiDCState { Bitmap = D.Bitmap, Brush = D.Brush, Pen = D.Pen, Font = D.Font, Palette = D.Palette, TextColor = D.TextColor, BkColor = D.BkColor, BkMode = D.BkMode, StretchMode = D.StretchMode, BrushOrg = D.BrushOrg, PenPos = D.PenPos, Origin = D.Origin, Clip = D.Clip == null ? null : D.Clip.Clone() });
+			D.Saved.Add(new GdiDCState { Bitmap = D.Bitmap, Brush = D.Brush, Pen = D.Pen, Font = D.Font, Palette = D.Palette, TextColor = D.TextColor, BkColor = D.BkColor, BkMode = D.BkMode, StretchMode = D.StretchMode, BrushOrg = D.BrushOrg, PenPos = D.PenPos, Origin = D.Origin, WindowOrg = D.WindowOrg, Clip = D.Clip == null ? null : D.Clip.Clone() });
 			return D.Saved.Count;
 		}
 
@@ -952,6 +955,7 @@ namespace Elrevia.Vcl.Units
 			D.BrushOrg = S.BrushOrg;
 			D.PenPos = S.PenPos;
 			D.Origin = S.Origin;
+			D.WindowOrg = S.WindowOrg;
 			D.Clip = S.Clip;
 			return (LongBool) 1;
 		}
@@ -1472,6 +1476,30 @@ namespace Elrevia.Vcl.Units
 				return (LongBool) 0;
 			}
 			D.BrushOrg = new Point(X, Y);
+			return (LongBool) 1;
+		}
+
+		public static LongBool GetWindowOrgEx(IntPtr DC, out TPoint Point)
+		{
+			GdiDC D = GdiFind<GdiDC>(DC);
+			Point = D == null ? default(TPoint) : new TPoint(D.WindowOrg.X, D.WindowOrg.Y);
+			return (LongBool) (D == null ? 0 : 1);
+		}
+
+		/// <summary>Makes the logical point (X, Y) map to the DC's device origin; OldPoint, when not zero, gets the previous one.</summary>
+		public static LongBool SetWindowOrgEx(IntPtr DC, int X, int Y, IntPtr OldPoint)
+		{
+			GdiDC D = GdiFind<GdiDC>(DC);
+			if (D == null)
+			{
+				return (LongBool) 0;
+			}
+			if (OldPoint != IntPtr.Zero)
+			{
+				Marshal.StructureToPtr(new TPoint(D.WindowOrg.X, D.WindowOrg.Y), OldPoint, false);
+			}
+			D.Origin = new Point(D.Origin.X + D.WindowOrg.X - X, D.Origin.Y + D.WindowOrg.Y - Y);
+			D.WindowOrg = new Point(X, Y);
 			return (LongBool) 1;
 		}
 

@@ -30,6 +30,9 @@ namespace Elrevia.Vcl.Units
 		public const string SNoCanvasHandle = "Canvas does not allow drawing";
 		public const string SInvalidPixelFormat = "Invalid pixel format";
 		public const string SOutOfResources = "Out of system resources";
+		public const string SCannotShowModal = "A visible or disabled window cannot be made modal";
+		public const string SVisibleChanged = "Visible cannot be changed in OnShow or OnHide";
+		public const string SNoMDIForm = "No MDI form is active to create this form in";
 
 		static Consts()
 		{

@@ -158,10 +158,16 @@ namespace Elrevia.Delphi
 
 		private static int MessageId(object Message)
 		{
-			Type T = Message.GetType();
-			FieldInfo Field = T.GetField("Msg");
-			object Value = Field != null ? Field.GetValue(Message) : T.GetProperty("Msg").GetValue(Message);
-			return Convert.ToInt32(Value);
+			// The most derived Msg: a record may redeclare it with another integer type.
+			for (Type T = Message.GetType(); ; T = T.BaseType)
+			{
+				FieldInfo Field = T.GetField("Msg", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+				PropertyInfo Property = T.GetProperty("Msg", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+				if (Field != null || Property != null)
+				{
+					return unchecked((int) Convert.ToInt64(Field != null ? Field.GetValue(Message) : Property.GetValue(Message)));
+				}
+			}
 		}
 
 		private static MethodInfo FindHandler(Type AType, int Id)

@@ -111,13 +111,20 @@ namespace Elrevia.Vcl
 	[TUnitName("Elrevia.Vcl.Messages")]
 	public class TMessage : TMessageRecord
 	{
+		/// <summary>A window procedure's code reads the id as an int (WndProc's switch).</summary>
+		public new int Msg
+		{
+			get { return (int) base.Msg; }
+			set { base.Msg = (uint) value; }
+		}
+
 		public TMessage()
 		{
 		}
 
 		public TMessage(uint AMsg, [THandle] IntPtr AWParam, [THandle] IntPtr ALParam)
 		{
-			Msg = AMsg;
+			base.Msg = AMsg;
 			WParam = AWParam;
 			LParam = ALParam;
 		}

@@ -236,16 +236,6 @@ namespace Elrevia.Vcl
 			Windows.WaitMessage();
 		}
 
-		/// <summary>Runs the message loop until the program is terminated.</summary>
-		public void Run()
-		{
-			do
-			{
-				HandleMessage();
-			}
-			while (!FTerminate);
-		}
-
 		/// <summary>Makes a form of the class; the first form made this way becomes the main form.</summary>
 		public void CreateForm(TCustomForm.op InstanceClass, ref TCustomForm Reference)
 		{
@@ -286,7 +276,7 @@ namespace Elrevia.Vcl
 				Windows.SendMessage(Windows.GetCapture(), 0x1f, IntPtr.Zero, IntPtr.Zero);
 			}
 			object LException = Elrevia.Delphi.Units.System.CurrentException;
-			if (LException is Exception && !(LException is EAbort))
+			if (LException is Exception)
 			{
 				if (FOnException != null)
 				{

@@ -1305,6 +1305,13 @@ namespace Elrevia.Vcl
 				Elrevia.Vcl.Units.Controls.DragInitControl(this, Immediate, Threshold);
 		}
 
+		/// <summary>Ends this control's drag where the mouse last was, dropping it there when Drop.</summary>
+		public void EndDrag(bool Drop)
+		{
+			if (Dragging())
+				Elrevia.Vcl.Units.Controls.DragDone(Elrevia.Vcl.Units.Controls.DragObject.FDragPos, Drop);
+		}
+
 		protected internal virtual void BeginAutoDrag()
 		{
 			BeginDrag(Elrevia.Vcl.Units.Controls.DragImmediate, Elrevia.Vcl.Units.Controls.DragThreshold);

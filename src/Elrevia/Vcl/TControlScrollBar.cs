@@ -172,11 +172,6 @@ namespace Elrevia.Vcl
 			}
 		}
 
-		public TScrollBarKind Kind
-		{
-			get { return FKind; }
-		}
-
 		public int Increment
 		{
 			get { return FIncrement; }

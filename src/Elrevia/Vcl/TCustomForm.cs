@@ -9,7 +9,7 @@ namespace Elrevia.Vcl
 {
 	/// <summary>
 	/// The parts of the form that start and hand on what the rest of the form holds: the modal
-	/// loop, showing and hiding, activation, MDI child creation, and Visible.
+	/// loop, showing and hiding, activation and MDI child creation.
 	/// </summary>
 	public partial class TCustomForm
 	{

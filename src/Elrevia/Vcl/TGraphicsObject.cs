@@ -27,6 +27,11 @@ namespace Elrevia.Vcl
 			TPersistentHelper.Create(this);
 		}
 
+		public void Free()
+		{
+			TObjectHelper.Free(this);
+		}
+
 		public virtual void Dispose()
 		{
 			if (!this.Disposed_)

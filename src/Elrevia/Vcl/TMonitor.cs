@@ -12,7 +12,6 @@ namespace Elrevia.Vcl
 	{
 		[THandle]
 		internal IntPtr FHandle;
-		internal int FMonitorNum;
 
 		static TMonitor()
 		{
@@ -35,11 +34,6 @@ namespace Elrevia.Vcl
 		public IntPtr Handle
 		{
 			get { return FHandle; }
-		}
-
-		public int MonitorNum
-		{
-			get { return FMonitorNum; }
 		}
 
 		public int Left

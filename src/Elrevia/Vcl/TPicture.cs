@@ -23,6 +23,11 @@ namespace Elrevia.Vcl
 			TPersistentHelper.Create(this);
 		}
 
+		public void Free()
+		{
+			TObjectHelper.Free(this);
+		}
+
 		public virtual void Dispose()
 		{
 			if (!this.Disposed_)

@@ -85,7 +85,7 @@ namespace Elrevia.Vcl
 			}
 		}
 
-		/// <summary>Reads the monitors from the system again, numbered in the order it reports them.</summary>
+		/// <summary>Reads the monitors from the system again, in the order it reports them.</summary>
 		public void GetMonitors()
 		{
 			FMonitors.Clear();
@@ -96,7 +96,6 @@ namespace Elrevia.Vcl
 		{
 			TMonitor LMonitor = new TMonitor();
 			LMonitor.FHandle = hMonitor;
-			LMonitor.FMonitorNum = FMonitors.Count;
 			FMonitors.Add(LMonitor);
 			LongBool Result = (LongBool) 1;
 			return Result;
@@ -242,7 +241,6 @@ namespace Elrevia.Vcl
 		public TCustomForm FocusedForm
 		{
 			get { return FFocusedForm; }
-			set { FFocusedForm = value; }
 		}
 
 		public int MonitorCount

@@ -53,7 +53,7 @@ namespace Elrevia.Vcl
 			}
 			else
 			{
-				Msg.Result = Windows.DefWindowProc(FWindowHandle, Msg.Msg, Msg.WParam, Msg.LParam);
+				Msg.Result = Windows.DefWindowProc(FWindowHandle, (uint) Msg.Msg, Msg.WParam, Msg.LParam);
 			}
 		}
 
