@@ -92,6 +92,10 @@ namespace Elrevia.Vcl
 		frShowHelp = 0x1000
 	}
 
+	/// <summary>A button of the task dialog was clicked; clearing CanClose keeps the dialog open.</summary>
+	[TUnitName("Elrevia.Vcl.Dialogs")]
+	public delegate void TTaskDlgClickEvent(object Sender, TModalResult ModalResult, ref bool CanClose);
+
 	/// <summary>The task dialog's timer: TickCount milliseconds since it opened or was last reset; setting Reset starts the count again.</summary>
 	[TUnitName("Elrevia.Vcl.Dialogs")]
 	public delegate void TTaskDlgTimerEvent(object Sender, uint TickCount, ref bool Reset);

@@ -135,7 +135,7 @@ namespace Elrevia.Vcl
 			IntPtr DefWndProc = FDefWndProc;
 			if (!MessageHook(ref Message))
 			{
-				Message.Result = Windows.CallWindowProc(DefWndProc, Wnd, Message.Msg, Message.WParam, Message.LParam);
+				Message.Result = Windows.CallWindowProc(DefWndProc, Wnd, (uint) Message.Msg, Message.WParam, Message.LParam);
 			}
 		}
 

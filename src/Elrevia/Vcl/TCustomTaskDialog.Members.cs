@@ -5,10 +5,6 @@ namespace Elrevia.Vcl
     using System;
     using System.Runtime.InteropServices;
 
-    /// <summary>A button of the task dialog was clicked; clearing CanClose keeps the dialog open.</summary>
-    [TUnitName("Elrevia.Vcl.Dialogs")]
-    public delegate void TTaskDlgClickEvent(object Sender, TModalResult ModalResult, ref bool CanClose);
-
     public partial class TCustomTaskDialog
     {
         /// <summary>

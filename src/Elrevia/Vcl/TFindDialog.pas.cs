@@ -244,7 +244,7 @@ namespace Elrevia.Vcl
 		protected override bool MessageHook(ref TMessage Message)
 		{
 			bool Result = false;
-			if ((Message.Msg == FFindMsg) && (FResources != null) && (Message.LParam == FResources.FFindReplacePtr))
+			if (((uint)Message.Msg == FFindMsg) && (FResources != null) && (Message.LParam == FResources.FFindReplacePtr))
 			{
 				tagFINDREPLACE FindReplace = (tagFINDREPLACE)Marshal.PtrToStructure(FResources.FFindReplacePtr, typeof(tagFINDREPLACE));
 				FFindText = Marshal.PtrToStringAuto(FindReplace.lpstrFindWhat);
