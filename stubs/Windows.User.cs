@@ -1100,6 +1100,9 @@ namespace Elrevia.Vcl.Units
 			{
 				case User32.WM_NCCREATE:
 				{
+					// Sent again without a create struct to rebuild the system menu.
+					if (lParam == IntPtr.Zero)
+						return (IntPtr) 1;
 					tagCREATESTRUCT CS = (tagCREATESTRUCT) Marshal.PtrToStructure(lParam, typeof(tagCREATESTRUCT));
 					W.Text = CS.lpszName ?? "";
 					return (IntPtr) 1;

@@ -4128,7 +4128,7 @@ namespace Elrevia.Vcl
 		[Elrevia.Delphi.TMethodAttribute(4u)]
 		public static TWinControl CreateParentedControl(TWinControl.ControlFactory Self, [THandle] System.IntPtr ParentWindow)
 		{
-			TWinControl Result = CreateParented(TWinControl.ControlFactory.Instance, ParentWindow);
+			TWinControl Result = CreateParented(Self, ParentWindow);
 			return Result;
 		}
 
