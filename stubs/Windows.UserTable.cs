@@ -673,10 +673,6 @@ namespace Elrevia.Vcl.Units
 				CX = W.Rect.Right - W.Rect.Left;
 				CY = W.Rect.Bottom - W.Rect.Top;
 			}
-			if (X == W.Rect.Left && Y == W.Rect.Top)
-				Flags |= SWP_NOMOVE;
-			if (CX == W.Rect.Right - W.Rect.Left && CY == W.Rect.Bottom - W.Rect.Top)
-				Flags |= SWP_NOSIZE;
 			if (WasVisible)
 				Flags &= ~SWP_SHOWWINDOW;
 			else
@@ -714,6 +710,11 @@ namespace Elrevia.Vcl.Units
 						Pos.cy = W.Rect.Bottom - W.Rect.Top;
 					}
 				}
+				// Windows marks what does not change only after WM_WINDOWPOSCHANGING.
+				if (Pos.x == W.Rect.Left && Pos.y == W.Rect.Top)
+					Pos.flags |= SWP_NOMOVE;
+				if (Pos.cx == W.Rect.Right - W.Rect.Left && Pos.cy == W.Rect.Bottom - W.Rect.Top)
+					Pos.flags |= SWP_NOSIZE;
 				TRect OldRect = W.Rect;
 				TRect OldClient = W.Client;
 				TRect NewRect = new TRect(Pos.x, Pos.y, Pos.x + global::System.Math.Max(0, Pos.cx), Pos.y + global::System.Math.Max(0, Pos.cy));
@@ -1260,6 +1261,7 @@ namespace Elrevia.Vcl.Units
 		public static bool Peek(out tagMSG Msg, IntPtr Filter, uint Min, uint Max, bool Remove)
 		{
 			Msg = new tagMSG();
+			bool Found = false;
 			lock (QueueLock)
 			{
 				for (int I = 0; I < Queue.Count; I++)
@@ -1267,13 +1269,14 @@ namespace Elrevia.Vcl.Units
 					if (InRange(Queue[I].message, Min, Max) && ForWindow(Queue[I].hwnd, Filter))
 					{
 						Msg = Queue[I];
+						Found = true;
 						if (Remove)
 							Queue.RemoveAt(I);
 						break;
 					}
 				}
 			}
-			if (Msg.message != 0 || Msg.hwnd != IntPtr.Zero)
+			if (Found)
 			{
 				if (Remove)
 					Retrieved(ref Msg);

@@ -152,12 +152,12 @@ namespace Elrevia.Vcl
 						if ((LControl.Anchors & (TAnchors.akLeft | TAnchors.akRight)) == (TAnchors.akLeft | TAnchors.akRight))
 						{
 							LXConstrStyle = ConstraintMode.sReg;
+							// A child anchored on both sides keeps its gaps, so its minimum and
+							// maximum widths turn into client limits: the gaps plus the limit. For
+							// example, a client width of 180, a child width of 150 and a child
+							// MinWidth of 100 give 130; a MaxWidth of 200 gives 230.
 							if (LMinWidth > 0)
-								LMinWidth = LRect.Right - LRect.Left - LControl.Margins.ControlWidth - LMinWidth;
-							// A child anchored on both sides keeps its right-hand gap, so its
-							// maximum width turns into a client maximum. For example, a client
-							// width of 180, a child width of 150 and a child MaxWidth of 200 give
-							// 230.
+								LMinWidth = LRect.Right - LRect.Left - LControl.Margins.ControlWidth + LMinWidth;
 							if (LMaxWidth > 0)
 								LMaxWidth = LRect.Right - LRect.Left + LMaxWidth - LControl.Margins.ControlWidth;
 						}
@@ -181,7 +181,7 @@ namespace Elrevia.Vcl
 						{
 							LYConstrStyle = ConstraintMode.sReg;
 							if (LMinHeight > 0)
-								LMinHeight = LRect.Bottom - LRect.Top - LControl.Margins.ControlHeight - LMinHeight;
+								LMinHeight = LRect.Bottom - LRect.Top - LControl.Margins.ControlHeight + LMinHeight;
 							if (LMaxHeight > 0)
 								LMaxHeight = LRect.Bottom - LRect.Top + LMaxHeight - LControl.Margins.ControlHeight;
 						}
@@ -708,8 +708,9 @@ namespace Elrevia.Vcl
 					}
 				}
 				// FWinControls order must match the native stacking order. The first and last
-				// positions use fixed insert-after values. Any other position uses the neighbour
-				// that now follows (when moving up) or the one it displaced (when moving down).
+				// positions use fixed insert-after values. Any other position goes just below the
+				// control that now follows it in the list: its new neighbour when moving up, the
+				// one it displaced when moving down.
 				if (WindowHandle != System.IntPtr.Zero)
 				{
 					System.IntPtr LPrevHandle;
@@ -720,7 +721,7 @@ namespace Elrevia.Vcl
 					else if (Position > I)
 						LPrevHandle = (FParent.FWinControls[Position + 1] as TWinControl).Handle;
 					else if (Position < I)
-						LPrevHandle = (FParent.FWinControls[Position] as TWinControl).Handle;
+						LPrevHandle = (FParent.FWinControls[Position + 1] as TWinControl).Handle;
 					else
 						return;
 					Elrevia.Vcl.Units.Windows.SetWindowPos(WindowHandle, LPrevHandle, 0, 0, 0, 0, 3u);
