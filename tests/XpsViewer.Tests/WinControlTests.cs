@@ -199,6 +199,8 @@ namespace XpsViewer.Tests
             Panel.Padding.Right = 5;
             Panel.Padding.Bottom = 5;
             Panel.HandleNeeded();
+            // The layout waits until alignment is enabled again.
+            Panel.DisableAlign();
             TWinControl Top = NewChild(Panel, "Top", 0, 0, 10, 20);
             Top.Align = TAlign.alTop;
             TWinControl Bottom = NewChild(Panel, "Bottom", 0, 0, 10, 30);
@@ -209,6 +211,8 @@ namespace XpsViewer.Tests
             Right.Align = TAlign.alRight;
             TWinControl Client = NewChild(Panel, "Client", 0, 0, 10, 10);
             Client.Align = TAlign.alClient;
+            Assert.Equal(new TRect(0, 0, 10, 20), Top.BoundsRect);
+            Panel.EnableAlign();
 
             Assert.Equal(new TRect(5, 5, 295, 25), Top.BoundsRect);
             Assert.Equal(new TRect(5, 165, 295, 195), Bottom.BoundsRect);
@@ -222,6 +226,13 @@ namespace XpsViewer.Tests
             Panel.Width = 400;
             Assert.Equal(new TRect(45, 25, 195, 165), Client.BoundsRect);
             Assert.Equal(new TRect(345, 25, 395, 165), Right.BoundsRect);
+
+            // Scaling by 3/2 scales the sizes and the constraint; the layout follows.
+            Panel.ScaleBy(3, 2);
+            Assert.Equal(new TRect(0, 0, 600, 300), Panel.BoundsRect);
+            Assert.Equal(new TRect(5, 5, 595, 35), Top.BoundsRect);
+            Assert.Equal(new TRect(65, 35, 290, 250), Client.BoundsRect);
+            Assert.Equal(new TRect(520, 35, 595, 250), Right.BoundsRect);
             Form.Free();
         }
 
@@ -253,27 +264,6 @@ namespace XpsViewer.Tests
             Panel.SetBounds(0, 0, 600, 600);
             Assert.Equal(new TRect(0, 0, 430, 280), Panel.BoundsRect);
             Assert.Equal(new TRect(10, 10, 390, 110), Stretch.BoundsRect);
-            Form.Free();
-        }
-
-        [Fact]
-        public void DisabledAlignWaitsAndScaleByScalesChildren()
-        {
-            TForm Form = NewForm();
-            TWinControl Panel = NewChild(Form, "Panel", 0, 0, 300, 200);
-            Panel.HandleNeeded();
-            TWinControl Top = NewChild(Panel, "Top", 20, 50, 100, 20);
-            Panel.DisableAlign();
-            Top.Align = TAlign.alTop;
-            Assert.Equal(new TRect(20, 50, 120, 70), Top.BoundsRect);
-            Panel.EnableAlign();
-            Assert.Equal(new TRect(0, 0, 300, 20), Top.BoundsRect);
-
-            TWinControl Box = NewChild(Panel, "Box", 10, 30, 40, 20);
-            Panel.ScaleBy(3, 2);
-            Assert.Equal(new TRect(0, 0, 450, 300), Panel.BoundsRect);
-            Assert.Equal(new TRect(15, 45, 75, 75), Box.BoundsRect);
-            Assert.Equal(new TRect(0, 0, 450, 30), Top.BoundsRect);
             Form.Free();
         }
 

@@ -10,7 +10,7 @@ namespace Elrevia.Vcl.Units
 	{
 		static ExtCtrls()
 		{
-			RuntimeHelpers.RunClassConstructor(typeof(Graphics).TypeHandle);
+			RuntimeHelpers.RunClassConstructor(typeof(Forms).TypeHandle);
 		}
 	}
 }
