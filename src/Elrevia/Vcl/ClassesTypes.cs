@@ -108,4 +108,18 @@ namespace Elrevia.Vcl
 	public interface IDesignerNotify
 	{
 	}
+
+	[TUnitName("Elrevia.Vcl.Classes")]
+	public enum TAlignment : byte
+	{
+		taLeftJustify = 0,
+		taRightJustify = 1,
+		taCenter = 2
+	}
+
+	/// <summary>A help context number (any int); the code casts it to and from int.</summary>
+	[TUnitName("Elrevia.Vcl.Classes")]
+	public enum THelpContext : int
+	{
+	}
 }
