@@ -5,7 +5,7 @@ using Elrevia.Delphi;
 
 namespace Elrevia.Vcl
 {
-	/// <summary>A list of strings, each with an object (pending: the Classes unit's, for Screen.Imes).</summary>
+	/// <summary>A list of strings, each with an object (the Classes unit's; Screen.Imes is one).</summary>
 	[TUnitName("Elrevia.Vcl.Classes")]
 	public class TStrings : MarshalByRefObject
 	{
