@@ -183,6 +183,17 @@ namespace XpsViewer.Tests
                 E = Assert.Throws<EGridPanelException>(() => Panel.IsRowEmpty(-1));
                 Assert.Equal("Row index -1 out of range", E.Message);
                 Assert.Equal("Row 1", Panel.RowCollection.GetItemAttr(0, 1));
+
+                // Assign copies another panel's columns, item by item, into this panel's collection.
+                TCustomGridPanel Other = new TCustomGridPanel(Form);
+                Other.ColumnCollection.Add();
+                Other.ColumnCollection[2].SizeStyle = TSizeStyle.ssAbsolute;
+                Other.ColumnCollection[2].Value = 30;
+                Panel.ColumnCollection = Other.ColumnCollection;
+                Assert.NotSame(Other.ColumnCollection, Panel.ColumnCollection);
+                Assert.Equal(3, Panel.ColumnCollection.Count);
+                Assert.Equal(TSizeStyle.ssAbsolute, Panel.ColumnCollection[2].SizeStyle);
+                Assert.Equal(30, Panel.ColumnCollection[2].Size);
             }
             finally
             {

@@ -31,7 +31,8 @@ namespace Elrevia.Vcl
 
 		/// <summary>
 		/// Once the column or row has left the panel, the controls after it move back by one and
-		/// those that were in it go to free cells.
+		/// those that were in it go to free cells. Inside an update (Clear and Assign of the whole
+		/// collection) the controls keep their cells: with the last column gone no cell is free.
 		/// </summary>
 		public override void Dispose()
 		{
@@ -41,7 +42,7 @@ namespace Elrevia.Vcl
 				int LIndex = Index;
 				base.Dispose();
 				TCustomGridPanel LGridPanel = LCollection != null ? LCollection.Owner() : null;
-				if (LGridPanel != null && LGridPanel.FControlCollection != null &&
+				if (LGridPanel != null && LGridPanel.FControlCollection != null && LCollection.FUpdateCount == 0 &&
 					(TComponentHelper.get_ComponentState(LGridPanel) & TComponentState.csDestroying) == 0)
 				{
 					TControlCollection LControls = LGridPanel.FControlCollection;
