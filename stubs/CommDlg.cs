@@ -70,19 +70,19 @@ namespace Elrevia.Vcl.Units
 
 		private static void RegisterClasses()
 		{
+			RegisterClass(DialogClassName, FDialogProc);
+			RegisterClass(EditClassName, FEditProc);
+		}
+
+		/// <summary>Registers the window class unless it is registered already.</summary>
+		private static void RegisterClass(string ClassName, TFNWndProc WndProc)
+		{
 			TWndClassInfo Info;
-			if ((int) Windows.GetClassInfo(IntPtr.Zero, DialogClassName, out Info) == 0)
+			if ((int) Windows.GetClassInfo(IntPtr.Zero, ClassName, out Info) == 0)
 			{
 				tagWNDCLASS C = new tagWNDCLASS();
-				C.lpfnWndProc = Marshal.GetFunctionPointerForDelegate(FDialogProc);
-				C.lpszClassName = DialogClassName;
-				Windows.RegisterClass(ref C);
-			}
-			if ((int) Windows.GetClassInfo(IntPtr.Zero, EditClassName, out Info) == 0)
-			{
-				tagWNDCLASS C = new tagWNDCLASS();
-				C.lpfnWndProc = Marshal.GetFunctionPointerForDelegate(FEditProc);
-				C.lpszClassName = EditClassName;
+				C.lpfnWndProc = Marshal.GetFunctionPointerForDelegate(WndProc);
+				C.lpszClassName = ClassName;
 				Windows.RegisterClass(ref C);
 			}
 		}

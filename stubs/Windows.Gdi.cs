@@ -1190,10 +1190,17 @@ namespace Elrevia.Vcl.Units
 			return GdiAdd(B);
 		}
 
-		public static uint GetDIBColorTable(IntPtr DC, uint Start, uint Count, uint[] Colors)
+		/// <summary>The DIB section selected into the DC, when it has a colour table; else null.</summary>
+		private static GdiBitmap ColorTableBitmap(IntPtr DC)
 		{
 			GdiBitmap B = BitmapOf(GdiFind<GdiDC>(DC));
-			if (B == null || !B.IsDIB || B.Colors == null)
+			return B == null || !B.IsDIB || B.Colors == null ? null : B;
+		}
+
+		public static uint GetDIBColorTable(IntPtr DC, uint Start, uint Count, uint[] Colors)
+		{
+			GdiBitmap B = ColorTableBitmap(DC);
+			if (B == null)
 			{
 				return 0;
 			}
@@ -1207,8 +1214,8 @@ namespace Elrevia.Vcl.Units
 
 		public static uint SetDIBColorTable(IntPtr DC, uint Start, uint Count, uint[] Colors)
 		{
-			GdiBitmap B = BitmapOf(GdiFind<GdiDC>(DC));
-			if (B == null || !B.IsDIB || B.Colors == null)
+			GdiBitmap B = ColorTableBitmap(DC);
+			if (B == null)
 			{
 				return 0;
 			}
@@ -1248,17 +1255,31 @@ namespace Elrevia.Vcl.Units
 			return Result;
 		}
 
-		public static uint GetPixel(IntPtr DC, int X, int Y)
+		/// <summary>
+		/// The DC's bitmap when the logical point (made a device point in X, Y) lies on it and
+		/// inside the clip region; else null.
+		/// </summary>
+		private static GdiBitmap PixelBitmap(IntPtr DC, ref int X, ref int Y)
 		{
 			GdiDC D = GdiFind<GdiDC>(DC);
 			GdiBitmap B = BitmapOf(D);
 			if (B == null)
 			{
-				return CLR_INVALID;
+				return null;
 			}
 			X += D.Origin.X;
 			Y += D.Origin.Y;
 			if (X < 0 || Y < 0 || X >= B.Width || Y >= B.Height || (D.Clip != null && !D.Clip.IsVisible(X, Y)))
+			{
+				return null;
+			}
+			return B;
+		}
+
+		public static uint GetPixel(IntPtr DC, int X, int Y)
+		{
+			GdiBitmap B = PixelBitmap(DC, ref X, ref Y);
+			if (B == null)
 			{
 				return CLR_INVALID;
 			}
@@ -1267,15 +1288,8 @@ namespace Elrevia.Vcl.Units
 
 		public static uint SetPixel(IntPtr DC, int X, int Y, uint Color)
 		{
-			GdiDC D = GdiFind<GdiDC>(DC);
-			GdiBitmap B = BitmapOf(D);
+			GdiBitmap B = PixelBitmap(DC, ref X, ref Y);
 			if (B == null)
-			{
-				return CLR_INVALID;
-			}
-			X += D.Origin.X;
-			Y += D.Origin.Y;
-			if (X < 0 || Y < 0 || X >= B.Width || Y >= B.Height || (D.Clip != null && !D.Clip.IsVisible(X, Y)))
 			{
 				return CLR_INVALID;
 			}
@@ -1750,7 +1764,8 @@ namespace Elrevia.Vcl.Units
 			return new Region(new System.Drawing.Rectangle(0, 0, B == null ? 0 : B.Width, B == null ? 0 : B.Height));
 		}
 
-		public static int IntersectClipRect(IntPtr DC, int Left, int Top, int Right, int Bottom)
+		/// <summary>Cuts the clip region down to the rectangle, or (Exclude) cuts the rectangle out of it.</summary>
+		private static int CombineClipRect(IntPtr DC, int Left, int Top, int Right, int Bottom, bool Exclude)
 		{
 			GdiDC D = GdiFind<GdiDC>(DC);
 			if (D == null)
@@ -1758,22 +1773,26 @@ namespace Elrevia.Vcl.Units
 				return 0;
 			}
 			Region R = ClipOrAll(D);
-			R.Intersect(DeviceRect(D, Left, Top, Right, Bottom));
+			if (Exclude)
+			{
+				R.Exclude(DeviceRect(D, Left, Top, Right, Bottom));
+			}
+			else
+			{
+				R.Intersect(DeviceRect(D, Left, Top, Right, Bottom));
+			}
 			D.Clip = R;
 			return RegionType(R);
 		}
 
+		public static int IntersectClipRect(IntPtr DC, int Left, int Top, int Right, int Bottom)
+		{
+			return CombineClipRect(DC, Left, Top, Right, Bottom, false);
+		}
+
 		public static int ExcludeClipRect(IntPtr DC, int Left, int Top, int Right, int Bottom)
 		{
-			GdiDC D = GdiFind<GdiDC>(DC);
-			if (D == null)
-			{
-				return 0;
-			}
-			Region R = ClipOrAll(D);
-			R.Exclude(DeviceRect(D, Left, Top, Right, Bottom));
-			D.Clip = R;
-			return RegionType(R);
+			return CombineClipRect(DC, Left, Top, Right, Bottom, true);
 		}
 
 		public static int GetRgnBox(IntPtr Rgn, out TRect Rect)

@@ -73,10 +73,7 @@ namespace Elrevia.Vcl
 			{
 				Color[] Entries = Bitmap.Palette.Entries;
 				int Count = System.Math.Min(Entries.Length, 1 << Bits);
-				tagLOGPALETTE LogPalette = new tagLOGPALETTE();
-				LogPalette.palVersion = 0x300;
-				LogPalette.palNumEntries = (ushort) Count;
-				LogPalette.palPalEntry = new tagPALETTEENTRY[Count];
+				tagLOGPALETTE LogPalette = Elrevia.Vcl.Units.Graphics.NewLogPalette(Count);
 				for (int I = 0; I < Count; I++)
 				{
 					Info.bmiColors[I] = (uint) Entries[I].ToArgb() & 0xFFFFFF;
@@ -112,6 +109,16 @@ namespace Elrevia.Vcl
 			}
 		}
 
+		/// <summary>Fills DIB's info header from its bitmap's size, with BitCount bits per pixel.</summary>
+		private static void DIBHeader(ref tagDIBSECTION DIB, ushort BitCount)
+		{
+			DIB.dsBmih.biSize = (uint) Marshal.SizeOf(typeof(tagBITMAPINFOHEADER));
+			DIB.dsBmih.biWidth = DIB.dsBm.bmWidth;
+			DIB.dsBmih.biHeight = DIB.dsBm.bmHeight;
+			DIB.dsBmih.biPlanes = 1;
+			DIB.dsBmih.biBitCount = BitCount;
+		}
+
 		/// <summary>Gives a device bitmap its DIB section: a copy of its pixels in a DIB of the same depth.</summary>
 		internal void DIBNeeded()
 		{
@@ -122,11 +129,7 @@ namespace Elrevia.Vcl
 			}
 			tagDIBSECTION DIB = Image.FDIB;
 			DIB.ast();
-			DIB.dsBmih.biSize = (uint) Marshal.SizeOf(typeof(tagBITMAPINFOHEADER));
-			DIB.dsBmih.biWidth = DIB.dsBm.bmWidth;
-			DIB.dsBmih.biHeight = DIB.dsBm.bmHeight;
-			DIB.dsBmih.biPlanes = 1;
-			DIB.dsBmih.biBitCount = (ushort) (DIB.dsBm.bmBitsPixel * DIB.dsBm.bmPlanes);
+			DIBHeader(ref DIB, (ushort) (DIB.dsBm.bmBitsPixel * DIB.dsBm.bmPlanes));
 			Image.FDIBHandle = Elrevia.Vcl.Units.Graphics.CopyBitmap(Image.FHandle, Image.FPalette, Image.FPalette, ref DIB, null);
 			Image.FDIB = DIB;
 		}
@@ -230,11 +233,7 @@ namespace Elrevia.Vcl
 			DIB.dsBm.bmBits = IntPtr.Zero;
 			DIB.dsBm.bmPlanes = 1;
 			DIB.dsBm.bmBitsPixel = BitCounts[(int) Value];
-			DIB.dsBmih.biSize = (uint) Marshal.SizeOf(typeof(tagBITMAPINFOHEADER));
-			DIB.dsBmih.biWidth = DIB.dsBm.bmWidth;
-			DIB.dsBmih.biHeight = DIB.dsBm.bmHeight;
-			DIB.dsBmih.biPlanes = 1;
-			DIB.dsBmih.biBitCount = BitCounts[(int) Value];
+			DIBHeader(ref DIB, BitCounts[(int) Value]);
 			if (Value == TPixelFormat.pf16bit)
 			{
 				DIB.dsBmih.biCompression = 3;

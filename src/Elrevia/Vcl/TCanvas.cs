@@ -152,31 +152,29 @@ namespace Elrevia.Vcl
 			}
 		}
 
+		/// <summary>A font, pen or brush that changed is no longer selected: the stock object takes its place.</summary>
+		private void ObjectChanged(TCanvasState AState, int StockObject)
+		{
+			if ((this.State & AState) != 0)
+			{
+				this.State = this.State & ~AState;
+				Windows.SelectObject(this.FHandle, Windows.GetStockObject(StockObject));
+			}
+		}
+
 		internal void FontChanged(object AFont)
 		{
-			if ((this.State & TCanvasState.csFontValid) != 0)
-			{
-				this.State = this.State & ~TCanvasState.csFontValid;
-				Windows.SelectObject(this.FHandle, Windows.GetStockObject(13));
-			}
+			this.ObjectChanged(TCanvasState.csFontValid, 13);
 		}
 
 		internal void PenChanged(object APen)
 		{
-			if ((this.State & TCanvasState.csPenValid) != 0)
-			{
-				this.State = this.State & ~TCanvasState.csPenValid;
-				Windows.SelectObject(this.FHandle, Windows.GetStockObject(7));
-			}
+			this.ObjectChanged(TCanvasState.csPenValid, 7);
 		}
 
 		internal void BrushChanged(object ABrush)
 		{
-			if ((this.State & TCanvasState.csBrushValid) != 0)
-			{
-				this.State = this.State & ~TCanvasState.csBrushValid;
-				Windows.SelectObject(this.FHandle, Windows.GetStockObject(5));
-			}
+			this.ObjectChanged(TCanvasState.csBrushValid, 5);
 		}
 
 		/// <summary>Serialises drawing from several threads; the count tells FreeMemoryContexts to keep the DC.</summary>

@@ -202,12 +202,7 @@ namespace Elrevia.Vcl
 
 		protected internal override void Update(TCollectionItem Item)
 		{
-			TCustomGridPanel LGridPanel = Owner();
-			if (LGridPanel != null)
-			{
-				LGridPanel.FRecalcCellSizes = true;
-				LGridPanel.Realign();
-			}
+			ExtCtrls.GridPanelChanged(Owner());
 		}
 
 		public new TCustomGridPanel Owner()

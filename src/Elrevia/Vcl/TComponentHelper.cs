@@ -571,30 +571,28 @@ namespace Elrevia.Vcl
 			}
 		}
 
-		public static void SetDesigning(Component Self, bool Value, bool SetChildren = true)
+		/// <summary>SetState on the component and, with Owned, on every component it owns, down the tree.</summary>
+		private static void SetStateWithOwned(Component Self, TComponentState AState, bool Value, bool Owned)
 		{
-			SetState(Self, TComponentState.csDesigning, Value);
+			SetState(Self, AState, Value);
 			List<Component> LComponents = Site(Self).FComponents;
-			if (SetChildren && LComponents != null)
+			if (Owned && LComponents != null)
 			{
 				foreach (Component LComponent in LComponents.ToArray())
 				{
-					SetDesigning(LComponent, Value);
+					SetStateWithOwned(LComponent, AState, Value, true);
 				}
 			}
 		}
 
+		public static void SetDesigning(Component Self, bool Value, bool SetChildren = true)
+		{
+			SetStateWithOwned(Self, TComponentState.csDesigning, Value, SetChildren);
+		}
+
 		public static void SetAncestor(Component Self, bool Value)
 		{
-			SetState(Self, TComponentState.csAncestor, Value);
-			List<Component> LComponents = Site(Self).FComponents;
-			if (LComponents != null)
-			{
-				foreach (Component LComponent in LComponents.ToArray())
-				{
-					SetAncestor(LComponent, Value);
-				}
-			}
+			SetStateWithOwned(Self, TComponentState.csAncestor, Value, true);
 		}
 
 		public static void SetInline(Component Self, bool Value)

@@ -896,12 +896,19 @@ namespace Elrevia.Vcl
 			return Result;
 		}
 
-		/// <summary>A control without a window sits in its parent's client area.</summary>
-		protected internal virtual TPoint GetClientOrigin()
+		/// <summary>The parent; a control without one raises SParentRequired.</summary>
+		private TWinControl RequiredParent()
 		{
 			if (FParent == null)
 				throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
-			TPoint Result = FParent.ClientOrigin;
+			TWinControl Result = FParent;
+			return Result;
+		}
+
+		/// <summary>A control without a window sits in its parent's client area.</summary>
+		protected internal virtual TPoint GetClientOrigin()
+		{
+			TPoint Result = RequiredParent().ClientOrigin;
 			Result.X += FLeft;
 			Result.Y += FTop;
 			return Result;
@@ -1061,26 +1068,27 @@ namespace Elrevia.Vcl
 			}
 		}
 
+		/// <summary>The parent's device context made this control's: its origin at the control's top-left, clipped to the control.</summary>
+		[return: THandle]
+		private IntPtr OwnDeviceContext([THandle] IntPtr DC)
+		{
+			Elrevia.Vcl.Units.Controls.MoveWindowOrg(DC, FLeft, FTop);
+			Elrevia.Vcl.Units.Windows.IntersectClipRect(DC, 0, 0, FWidth, FHeight);
+			return DC;
+		}
+
 		/// <summary>A control without a window draws on its parent's device context.</summary>
 		[return: THandle]
 		protected internal virtual IntPtr GetDeviceContext([THandle] ref IntPtr WindowHandle)
 		{
-			if (FParent == null)
-				throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
-			IntPtr Result = FParent.GetDeviceContext(ref WindowHandle);
-			Elrevia.Vcl.Units.Controls.MoveWindowOrg(Result, FLeft, FTop);
-			Elrevia.Vcl.Units.Windows.IntersectClipRect(Result, 0, 0, FWidth, FHeight);
+			IntPtr Result = OwnDeviceContext(RequiredParent().GetDeviceContext(ref WindowHandle));
 			return Result;
 		}
 
 		[return: THandle]
 		protected internal virtual IntPtr GetDeviceContext(ref THwndWrapper WindowHandle)
 		{
-			if (FParent == null)
-				throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
-			IntPtr Result = FParent.GetDeviceContext(ref WindowHandle);
-			Elrevia.Vcl.Units.Controls.MoveWindowOrg(Result, FLeft, FTop);
-			Elrevia.Vcl.Units.Windows.IntersectClipRect(Result, 0, 0, FWidth, FHeight);
+			IntPtr Result = OwnDeviceContext(RequiredParent().GetDeviceContext(ref WindowHandle));
 			return Result;
 		}
 

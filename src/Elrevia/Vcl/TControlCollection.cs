@@ -224,12 +224,7 @@ namespace Elrevia.Vcl
 		/// <summary>The panel lays out its controls again, and sizes auto columns and rows by them.</summary>
 		protected internal override void Update(TCollectionItem Item)
 		{
-			TCustomGridPanel LGridPanel = Owner();
-			if (LGridPanel != null)
-			{
-				LGridPanel.FRecalcCellSizes = true;
-				LGridPanel.Realign();
-			}
+			ExtCtrls.GridPanelChanged(Owner());
 		}
 
 		/// <summary>

@@ -227,12 +227,19 @@ namespace Elrevia.Vcl
 			return Result;
 		}
 
+		/// <summary>Steps back over the value just read, which is not of the kind asked for, and gives the error to raise.</summary>
+		private EReadError InvalidValue()
+		{
+			FStream.Position = FStream.Position - 1;
+			EReadError Result = new EReadError(Elrevia.Vcl.Units.Classes.SInvalidPropertyValue);
+			return Result;
+		}
+
 		private void CheckValue(TValueType Value)
 		{
 			if (ReadValue() != Value)
 			{
-				FStream.Position = FStream.Position - 1;
-				throw new EReadError(Elrevia.Vcl.Units.Classes.SInvalidPropertyValue);
+				throw InvalidValue();
 			}
 		}
 
@@ -276,8 +283,7 @@ namespace Elrevia.Vcl
 					Result = BitConverter.ToInt32(ReadBytes(4), 0);
 					break;
 				default:
-					FStream.Position = FStream.Position - 1;
-					throw new EReadError(Elrevia.Vcl.Units.Classes.SInvalidPropertyValue);
+					throw InvalidValue();
 			}
 			return Result;
 		}
@@ -287,8 +293,7 @@ namespace Elrevia.Vcl
 			TValueType Value = ReadValue();
 			if (Value != TValueType.vaTrue && Value != TValueType.vaFalse)
 			{
-				FStream.Position = FStream.Position - 1;
-				throw new EReadError(Elrevia.Vcl.Units.Classes.SInvalidPropertyValue);
+				throw InvalidValue();
 			}
 			bool Result = Value == TValueType.vaTrue;
 			return Result;
@@ -313,8 +318,7 @@ namespace Elrevia.Vcl
 					Result = "nil";
 					break;
 				default:
-					FStream.Position = FStream.Position - 1;
-					throw new EReadError(Elrevia.Vcl.Units.Classes.SInvalidPropertyValue);
+					throw InvalidValue();
 			}
 			return Result;
 		}

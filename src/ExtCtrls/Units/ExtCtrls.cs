@@ -12,5 +12,15 @@ namespace Elrevia.Vcl.Units
 		{
 			RuntimeHelpers.RunClassConstructor(typeof(Forms).TypeHandle);
 		}
+
+		/// <summary>A grid panel's columns, rows or controls changed: it sizes its cells and lays them out again.</summary>
+		internal static void GridPanelChanged(TCustomGridPanel GridPanel)
+		{
+			if (GridPanel != null)
+			{
+				GridPanel.FRecalcCellSizes = true;
+				GridPanel.Realign();
+			}
+		}
 	}
 }

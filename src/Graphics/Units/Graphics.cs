@@ -30,10 +30,7 @@ namespace Elrevia.Vcl.Units
 			uint[] Colors = {
 				0x000000, 0x000080, 0x008000, 0x008080, 0x800000, 0x800080, 0x808000, 0xC0C0C0,
 				0x808080, 0x0000FF, 0x00FF00, 0x00FFFF, 0xFF0000, 0xFF00FF, 0xFFFF00, 0xFFFFFF };
-			tagLOGPALETTE LogPalette = new tagLOGPALETTE();
-			LogPalette.palVersion = 0x300;
-			LogPalette.palNumEntries = 16;
-			LogPalette.palPalEntry = new tagPALETTEENTRY[16];
+			tagLOGPALETTE LogPalette = NewLogPalette(16);
 			for (int I = 0; I < 16; I++)
 			{
 				LogPalette.palPalEntry[I].peRed = (byte) Colors[I];
@@ -41,6 +38,16 @@ namespace Elrevia.Vcl.Units
 				LogPalette.palPalEntry[I].peBlue = (byte) (Colors[I] >> 16);
 			}
 			SystemPalette16 = new HandleRef(null, Windows.CreatePalette(ref LogPalette));
+		}
+
+		/// <summary>A logical palette (version 0x300) of Count entries, all black.</summary>
+		internal static tagLOGPALETTE NewLogPalette(int Count)
+		{
+			tagLOGPALETTE Result = new tagLOGPALETTE();
+			Result.palVersion = 0x300;
+			Result.palNumEntries = (ushort) Count;
+			Result.palPalEntry = new tagPALETTEENTRY[Count];
+			return Result;
 		}
 
 		/// <summary>The RGB value of a colour: a system colour is looked up, any other value returned as it is.</summary>
@@ -142,10 +149,7 @@ namespace Elrevia.Vcl.Units
 			{
 				return Result;
 			}
-			tagLOGPALETTE LogPalette = new tagLOGPALETTE();
-			LogPalette.palVersion = 0x300;
-			LogPalette.palNumEntries = (ushort) Count;
-			LogPalette.palPalEntry = new tagPALETTEENTRY[Count];
+			tagLOGPALETTE LogPalette = NewLogPalette((int) Count);
 			Windows.GetPaletteEntries(Palette, 0, Count, LogPalette.palPalEntry);
 			Result = Windows.CreatePalette(ref LogPalette);
 			return Result;
@@ -182,10 +186,7 @@ namespace Elrevia.Vcl.Units
 			{
 				return Result;
 			}
-			tagLOGPALETTE LogPalette = new tagLOGPALETTE();
-			LogPalette.palVersion = 0x300;
-			LogPalette.palNumEntries = (ushort) ColorCount;
-			LogPalette.palPalEntry = new tagPALETTEENTRY[ColorCount];
+			tagLOGPALETTE LogPalette = NewLogPalette(ColorCount);
 			for (int I = 0; I < ColorCount; I++)
 			{
 				LogPalette.palPalEntry[I].peRed = (byte) (ColorTable[I] >> 16);
