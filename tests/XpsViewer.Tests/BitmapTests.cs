@@ -240,12 +240,17 @@ namespace XpsViewer.Tests
             Assert.Equal(Consts.SUnknownClipboardFormat, E.Message);
             Windows.DeleteObject(Data);
 
-            // ReleaseHandle hands the bitmap over: this TBitmap forgets it.
-            IntPtr H = B.Handle;
-            Assert.True(B.HandleAllocated());
-            Assert.Equal(H, B.ReleaseHandle());
+            // ReleaseHandle hands the drawn bitmap over, out of the canvas: this TBitmap forgets it.
+            Fill(B, TColor.clBlue, 0, 0, 6, 4);
+            IntPtr H = B.ReleaseHandle();
             Assert.False(B.HandleAllocated());
             Assert.True(B.Empty);
+            IntPtr DC = Windows.CreateCompatibleDC(IntPtr.Zero);
+            IntPtr Old = Windows.SelectObject(DC, H);
+            Assert.NotEqual(IntPtr.Zero, Old);
+            Assert.Equal(0xFF0000u, Windows.GetPixel(DC, 1, 1));
+            Windows.SelectObject(DC, Old);
+            Windows.DeleteDC(DC);
             Assert.True((int) Windows.DeleteObject(H) != 0);
         }
     }

@@ -26,7 +26,6 @@ namespace XpsViewer.Tests
         {
             Forms.Application.OnException -= Report;
             Forms.Application.ProcessMessages();
-            Forms.Application.FMainForm = null;
             Forms.Application.FTerminate = false;
         }
 
@@ -396,6 +395,8 @@ namespace XpsViewer.Tests
             {
                 Frame.Free();
             }
+            // The application forgets the main form that went.
+            Assert.Null(Forms.Application.MainForm);
         }
 
         [Fact]

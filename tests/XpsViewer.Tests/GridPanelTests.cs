@@ -182,6 +182,10 @@ namespace XpsViewer.Tests
                 Assert.Equal("Column index 2 out of range", E.Message);
                 E = Assert.Throws<EGridPanelException>(() => Panel.IsRowEmpty(-1));
                 Assert.Equal("Row index -1 out of range", E.Message);
+                // A control placed in a column the panel lacks is refused and not listed.
+                E = Assert.Throws<EGridPanelException>(() => Panel.ControlCollection.AddControl(new TCustomControl(Form), 5, 0));
+                Assert.Equal("Column index 5 out of range", E.Message);
+                Assert.Equal(1, Panel.ControlCollection.Count);
                 Assert.Equal("Row 1", Panel.RowCollection.GetItemAttr(0, 1));
 
                 // Assign copies another panel's columns, item by item, into this panel's collection.

@@ -170,6 +170,9 @@ namespace XpsViewer.Tests
             Assert.Same(G, Panel.ControlAtPos(new TPoint(210, 20), false));
             Assert.Null(Panel.ControlAtPos(new TPoint(45, 45), false));
             Assert.Same(A, Form.ControlAtPos(new TPoint(15, 15), false, true, true));
+            // Over all levels, the child of B is found in B's own coordinates, though A lies under it.
+            TWinControl Deep = NewChild(B, "Deep", 2, 2, 10, 10);
+            Assert.Same(Deep, Form.ControlAtPos(new TPoint(45, 45), false, true, true));
 
             A.BringToFront();
             Assert.Same(A, Panel.get_Controls(3));

@@ -1101,6 +1101,7 @@ namespace Elrevia.Vcl
 		public System.IntPtr ReleaseHandle()
 		{
 			System.IntPtr result = default(System.IntPtr);
+			this.FreeContext();
 			this.HandleNeeded();
 			this.Changing(this);
 			Elrevia.Vcl.TBitmapImage Image = this.FImage;

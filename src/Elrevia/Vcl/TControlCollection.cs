@@ -272,7 +272,15 @@ namespace Elrevia.Vcl
 			{
 				TControlItem LItem = Add() as TControlItem;
 				LItem.FControl = AControl;
-				LItem.InternalSetLocation(AColumn, ARow, false, true);
+				try
+				{
+					LItem.InternalSetLocation(AColumn, ARow, false, true);
+				}
+				catch
+				{
+					Delete(LItem.Index);
+					throw;
+				}
 				if (!object.Equals(AControl.Parent, Owner()))
 				{
 					// The panel's ControlChange finds it listed and only clears its anchors, so it

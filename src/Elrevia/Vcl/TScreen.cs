@@ -125,6 +125,10 @@ namespace Elrevia.Vcl
 			{
 				FActiveForm = null;
 			}
+			if (Forms.Application != null && object.Equals(Forms.Application.FMainForm, AForm))
+			{
+				Forms.Application.FMainForm = null;
+			}
 			if (object.Equals(FFocusedForm, AForm))
 			{
 				FFocusedForm = null;

@@ -4238,9 +4238,10 @@ namespace Elrevia.Vcl
 			{
 				for (I = FWinControls.Count - 1; I >= 0; I--)
 				{
+					TWinControl LChild = FWinControls[I] as TWinControl;
 					if (AllLevels)
-						LState.LControl = (FWinControls[I] as TWinControl).ControlAtPos(LState.Pos, LState.AllowDisabled, true, true);
-					if (LState.LControl == default(TControl) && GetControlAtPos(ref LState, FWinControls[I] as TWinControl))
+						LState.LControl = LChild.ControlAtPos(Elrevia.Vcl.Units.Types.Point(LState.Pos.X - LChild.Left, LState.Pos.Y - LChild.Top), LState.AllowDisabled, true, true);
+					if (LState.LControl != default(TControl) || GetControlAtPos(ref LState, LChild))
 						break;
 				}
 			}
