@@ -200,9 +200,19 @@ namespace XpsViewer.Tests
 				Assert.True(Over);
 				Assert.Same(Bar, X.Parent);
 				Assert.Equal(new[] { 150, 28 }, new[] { X.Left, X.Top });
+				// Released over a band's control, a control is offered to the bar too.
+				TWinControl Y = AddBand(F, F, 10, 240, 40);
+				Y.DragKind = TDragKind.dkDock;
+				Y.BeginDrag(true);
+				P = Y.ScreenToClient(B.ClientToScreen(new TPoint(30, 10)));
+				Mouse(Y, WM_MOUSEMOVE, P.X, P.Y);
+				Mouse(Y, WM_LBUTTONUP, P.X, P.Y);
+				Assert.Same(Bar, Y.Parent);
+				// It lands where the mouse lets go, pushing the bands of that row right.
+				Assert.Equal(new[] { 41, 28, 94, 167 }, new[] { Y.Left, Y.Top, B.Left, X.Left });
 				// A leaves the bar: the second row moves up.
 				A.Parent = F;
-				Assert.Equal(new[] { 11, 2, 150, 2 }, new[] { B.Left, B.Top, X.Left, X.Top });
+				Assert.Equal(new[] { 41, 2, 94, 2, 167, 2 }, new[] { Y.Left, Y.Top, B.Left, B.Top, X.Left, X.Top });
 			}
 			finally
 			{

@@ -517,10 +517,22 @@ namespace XpsViewer.Tests
             Client.DragKind = TDragKind.dkDock;
             Client.DragMode = TDragMode.dmAutomatic;
             List<string> Log = new List<string>();
-            Site.OnDockOver += (object S, TDragDockObject Source, int X, int Y, TDragState State, ref bool Accept) => Log.Add("over " + State);
+            bool Refuse = true;
+            Site.OnDockOver += (object S, TDragDockObject Source, int X, int Y, TDragState State, ref bool Accept) => { Log.Add("over " + State); Accept = !Refuse; };
             Site.OnDockDrop += (S, Source, X, Y) => Log.Add("drop " + Source.Control.Name + " " + X + "," + Y);
             Site.OnUnDock += (object S, TControl C, TWinControl Target, ref bool Allow) => Log.Add("undock " + C.Name + " to " + Target.Name);
+            Other.OnGetSiteInfo += (object S, TControl C, ref TRect Influence, TPoint Pos, ref bool CanDock) => CanDock = !Refuse;
             Form.Show();
+
+            // Refused in OnDockOver, or by OnGetSiteInfo, the drop does not happen.
+            DragTo(Client, Site, new TPoint(20, 30));
+            Assert.Equal(new[] { "over dsDragEnter", "over dsDragLeave" }, Log);
+            DragTo(Client, Other, new TPoint(20, 30));
+            Assert.Same(Form, Client.Parent);
+            Assert.Equal(320, Client.Left);
+            Assert.Equal(2, Log.Count);
+            Refuse = false;
+            Log.Clear();
 
             DragTo(Client, Site, new TPoint(20, 30));
             Assert.False(Client.Dragging());
@@ -537,12 +549,34 @@ namespace XpsViewer.Tests
             Assert.Same(Other, Client.Parent);
             Assert.Equal("undock Client to Other", Log[2]);
 
-            // With the dock manager the client fills the site.
+            // With the dock manager the client fills the site; one dropped on the left half of a client goes left of it.
             Site.UseDockManager = true;
             Assert.NotNull(Site.DockManager);
             DragTo(Client, Site, new TPoint(20, 30));
             Assert.Equal(1, Site.DockClientCount);
             Assert.Equal(Site.ClientRect, Client.BoundsRect);
+            TWinControl Second = NewChild(Form, "Second", 320, 100, 50, 40);
+            Second.DragKind = TDragKind.dkDock;
+            Second.DragMode = TDragMode.dmAutomatic;
+            DragTo(Second, Site, new TPoint(20, 100));
+            Assert.Equal(2, Site.DockClientCount);
+            Assert.Equal(new TRect(0, 0, 75, 200), Second.BoundsRect);
+            Assert.Equal(new TRect(75, 0, 150, 200), Client.BoundsRect);
+            TWinControl Third = NewChild(Form, "Third", 320, 150, 50, 40);
+            Third.DragKind = TDragKind.dkDock;
+            Third.DragMode = TDragMode.dmAutomatic;
+            DragTo(Third, Site, new TPoint(85, 100));
+            Assert.Equal(new[] { 0, 50, 100 }, new[] { Second.Left, Third.Left, Client.Left });
+
+            // A plain drag that the target refuses is not dropped.
+            Second.DragKind = TDragKind.dkDrag;
+            Other.OnDragOver += (object S, object Source, int X, int Y, TDragState State, ref bool Accept) => Accept = !Refuse;
+            Other.OnDragDrop += (S, Source, X, Y) => Log.Add("dropped");
+            Refuse = true;
+            DragTo(Second, Other, new TPoint(10, 10));
+            Refuse = false;
+            DragTo(Second, Other, new TPoint(10, 10));
+            Assert.Single(Log, L => L == "dropped");
             Form.Free();
         }
 

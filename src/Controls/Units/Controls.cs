@@ -45,6 +45,7 @@ namespace Elrevia.Vcl.Units
 		internal static TDragDockObject DragObject;
 		internal static TControl DragTarget;
 		internal static bool DragActive;
+		internal static bool DragAccepted;
 		internal static TPoint DragStartPos;
 		internal static int DragStartThreshold;
 		internal static TList DockSiteList;
@@ -300,6 +301,7 @@ namespace Elrevia.Vcl.Units
 			DragObject = new TDragDockObject(Control);
 			DragTarget = null;
 			DragActive = Immediate;
+			DragAccepted = false;
 			DragStartThreshold = Threshold < 0 ? DragThreshold : Threshold;
 			Windows.GetCursorPos(out DragStartPos);
 			DragObject.FDragPos = DragStartPos;
@@ -311,7 +313,46 @@ namespace Elrevia.Vcl.Units
 			return DragControl != null && DragControl.DragKind == TDragKind.dkDock;
 		}
 
-		private static void DragMessage(TControl Target, TDragMessage Msg, TPoint Pos)
+		/// <summary>
+		/// The registered dock site that takes the dragged control at Pos: one whose influence
+		/// rectangle holds the point and that can dock it, the innermost under the point first.
+		/// </summary>
+		private static TWinControl FindDockSite(TPoint Pos)
+		{
+			TWinControl Result = null;
+			bool LResultUnder = false;
+			TControl LUnder = FindDragTarget(Pos, false);
+			TWinControl LDragged = DragControl as TWinControl;
+			for (int I = 0; DockSiteList != null && I < DockSiteList.Count; I++)
+			{
+				TWinControl LSite = DockSiteList[I] as TWinControl;
+				if (!LSite.Showing || LDragged != null && LDragged.ContainsControl(LSite) || !LSite.IsQualifyingSite(DragControl))
+					continue;
+				TRect LInfluence = default(TRect);
+				bool LCanDock = true;
+				LSite.GetSiteInfo(DragControl, ref LInfluence, Pos, ref LCanDock);
+				bool LSiteUnder = LSite.ContainsControl(LUnder);
+				if (LCanDock && Types.PtInRect(LInfluence, Pos) && (Result == null || LSiteUnder && (!LResultUnder || Result.ContainsControl(LSite))))
+				{
+					Result = LSite;
+					LResultUnder = LSiteUnder;
+				}
+			}
+			return Result;
+		}
+
+		/// <summary>The side of R that P lies towards, measured against R's width and height.</summary>
+		private static TAlign DropSide(TRect R, TPoint P)
+		{
+			int W = R.Right - R.Left;
+			int H = R.Bottom - R.Top;
+			int LLeft = (P.X - R.Left) * H, LRight = (R.Right - P.X) * H, LTop = (P.Y - R.Top) * W, LBottom = (R.Bottom - P.Y) * W;
+			int LMin = Math.Min(Math.Min(LLeft, LRight), Math.Min(LTop, LBottom));
+			return LMin == LLeft ? TAlign.alLeft : LMin == LRight ? TAlign.alRight : LMin == LTop ? TAlign.alTop : TAlign.alBottom;
+		}
+
+		/// <summary>Sends the drag message to Target; true when it accepts.</summary>
+		private static bool DragMessage(TControl Target, TDragMessage Msg, TPoint Pos)
 		{
 			TCMDrag LMessage = new TCMDrag();
 			try
@@ -324,7 +365,21 @@ namespace Elrevia.Vcl.Units
 				LRec.Target = Target;
 				LRec.Docking = Docking() && Target is TWinControl && (Target as TWinControl).DockSite;
 				LMessage.DragRec = LRec;
+				if (LRec.Docking)
+				{
+					// Over a dock manager's site the new client goes beside the client under the point.
+					TWinControl LSite = Target as TWinControl;
+					TPoint P = LSite.ScreenToClient(Pos);
+					TControl LOn = LSite.UseDockManager ? LSite.ControlAtPos(P, false, true) : null;
+					if (LOn == DragControl || LOn != null && LOn.HostDockSite != LSite)
+						LOn = null;
+					DragObject.FDropOnControl = LOn;
+					DragObject.FDropAlign = LOn == null ? TAlign.alClient : DropSide(LOn.BoundsRect, P);
+				}
+				// A drop that the target asks for while it answers (EndDrag in its DockOver) counts as accepted.
+				DragAccepted = true;
 				Target.DoDragMsg(ref LMessage);
+				return LMessage.Result != IntPtr.Zero;
 			}
 			finally
 			{
@@ -340,7 +395,7 @@ namespace Elrevia.Vcl.Units
 			if (!DragActive)
 				return;
 			DragObject.FDragPos = Pos;
-			TControl LTarget = FindDragTarget(Pos, false);
+			TControl LTarget = Docking() ? FindDockSite(Pos) : FindDragTarget(Pos, false);
 			if (LTarget == DragControl)
 				LTarget = null;
 			if (LTarget != DragTarget)
@@ -348,22 +403,23 @@ namespace Elrevia.Vcl.Units
 				if (DragTarget != null)
 					DragMessage(DragTarget, TDragMessage.dmDragLeave, Pos);
 				DragTarget = LTarget;
-				if (LTarget != null)
-					DragMessage(LTarget, TDragMessage.dmDragEnter, Pos);
+				DragAccepted = LTarget != null && DragMessage(LTarget, TDragMessage.dmDragEnter, Pos);
 			}
 			else if (LTarget != null)
-				DragMessage(LTarget, TDragMessage.dmDragMove, Pos);
+				DragAccepted = DragMessage(LTarget, TDragMessage.dmDragMove, Pos);
 		}
 
-		/// <summary>Ends the drag at Pos, dropping on the target there when Drop.</summary>
+		/// <summary>Ends the drag at Pos, dropping on the target there when Drop and it accepted; else it is cancelled.</summary>
 		internal static void DragDone(TPoint Pos, bool Drop)
 		{
-			TControl LTarget = DragActive ? FindDragTarget(Pos, false) : null;
-			if (LTarget == DragControl)
-				LTarget = null;
+			if (DragActive && !Pos.Equals(DragObject.FDragPos))
+				DragTo(Pos);
+			TControl LTarget = DragActive ? DragTarget : null;
 			try
 			{
-				if (Drop && LTarget != null)
+				if (LTarget != null && !(Drop && DragAccepted))
+					DragMessage(LTarget, TDragMessage.dmDragLeave, Pos);
+				else if (LTarget != null)
 				{
 					DragObject.FDragPos = Pos;
 					if (Docking() && LTarget is TWinControl && (LTarget as TWinControl).DockSite)
