@@ -365,9 +365,10 @@ namespace Elrevia.Vcl.Units
 				LRec.Target = Target;
 				LRec.Docking = Docking() && Target is TWinControl && (Target as TWinControl).DockSite;
 				LMessage.DragRec = LRec;
-				if (LRec.Docking)
+				if (LRec.Docking && (Msg == TDragMessage.dmDragEnter || Msg == TDragMessage.dmDragMove))
 				{
-					// Over a dock manager's site the new client goes beside the client under the point.
+					// Over a dock manager's site the new client goes beside the client under the point;
+					// the drop, at the last point, keeps what was found there.
 					TWinControl LSite = Target as TWinControl;
 					TPoint P = LSite.ScreenToClient(Pos);
 					TControl LOn = LSite.UseDockManager ? LSite.ControlAtPos(P, false, true) : null;
@@ -417,9 +418,7 @@ namespace Elrevia.Vcl.Units
 			TControl LTarget = DragActive ? DragTarget : null;
 			try
 			{
-				if (LTarget != null && !(Drop && DragAccepted))
-					DragMessage(LTarget, TDragMessage.dmDragLeave, Pos);
-				else if (LTarget != null)
+				if (LTarget != null && Drop && DragAccepted)
 				{
 					DragObject.FDragPos = Pos;
 					if (Docking() && LTarget is TWinControl && (LTarget as TWinControl).DockSite)
@@ -429,6 +428,8 @@ namespace Elrevia.Vcl.Units
 					}
 					DragMessage(LTarget, TDragMessage.dmDragDrop, Pos);
 				}
+				else if (LTarget != null)
+					DragMessage(LTarget, TDragMessage.dmDragLeave, Pos);
 			}
 			finally
 			{

@@ -125,7 +125,7 @@ namespace Elrevia.Vcl
 			{
 				FActiveForm = null;
 			}
-			if (Forms.Application != null && object.Equals(Forms.Application.FMainForm, AForm))
+			if (object.Equals(Forms.Application.FMainForm, AForm))
 			{
 				Forms.Application.FMainForm = null;
 			}
