@@ -33,6 +33,10 @@ namespace HwndSourceMain
         public void LoadDocument(string AFileName)
         {
             FFileName = AFileName;
+            if (FXpsDoc != null)
+            {
+                FXpsDoc.Close();
+            }
             FXpsDoc = new XpsDocument(AFileName, FileAccess.Read);
             FixedDocumentSequence seq = FXpsDoc.GetFixedDocumentSequence();
             // The count is taken once at load time. PageCount returns this stored value, which is
@@ -185,8 +189,14 @@ namespace HwndSourceMain
 			encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
 			// FileMode.Create overwrites an existing file of the same name.
 			System.IO.FileStream stream = new System.IO.FileStream(FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-			encoder.Save(stream);
-			stream.Close();
+			try
+			{
+				encoder.Save(stream);
+			}
+			finally
+			{
+				stream.Close();
+			}
 		}
 
         /// <summary>

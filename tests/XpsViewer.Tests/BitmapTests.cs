@@ -199,6 +199,19 @@ namespace XpsViewer.Tests
             EInvalidOperation E = Assert.Throws<EInvalidOperation>(() => B[3]);
             Assert.Equal(Consts.SScanLine, E.Message);
             Assert.Throws<EInvalidOperation>(() => B[-1]);
+
+            // A top-down DIB keeps its first row first.
+            tagBITMAPINFO Info = new tagBITMAPINFO();
+            Info.bmiHeader.biSize = 40;
+            Info.bmiHeader.biWidth = 4;
+            Info.bmiHeader.biHeight = -3;
+            Info.bmiHeader.biPlanes = 1;
+            Info.bmiHeader.biBitCount = 32;
+            IntPtr Bits;
+            TBitmap T = new TBitmap();
+            T.Handle = Windows.CreateDIBSection(IntPtr.Zero, ref Info, 0, out Bits, IntPtr.Zero, 0);
+            T.Canvas[1, 0] = TColor.clRed;
+            Assert.Equal(0x00FF0000, Marshal.ReadInt32(T[0], 4) & 0xFFFFFF);
         }
 
         [Fact]

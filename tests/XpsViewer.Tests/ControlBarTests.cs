@@ -228,8 +228,10 @@ namespace XpsViewer.Tests
 			{
 				TCustomControlBar Bar = NewBar(F);
 				TWinControl A = null;
+				int Asked = 0;
 				Bar.set_OnBandInfo((object Sender, TControl Control, ref TRect Insets, ref int PreferredSize, ref int RowCount) =>
 				{
+					Asked++;
 					if (Control == A)
 					{
 						Insets = new TRect(20, 4, 4, 0);
@@ -245,6 +247,11 @@ namespace XpsViewer.Tests
 				// C's row is A's second row, so C goes right of A's band.
 				Assert.Equal(28, C.Top);
 				Assert.Equal(20 + 80 + 4 + 11, C.Left);
+				// A press on C's grabber keeps the bands as they are: none is docked again.
+				Asked = 0;
+				Mouse(Bar, WM_LBUTTONDOWN, C.Left - 6, 30);
+				Mouse(Bar, WM_LBUTTONUP, C.Left - 6, 30);
+				Assert.Equal(0, Asked);
 				TRect Insets = ExtCtrls.DefaultInsets;
 				int Preferred = 50;
 				int Rows = 1;

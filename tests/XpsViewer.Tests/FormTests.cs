@@ -407,6 +407,10 @@ namespace XpsViewer.Tests
             {
                 Form.HandleNeeded();
                 Assert.Equal(0xC40000u | 0x80000u | 0x30000u, Style(Form, GWL_STYLE) & 0xCF0000u);
+                // AutoScroll is stored only when it differs from the border's default.
+                Assert.False(Form.stored_AutoScroll());
+                Form.AutoScroll = false;
+                Assert.True(Form.stored_AutoScroll());
 
                 Form.BorderIcons = TBorderIcons.biSystemMenu | TBorderIcons.biMinimize;
                 Assert.Equal(0x20000u, Style(Form, GWL_STYLE) & 0x30000u);

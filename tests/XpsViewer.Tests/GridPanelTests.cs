@@ -223,6 +223,13 @@ namespace XpsViewer.Tests
                 // Row by row, cell (2, 1) is the sixth; column by column, cell (1, 1) is the fourth.
                 Assert.Equal(5, Panel[2, 1]);
                 Assert.Equal(3, Panel.get_RowSpanIndex(1, 1));
+                // A cell's index in the panel's fill order gives the cell back.
+                int Column = 0, Row = 0;
+                Panel.CellIndexToCell(Panel.CellToCellIndex(1, 1), ref Column, ref Row);
+                Assert.Equal("1,1", Column + "," + Row);
+                Panel.ExpandStyle = TExpandStyle.emAddColumns;
+                Panel.CellIndexToCell(Panel.CellToCellIndex(1, 0), ref Column, ref Row);
+                Assert.Equal("1,0", Column + "," + Row);
             }
             finally
             {

@@ -487,7 +487,7 @@ public partial class TCustomControlBar : TCustomControl
 	{
 		TWMMouse LMessage;
 		LMessage = Message;
-		// The result is written to a copy, so the Message passed in is left unchanged.
+		// LMessage is a view of the same message record, so the result reaches the caller.
 		LMessage.Result = unchecked((IntPtr)((FDragControl != null || HitTest(Message.XPos, Message.YPos) != null) ? 1 : 0));
 	}
 	[Elrevia.Delphi.MessageMethod(48384)]
@@ -883,7 +883,6 @@ public partial class TCustomControlBar : TCustomControl
 		base.MouseDown(Button, Shift, X, Y);
 		if (MouseCapture)
 		{
-			ClearItems(this);
 			if (FDragControl != null)
 			{
 				LDockPos = FindPos(FDragControl);

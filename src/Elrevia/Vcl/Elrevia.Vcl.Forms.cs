@@ -365,7 +365,7 @@ namespace Elrevia.Vcl
             if (this.IsForm())
             {
                 bool sizeable = (this.BorderStyle == TFormBorderStyle.bsSizeable) || (this.BorderStyle == TFormBorderStyle.bsSizeToolWin);
-                flag = this.AutoScroll == sizeable;
+                flag = this.AutoScroll != sizeable;
             }
             return flag;
         }
@@ -1711,8 +1711,8 @@ namespace Elrevia.Vcl
                         // and a full glass refresh is requested for the next paint.
                         if ((rect.Bottom <= glassFrame.Top) && (deltaY > 0))
                         {
-                            rect.Bottom = rect.Top - deltaY;
-                            rect.Top = glassFrame.Bottom;
+                            rect.Top = rect.Bottom - deltaY;
+                            rect.Bottom = glassFrame.Top;
                             this.FRefreshGlassFrame = true;
                         }
                         else

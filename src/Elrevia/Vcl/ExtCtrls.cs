@@ -368,10 +368,10 @@ namespace Elrevia.Vcl
             {
                 case TExpandStyle.emAddColumns:
                 case TExpandStyle.emFixedSize:
-                    Result = this[AColumn, ARow];
+                    Result = this.get_RowSpanIndex(AColumn, ARow);
                     break;
                 default:
-                    Result = this.get_RowSpanIndex(AColumn, ARow);
+                    Result = this[AColumn, ARow];
                     break;
             }
             return Result;

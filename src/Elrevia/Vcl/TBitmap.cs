@@ -248,6 +248,7 @@ namespace Elrevia.Vcl
 					Buffer =  new Elrevia.Vcl.TMemoryStream();
 					Buffer.SetSize((long) (Size));
 					Buffer.CopyFrom(Stream, Size);
+					Buffer.Position = 0;
 					this.ReadDIB(Buffer, (uint) Size);
 				}
 			}
@@ -507,6 +508,7 @@ namespace Elrevia.Vcl
 					{
 						Graphic.Save(Stream, Format);
 					}
+					Graphic.Dispose();
 				}
 			}
 		}
@@ -539,10 +541,13 @@ namespace Elrevia.Vcl
 				// Pending GDI drawing is flushed first, so the pointer handed out shows pixels
 				// that are already written.
 				Elrevia.Vcl.Units.Windows.GdiFlush();
-				// Rows are counted from the top for callers but stored bottom-up, so the row is
-				// flipped. For example, with a height of 100, row 0 maps to stored row 99 and row
-				// 99 maps to stored row 0.
-				Row = ((*Bm).bmHeight - Row) - 1;
+				// Rows are counted from the top for callers. A bottom-up DIB (positive biHeight)
+				// stores them the other way, so the row is flipped. For example, with a height of
+				// 100, row 0 maps to stored row 99 and row 99 maps to stored row 0.
+				if (this.FImage.FDIB.dsBmih.biHeight > 0)
+				{
+					Row = ((*Bm).bmHeight - Row) - 1;
+				}
 				// The row stride comes from BytesPerScanline with a 32-bit boundary, so every row
 				// starts on an aligned offset from bmBits.
 				result = new System.IntPtr(((long) ((*Bm).bmBits) + Row * Elrevia.Vcl.Units.Graphics.BytesPerScanline((*Bm).bmWidth, (*Bm).bmBitsPixel, 32)));

@@ -149,9 +149,9 @@ namespace Elrevia.Vcl
         {
             if (Value != this.FFlags)
             {
-                bool wasChecked = this.FFlags.HasFlag(TTaskDialogFlags.tfVerificationFlagChecked);
-                // isChecked can only be true while the dialog is open. With no handle, a flag that
-                // is being set never forces a message. The field is still stored below either way.
+                bool wasChecked = this.FFlags.HasFlag(TTaskDialogFlags.tfVerificationFlagChecked) && (this.FHandle != IntPtr.Zero);
+                // Both can only be true while the dialog is open. With no handle, a flag that is
+                // set or cleared never forces a message. The field is still stored below either way.
                 bool isChecked = Value.HasFlag(TTaskDialogFlags.tfVerificationFlagChecked) && (this.FHandle != IntPtr.Zero);
                 if (wasChecked != isChecked)
                 {

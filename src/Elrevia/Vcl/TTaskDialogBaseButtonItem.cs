@@ -95,8 +95,7 @@ namespace Elrevia.Vcl
         }
         
         /// <summary>
-        /// Clearing Default sets the collection's default to null even when another button holds
-        /// it, so false on any item removes the default.
+        /// Clearing Default sets the collection's default to null only when this button holds it.
         /// </summary>
         internal void SetDefault([System.Runtime.InteropServices.In] bool Value)
         {
@@ -104,7 +103,7 @@ namespace Elrevia.Vcl
             {
                 ((object) Collection as TTaskDialogButtons).DefaultButton = this;
             }
-            else
+            else if (((object) Collection as TTaskDialogButtons).DefaultButton == this)
             {
                 ((object) Collection as TTaskDialogButtons).DefaultButton = null;
             }
