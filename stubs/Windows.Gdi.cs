@@ -61,7 +61,7 @@ namespace Elrevia.Vcl
 		public uint dsOffset;
 
 		/// <summary>Gives this copy its own bit-field array, so it no longer shares the one it was copied from.</summary>
-		public void ast()
+		public void UnshareBitfields()
 		{
 			if (dsBitfields != null)
 			{

@@ -264,44 +264,44 @@ namespace HwndSourceMain
         }
 
         [TMethodAttribute(4u)]
-        public static string ClassName(TXpsViewerHwnd.ViewerClassRef Self)
+        public static string ClassName(TXpsViewerHwnd.MetaClass Self)
         {
             return TObjectHelper.ClassName(Self);
         }
 
         [TMethodAttribute(4u)]
-        public static bool ClassNameIs(TXpsViewerHwnd.ViewerClassRef Self, [In] string Name)
+        public static bool ClassNameIs(TXpsViewerHwnd.MetaClass Self, [In] string Name)
         {
             return TObjectHelper.ClassNameIs(Self, Name);
         }
 
         [TMethodAttribute(4u)]
         [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
-        public static Elrevia.Delphi.TMetaClass ClassParent(TXpsViewerHwnd.ViewerClassRef Self)
+        public static Elrevia.Delphi.TMetaClass ClassParent(TXpsViewerHwnd.MetaClass Self)
         {
             return TObjectHelper.ClassParent(Self);
         }
 
         [TMethodAttribute(4u)]
-        public static System.Type ClassInfo(TXpsViewerHwnd.ViewerClassRef Self)
+        public static System.Type ClassInfo(TXpsViewerHwnd.MetaClass Self)
         {
             return TObjectHelper.ClassInfo(Self);
         }
 
         [TMethodAttribute(4u)]
-        public static bool InheritsFrom(TXpsViewerHwnd.ViewerClassRef Self, Elrevia.Delphi.TMetaClass AClass)
+        public static bool InheritsFrom(TXpsViewerHwnd.MetaClass Self, Elrevia.Delphi.TMetaClass AClass)
         {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }
 
         [TMethodAttribute(4u)]
-        public static System.Reflection.MemberInfo MethodAddress(TXpsViewerHwnd.ViewerClassRef Self, [In] string AName)
+        public static System.Reflection.MemberInfo MethodAddress(TXpsViewerHwnd.MetaClass Self, [In] string AName)
         {
             return TObjectHelper.MethodAddress(Self, AName);
         }
 
         [TMethodAttribute(4u)]
-        public static string MethodName(TXpsViewerHwnd.ViewerClassRef Self, System.Reflection.MemberInfo ACode)
+        public static string MethodName(TXpsViewerHwnd.MetaClass Self, System.Reflection.MemberInfo ACode)
         {
             return TObjectHelper.MethodName(Self, ACode);
         }
@@ -318,14 +318,14 @@ namespace HwndSourceMain
 
         [ComVisible(false)]
         [CLSCompliant(false)]
-        public class ViewerClassRef : Elrevia.Delphi.TMetaClass
+        public class MetaClass : Elrevia.Delphi.TMetaClass
         {
-            public ViewerClassRef()
+            public MetaClass()
             {
                 FInstanceTypeHandle = typeof(TXpsViewerHwnd).TypeHandle;
             }
 
-            public static TXpsViewerHwnd.ViewerClassRef SharedInstance = new ViewerClassRef();
+            public static TXpsViewerHwnd.MetaClass Instance = new MetaClass();
 
             public virtual object CreateInstance()
             {
@@ -338,7 +338,7 @@ namespace HwndSourceMain
             /// Makes sure TXpsViewerHwnd's static constructor has run before this class reference
             /// is used.
             /// </summary>
-            static ViewerClassRef()
+            static MetaClass()
             {
                 global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TXpsViewerHwnd).TypeHandle);
             }

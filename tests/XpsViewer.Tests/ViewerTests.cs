@@ -26,15 +26,15 @@ namespace XpsViewer.Tests
         [Fact]
         public void ClassReferencesKnowTheirClass()
         {
-            TMetaClass factory = ERangeError.ERangeErrorFactory.Instance;
-            Assert.IsType<ERangeError>(ERangeError.ERangeErrorFactory.Instance.Create("x"));
+            TMetaClass factory = ERangeError.MetaClass.Instance;
+            Assert.IsType<ERangeError>(ERangeError.MetaClass.Instance.Create("x"));
             Assert.Same(factory, TObjectHelper.ClassType(new ERangeError()));
             Assert.Equal("ERangeError", TObjectHelper.ClassName(factory));
             Assert.True(TObjectHelper.ClassNameIs(factory, "erangeerror"));
             Assert.False(TObjectHelper.ClassNameIs(factory, "ERangeErrors"));
             Assert.Equal(typeof(ArithmeticException), TObjectHelper.ClassInfo(TObjectHelper.ClassParent(factory)));
-            Assert.True(TObjectHelper.InheritsFrom(factory, Elrevia.Delphi.Units.System.cac(typeof(Exception).TypeHandle)));
-            Assert.False(TObjectHelper.InheritsFrom(factory, TAliasAttribute.AliasAttributeFactory.Instance));
+            Assert.True(TObjectHelper.InheritsFrom(factory, Elrevia.Delphi.Units.System.ClassRefOfType(typeof(Exception).TypeHandle)));
+            Assert.False(TObjectHelper.InheritsFrom(factory, TAliasAttribute.MetaClass.Instance));
         }
     }
 }

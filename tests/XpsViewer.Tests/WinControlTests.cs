@@ -111,7 +111,7 @@ namespace XpsViewer.Tests
         {
             TForm Form = NewForm();
             IntPtr Foreign = Form.Handle;
-            TWinControl C = TWinControl.CreateParentedControl(TCustomControl.pu.bih, Foreign);
+            TWinControl C = TWinControl.CreateParentedControl(TCustomControl.MetaClass.Instance, Foreign);
             Assert.IsType<TCustomControl>(C);
             Assert.Null(C.Parent);
             Assert.Equal(Foreign, C.ParentWindow);

@@ -36,7 +36,7 @@ namespace Elrevia.Vcl.Units
 		public static IntPtr InitProcDelegate;
 		/// <summary>The default window procedure of the controls' own classes.</summary>
 		public static TFNWndProc WindowProcDelegate;
-		public static TDockTree.DockTreeClass DefaultDockTreeClass;
+		public static TDockTree.MetaClass DefaultDockTreeClass;
 		public static bool NewStyleControls;
 		/// <summary>The control being dragged, and the drag's state.</summary>
 		public static TControl DragControl;
@@ -66,7 +66,7 @@ namespace Elrevia.Vcl.Units
 			FInitProc = new TFNWndProc(InitWndProc);
 			InitProcDelegate = Marshal.GetFunctionPointerForDelegate(FInitProc);
 			WindowProcDelegate = new TFNWndProc(Windows.DefWindowProc);
-			DefaultDockTreeClass = TDockTree.DockTreeClass.Instance;
+			DefaultDockTreeClass = TDockTree.MetaClass.Instance;
 			NewStyleControls = true;
 		}
 

@@ -12,9 +12,9 @@ namespace Elrevia.Delphi
   {
     [ComVisible(false)]
     [CLSCompliant(false)]
-    public class ERangeErrorFactory : TMetaClass
+    public class MetaClass : TMetaClass
     {
-      public static ERangeErrorFactory Instance;
+      public static MetaClass Instance;
       /// <summary>
       /// Every overload returns a new ERangeError, typed as object.
       /// </summary>
@@ -33,14 +33,14 @@ namespace Elrevia.Delphi
         object b = new ERangeError(message, innerException);
         return b;
       }
-      public ERangeErrorFactory()
+      public MetaClass()
       {
         // Records ERangeError as the type this factory produces.
         FInstanceTypeHandle = typeof (ERangeError).TypeHandle;
       }
-      static ERangeErrorFactory()
+      static MetaClass()
       {
-        Instance = new ERangeErrorFactory();
+        Instance = new MetaClass();
         // Runs ERangeError's static constructor, so Units.System is initialized before the factory
         // hands out any instance.
         RuntimeHelpers.RunClassConstructor(typeof (ERangeError).TypeHandle);

@@ -33,17 +33,17 @@ namespace Elrevia.Delphi
 		}
 
 		[ComVisible(false), global::System.CLSCompliant(false)]
-		public class AliasAttributeFactory : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static Elrevia.Delphi.TAliasAttribute.AliasAttributeFactory Instance;
-			public AliasAttributeFactory () : base()
+			public static Elrevia.Delphi.TAliasAttribute.MetaClass Instance;
+			public MetaClass () : base()
 			{
 				FInstanceTypeHandle = typeof (Elrevia.Delphi.TAliasAttribute).TypeHandle;
 			}
 
-			static AliasAttributeFactory()
+			static MetaClass()
 			{
-				Elrevia.Delphi.TAliasAttribute.AliasAttributeFactory.Instance = new Elrevia.Delphi.TAliasAttribute.AliasAttributeFactory();
+				Elrevia.Delphi.TAliasAttribute.MetaClass.Instance = new Elrevia.Delphi.TAliasAttribute.MetaClass();
 				// Forces TAliasAttribute's static constructor, and with it the unit's setup,
 				// before any caller can reach Instance.
 				global::System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof (Elrevia.Delphi.TAliasAttribute).TypeHandle);

@@ -30,7 +30,7 @@ namespace Elrevia.Delphi
 
 		public static TMetaClass ClassType(object Self)
 		{
-			TMetaClass Result = Units.System.cad(Self);
+			TMetaClass Result = Units.System.ClassRefOf(Self);
 			return Result;
 		}
 
@@ -55,7 +55,7 @@ namespace Elrevia.Delphi
 				Type BaseType = ClassInfo(Self).BaseType;
 				if (BaseType != null)
 				{
-					Result = Units.System.cac(BaseType.TypeHandle);
+					Result = Units.System.ClassRefOfType(BaseType.TypeHandle);
 				}
 			}
 			return Result;

@@ -10,16 +10,16 @@ namespace Elrevia.Vcl
 	public class EInvalidOperation : Exception
 	{
 		[ComVisible(false), CLSCompliant(false)]
-		public class InvalidOperationKind : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static InvalidOperationKind bfn = new InvalidOperationKind();
+			public static MetaClass Instance = new MetaClass();
 
-			public InvalidOperationKind()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(EInvalidOperation).TypeHandle;
 			}
 
-			static InvalidOperationKind()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(EInvalidOperation).TypeHandle);
 			}
@@ -34,13 +34,13 @@ namespace Elrevia.Vcl
 		{
 		}
 
-		public static EInvalidOperation CreateRes(InvalidOperationKind Self, string Msg)
+		public static EInvalidOperation CreateRes(MetaClass Self, string Msg)
 		{
 			EInvalidOperation Result = (EInvalidOperation)ExceptionHelper.CreateRes(Self, Msg);
 			return Result;
 		}
 
-		public static EInvalidOperation CreateFmt(InvalidOperationKind Self, string Msg, object[] Args)
+		public static EInvalidOperation CreateFmt(MetaClass Self, string Msg, object[] Args)
 		{
 			EInvalidOperation Result = (EInvalidOperation)ExceptionHelper.CreateFmt(Self, Msg, Args);
 			return Result;
@@ -52,16 +52,16 @@ namespace Elrevia.Vcl
 	public class EOutOfResources : OutOfMemoryException
 	{
 		[ComVisible(false), CLSCompliant(false)]
-		public class OutOfResourcesKind : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static OutOfResourcesKind bge = new OutOfResourcesKind();
+			public static MetaClass Instance = new MetaClass();
 
-			public OutOfResourcesKind()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(EOutOfResources).TypeHandle;
 			}
 
-			static OutOfResourcesKind()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(EOutOfResources).TypeHandle);
 			}
@@ -76,7 +76,7 @@ namespace Elrevia.Vcl
 		{
 		}
 
-		public static EOutOfResources CreateRes(OutOfResourcesKind Self, string Msg)
+		public static EOutOfResources CreateRes(MetaClass Self, string Msg)
 		{
 			EOutOfResources Result = (EOutOfResources)ExceptionHelper.CreateRes(Self, Msg);
 			return Result;

@@ -10,16 +10,16 @@ namespace Elrevia.Vcl
 	public class EGridPanelException : Exception
 	{
 		[ComVisible(false), CLSCompliant(false)]
-		public class GridPanelErrors : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static GridPanelErrors geIndexError = new GridPanelErrors();
+			public static MetaClass Instance = new MetaClass();
 
-			public GridPanelErrors()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(EGridPanelException).TypeHandle;
 			}
 
-			static GridPanelErrors()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(EGridPanelException).TypeHandle);
 			}
@@ -29,7 +29,7 @@ namespace Elrevia.Vcl
 		{
 		}
 
-		public static EGridPanelException CreateFmt(GridPanelErrors Self, string Msg, object[] Args)
+		public static EGridPanelException CreateFmt(MetaClass Self, string Msg, object[] Args)
 		{
 			EGridPanelException Result = (EGridPanelException)ExceptionHelper.CreateFmt(Self, Msg, Args);
 			return Result;

@@ -203,28 +203,28 @@ namespace Elrevia.Vcl
 
 	/// <summary>SetFormStyle's z-order targets: not topmost, topmost.</summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal static class dn
+	internal static class FormStyleZOrder
 	{
 		internal static readonly IntPtr[] HWND_STYLE = { (IntPtr) (-2), (IntPtr) (-1) };
 	}
 
 	/// <summary>SetWindowState's show commands by window state: normal, minimize, maximized.</summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal static class dp
+	internal static class WindowStateShowCommands
 	{
 		internal static readonly int[] ShowCommands = { 1, 6, 3 };
 	}
 
 	/// <summary>WMShowWindow's show commands from saRestore on: no-activate, minimized no-activate, maximized.</summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal static class en
+	internal static class ShowActionCommands
 	{
 		internal static readonly int[] ShowCommands = { 4, 7, 3 };
 	}
 
 	/// <summary>SetLayeredAttribs' flags: LWA_ALPHA and LWA_COLORKEY when the option is on.</summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal static class dm
+	internal static class LayeredAttribFlags
 	{
 		internal static readonly int[] cUseAlpha = { 0, 2 };
 		internal static readonly int[] cUseColorKey = { 0, 1 };
@@ -232,14 +232,14 @@ namespace Elrevia.Vcl
 
 	/// <summary>ActionExecute's closure: the action being tried.</summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal struct ck
+	internal struct ActionExecuteLocals
 	{
 		internal TBasicAction Action;
 	}
 
 	/// <summary>ActionUpdate's closure: the action being updated.</summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal struct cl
+	internal struct ActionUpdateLocals
 	{
 		internal TBasicAction Action;
 	}
@@ -250,7 +250,7 @@ namespace Elrevia.Vcl
 	/// queue themselves for recreation in their own WM_DESTROY.
 	/// </summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal class es
+	internal class PopupWindowDestroyer
 	{
 		[THandle]
 		internal IntPtr FOwner;
@@ -268,11 +268,11 @@ namespace Elrevia.Vcl
 
 	/// <summary>The MDI client window of an MDI frame, created beside the frame's own window.</summary>
 	[TUnitName("Elrevia.Vcl.Forms")]
-	internal class ep : THwndWrapper
+	internal class TMDIClientWrapper : THwndWrapper
 	{
 		internal THwndWrapper FFrame;
 
-		internal ep(THwndWrapper AFrame)
+		internal TMDIClientWrapper(THwndWrapper AFrame)
 		{
 			FFrame = AFrame;
 		}

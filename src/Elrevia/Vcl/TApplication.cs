@@ -237,10 +237,10 @@ namespace Elrevia.Vcl
 		}
 
 		/// <summary>Makes a form of the class; the first form made this way becomes the main form.</summary>
-		public void CreateForm(TCustomForm.op InstanceClass, ref TCustomForm Reference)
+		public void CreateForm(TCustomForm.MetaClass InstanceClass, ref TCustomForm Reference)
 		{
 			bool LMain = FMainForm == null;
-			TCustomForm LInstance = InstanceClass.bhd(this, 0, TCustomForm.agf.byh) as TCustomForm;
+			TCustomForm LInstance = InstanceClass.CreateNew(this, 0, TCustomForm.CreateNewMarker.Default) as TCustomForm;
 			Reference = LInstance;
 			if (LMain && LInstance is TForm)
 			{

@@ -626,16 +626,16 @@ namespace Elrevia.Vcl
 	public class TBasicActionLink : IDisposable
 	{
 		[ComVisible(false), CLSCompliant(false)]
-		public class BasicActionLinkClass : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static BasicActionLinkClass Instance = new BasicActionLinkClass();
+			public static MetaClass Instance = new MetaClass();
 
-			public BasicActionLinkClass()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TBasicActionLink).TypeHandle;
 			}
 
-			static BasicActionLinkClass()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(TBasicActionLink).TypeHandle);
 			}

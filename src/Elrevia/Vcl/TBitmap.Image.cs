@@ -128,7 +128,7 @@ namespace Elrevia.Vcl
 				return;
 			}
 			tagDIBSECTION DIB = Image.FDIB;
-			DIB.ast();
+			DIB.UnshareBitfields();
 			DIBHeader(ref DIB, (ushort) (DIB.dsBm.bmBitsPixel * DIB.dsBm.bmPlanes));
 			Image.FDIBHandle = Elrevia.Vcl.Units.Graphics.CopyBitmap(Image.FHandle, Image.FPalette, Image.FPalette, ref DIB, null);
 			Image.FDIB = DIB;
@@ -144,7 +144,7 @@ namespace Elrevia.Vcl
 			this.HandleNeeded();
 			TBitmapImage Image = this.FImage;
 			tagDIBSECTION DIB = Image.FDIB;
-			DIB.ast();
+			DIB.UnshareBitfields();
 			ushort Bits = (ushort) (Value ? 1 : Windows.GetDeviceCaps(IntPtr.Zero, 12));
 			DIB.dsBm.bmBits = IntPtr.Zero;
 			DIB.dsBm.bmPlanes = 1;

@@ -14,27 +14,27 @@ namespace Elrevia.Vcl
 	public partial class TBitmap :  TGraphic, System.IDisposable
 	{
 		[CLSCompliant(false), ComVisible(false)]
-		public new class nk : TGraphic.ms
+		public new class MetaClass : TGraphic.MetaClass
 		{
 			/// <summary>
 			/// Shared instance of this metaclass. Its constructor ties it to TBitmap and to the
 			/// TGraphic parent.
 			/// </summary>
-			public static TBitmap.nk bga = new TBitmap.nk();
+			public static TBitmap.MetaClass Instance = new TBitmap.MetaClass();
 			
-			public nk() : base()
+			public MetaClass() : base()
 			{
 				this.FInstanceTypeHandle = typeof(TBitmap).TypeHandle;
-				this.FClassParent = TGraphic.ms.bfi;
+				this.FClassParent = TGraphic.MetaClass.Instance;
 			}
 			
-			public override System.Object bby()
+			public override System.Object Create()
 			{
 				TBitmap result =  new TBitmap();
 				return result;
 			}
 			
-			static nk()
+			static MetaClass()
 			{
 				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TBitmap).TypeHandle);
 			}
@@ -73,7 +73,7 @@ namespace Elrevia.Vcl
 			[Elrevia.Vcl.THandle] System.IntPtr APalette, 
 			tagDIBSECTION DIB)
 		{
-			DIB.ast();
+			DIB.UnshareBitfields();
 			this.FreeContext();
 			System.IntPtr Handle = System.IntPtr.Zero;
 			System.IntPtr NewPalette = System.IntPtr.Zero;
@@ -108,7 +108,7 @@ namespace Elrevia.Vcl
 		{
 			if (this.FCanvas != null)
 			{
-				((Elrevia.Vcl.aw) this.FCanvas).FreeContext();
+				((Elrevia.Vcl.TBitmapCanvas) this.FCanvas).FreeContext();
 			}
 		}
 		
@@ -120,7 +120,7 @@ namespace Elrevia.Vcl
 				this.HandleNeeded();
 				if (this.FCanvas == null)
 				{
-					this.FCanvas =  new Elrevia.Vcl.aw(this);
+					this.FCanvas =  new Elrevia.Vcl.TBitmapCanvas(this);
 					this.FCanvas.set_OnChange(new Elrevia.Vcl.TNotifyEvent(this.Changed));
 					this.FCanvas.set_OnChanging(new Elrevia.Vcl.TNotifyEvent(this.Changing));
 				}
@@ -371,7 +371,7 @@ namespace Elrevia.Vcl
 							this.FreeContext();
 							this.PaletteNeeded();
 							DIB = Image.FDIB;
-							DIB.ast();
+							DIB.UnshareBitfields();
 							DIB.dsBmih.biSize = 0;
 							// When the image is unshared, its palette is kept and only the DDB
 							// handle is swapped in place. A shared image gets a fresh copy through
@@ -861,7 +861,7 @@ namespace Elrevia.Vcl
 					this.FreeContext();
 					this.HandleNeeded();
 					DIB = Image.FDIB;
-					DIB.ast();
+					DIB.UnshareBitfields();
 					System.IntPtr Handle = Elrevia.Vcl.Units.Graphics.CopyBitmap(Image.FHandle, Image.FPalette, Value, ref DIB, null);
 					try
 					{
@@ -978,7 +978,7 @@ namespace Elrevia.Vcl
 			SaveToStream(Stream);
 			Stream.Size = Stream.Size;
 			tagDIBSECTION DIB = DIB = this.FImage.FDIB;
-			DIB.ast();
+			DIB.UnshareBitfields();
 			// The bits pointer would dangle once the handles are freed, so it is cleared.
 			DIB.dsBm.bmBits = System.IntPtr.Zero;
 			this.FreeContext();
@@ -1152,7 +1152,7 @@ namespace Elrevia.Vcl
 			this.HandleNeeded();
 			Image = this.FImage;
 			DIB = Image.FDIB;
-			DIB.ast();
+			DIB.UnshareBitfields();
 			// The clipboard copy is always made as a DDB with no bits pointer. If copying the
 			// palette fails, that bitmap is deleted so that the caller receives nothing
 			// half-built.
@@ -1187,7 +1187,7 @@ namespace Elrevia.Vcl
 			{
 				this.HandleNeeded();
 				tagDIBSECTION DIB = DIB = Image.FDIB;
-				DIB.ast();
+				DIB.UnshareBitfields();
 				DIB.dsBm.bmWidth = AWidth;
 				DIB.dsBm.bmHeight = AHeight;
 				DIB.dsBmih.biWidth = AWidth;

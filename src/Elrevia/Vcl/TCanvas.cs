@@ -389,7 +389,7 @@ namespace Elrevia.Vcl
 	/// bitmap can be changed, selected elsewhere or deleted.
 	/// </summary>
 	[TUnitName("Elrevia.Vcl.Graphics")]
-	public class aw : TCanvas
+	public class TBitmapCanvas : TCanvas
 	{
 		internal TBitmap FBitmap;
 		/// <summary>The bitmap handle selected into the DC, and what it replaced.</summary>
@@ -397,12 +397,12 @@ namespace Elrevia.Vcl
 		[THandle] internal IntPtr FOldBitmap;
 		[THandle] internal IntPtr FOldPalette;
 
-		static aw()
+		static TBitmapCanvas()
 		{
 			RuntimeHelpers.RunClassConstructor(typeof(Elrevia.Vcl.Units.Graphics).TypeHandle);
 		}
 
-		public aw(TBitmap ABitmap) : base()
+		public TBitmapCanvas(TBitmap ABitmap) : base()
 		{
 			this.FBitmap = ABitmap;
 		}

@@ -196,7 +196,7 @@ namespace Elrevia.Vcl
 		}
 
 		public TCellCollection(MarshalByRefObject AOwner, Type ItemClass)
-			: base(AOwner, (TCollectionItem.lh) Elrevia.Delphi.Units.System.cac(ItemClass.TypeHandle))
+			: base(AOwner, (TCollectionItem.MetaClass) Elrevia.Delphi.Units.System.ClassRefOfType(ItemClass.TypeHandle))
 		{
 		}
 

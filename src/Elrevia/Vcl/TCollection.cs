@@ -14,24 +14,24 @@ namespace Elrevia.Vcl
 	[TUnitName("Elrevia.Vcl.Classes")]
 	public class TCollectionItem : MarshalByRefObject, IPersistStream, IDisposable
 	{
-		/// <summary>The class reference of collection items: bby makes an item of its class in a collection.</summary>
+		/// <summary>The class reference of collection items: Create makes an item of its class in a collection.</summary>
 		[ComVisible(false), CLSCompliant(false)]
-		public class lh : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static lh beb = new lh();
+			public static MetaClass Instance = new MetaClass();
 
-			public lh()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TCollectionItem).TypeHandle;
 			}
 
-			static lh()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(TCollectionItem).TypeHandle);
 			}
 
 			/// <summary>A new item of the class this reference names, in Collection.</summary>
-			public virtual object bby(TCollection Collection)
+			public virtual object Create(TCollection Collection)
 			{
 				object Result = Activator.CreateInstance(TObjectHelper.ClassInfo(this), new object[] { Collection });
 				return Result;
@@ -248,7 +248,7 @@ namespace Elrevia.Vcl
 			}
 		}
 
-		internal TCollectionItem.lh FItemClass;
+		internal TCollectionItem.MetaClass FItemClass;
 		internal List<TCollectionItem> FItems;
 		internal int FUpdateCount;
 		internal int FNextID;
@@ -259,7 +259,7 @@ namespace Elrevia.Vcl
 			RuntimeHelpers.RunClassConstructor(typeof(Elrevia.Vcl.Units.Classes).TypeHandle);
 		}
 
-		public TCollection([TAliasType(typeof(TCollectionItem.lh))] TCollectionItem.lh ItemClass)
+		public TCollection([TAliasType(typeof(TCollectionItem.MetaClass))] TCollectionItem.MetaClass ItemClass)
 		{
 			TPersistentHelper.Create(this);
 			FItemClass = ItemClass;
@@ -376,18 +376,18 @@ namespace Elrevia.Vcl
 			}
 		}
 
-		public TCollectionItem.lh ItemClass
+		public TCollectionItem.MetaClass ItemClass
 		{
 			get
 			{
-				TCollectionItem.lh Result = FItemClass;
+				TCollectionItem.MetaClass Result = FItemClass;
 				return Result;
 			}
 		}
 
 		public TCollectionItem Add()
 		{
-			TCollectionItem Result = FItemClass.bby(this) as TCollectionItem;
+			TCollectionItem Result = FItemClass.Create(this) as TCollectionItem;
 			return Result;
 		}
 
@@ -529,17 +529,17 @@ namespace Elrevia.Vcl
 	public class TOwnedCollection : TCollection
 	{
 		[ComVisible(false), CLSCompliant(false)]
-		public class ym : TCollection.MetaClass
+		public class MetaClass : TCollection.MetaClass
 		{
-			public static ym bqt = new ym();
+			public static MetaClass Instance = new MetaClass();
 
-			public ym()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TOwnedCollection).TypeHandle;
 				FClassParent = TCollection.MetaClass.Instance;
 			}
 
-			static ym()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(TOwnedCollection).TypeHandle);
 			}
@@ -552,7 +552,7 @@ namespace Elrevia.Vcl
 			RuntimeHelpers.RunClassConstructor(typeof(Elrevia.Vcl.Units.Classes).TypeHandle);
 		}
 
-		public TOwnedCollection(MarshalByRefObject AOwner, [TAliasType(typeof(TCollectionItem.lh))] TCollectionItem.lh ItemClass) : base(ItemClass)
+		public TOwnedCollection(MarshalByRefObject AOwner, [TAliasType(typeof(TCollectionItem.MetaClass))] TCollectionItem.MetaClass ItemClass) : base(ItemClass)
 		{
 			FOwner = AOwner;
 		}

@@ -17,21 +17,21 @@ namespace Elrevia.Vcl
 	{
 		[CLSCompliant(false)]
 		[ComVisible(false)]
-		public class aby : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static aby bui = new aby();
+			public static MetaClass Instance = new MetaClass();
 
-			public aby()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TCommonDialog).TypeHandle;
 			}
 
-			static aby()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(TCommonDialog).TypeHandle);
 			}
 
-			public virtual object bby(Component AOwner)
+			public virtual object Create(Component AOwner)
 			{
 				object Result = new TCommonDialog(AOwner);
 				return Result;

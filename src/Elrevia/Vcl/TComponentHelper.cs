@@ -151,7 +151,7 @@ namespace Elrevia.Vcl
 
 		private static IVclComponent Virtuals(Component AComponent)
 		{
-			IVclComponent Result = Elrevia.Delphi.Units.System.caa(AComponent, typeof(TComponentHelper)) as IVclComponent;
+			IVclComponent Result = Elrevia.Delphi.Units.System.ServedByHelper(AComponent, typeof(TComponentHelper)) as IVclComponent;
 			return Result;
 		}
 

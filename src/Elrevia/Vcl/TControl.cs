@@ -57,7 +57,7 @@ namespace Elrevia.Vcl
 		internal TDragMode FDragMode;
 		internal TDragKind FDragKind;
 		internal TWinControl FHostDockSite;
-		internal TWinControl.ControlFactory FFloatingDockSiteClass;
+		internal TWinControl.MetaClass FFloatingDockSiteClass;
 		internal TNotifyEvent FOnClick;
 		internal TNotifyEvent FOnDblClick;
 		internal TNotifyEvent FOnResize;
@@ -900,7 +900,7 @@ namespace Elrevia.Vcl
 		private TWinControl RequiredParent()
 		{
 			if (FParent == null)
-				throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
+				throw EInvalidOperation.CreateFmt(EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
 			TWinControl Result = FParent;
 			return Result;
 		}
@@ -1145,7 +1145,7 @@ namespace Elrevia.Vcl
 
 		public virtual void SetText([In] [TCaption] string Value)
 		{
-			if (Elrevia.Delphi.Units.System.cbq(GetText(), Value) != 0)
+			if (Elrevia.Delphi.Units.System.CompareStrings(GetText(), Value) != 0)
 			{
 				FText = Value;
 				Perform(45074u, IntPtr.Zero, IntPtr.Zero);
@@ -1240,10 +1240,10 @@ namespace Elrevia.Vcl
 
 		#region Actions
 
-		[return: TAliasType(typeof(TControlActionLink.ActionLinkClass))]
-		protected internal virtual TControlActionLink.ActionLinkClass GetActionLinkClass()
+		[return: TAliasType(typeof(TControlActionLink.MetaClass))]
+		protected internal virtual TControlActionLink.MetaClass GetActionLinkClass()
 		{
-			TControlActionLink.ActionLinkClass Result = TControlActionLink.ActionLinkClass.Instance;
+			TControlActionLink.MetaClass Result = TControlActionLink.MetaClass.Instance;
 			return Result;
 		}
 
@@ -1401,7 +1401,7 @@ namespace Elrevia.Vcl
 
 		protected internal virtual bool GetFloating()
 		{
-			bool Result = FHostDockSite == null && FFloatingDockSiteClass != null && (FParent == null || Elrevia.Delphi.Units.System.cad(FParent) == FFloatingDockSiteClass);
+			bool Result = FHostDockSite == null && FFloatingDockSiteClass != null && (FParent == null || Elrevia.Delphi.Units.System.ClassRefOf(FParent) == FFloatingDockSiteClass);
 			return Result;
 		}
 
@@ -1544,7 +1544,7 @@ namespace Elrevia.Vcl
 
 		protected internal virtual void SetName([TComponentName] string NewName)
 		{
-			bool LChangeText = (FControlStyle & TControlStyle.csSetCaption) != 0 && (TComponentHelper.get_ComponentState(this) & TComponentState.csLoading) == 0 && Elrevia.Delphi.Units.System.cbq(TComponentHelper.GetName(this), GetText()) == 0 && (Owner == null || !(Owner is TControl) || ((TComponentHelper.get_ComponentState(Owner) & TComponentState.csLoading) == 0));
+			bool LChangeText = (FControlStyle & TControlStyle.csSetCaption) != 0 && (TComponentHelper.get_ComponentState(this) & TComponentState.csLoading) == 0 && Elrevia.Delphi.Units.System.CompareStrings(TComponentHelper.GetName(this), GetText()) == 0 && (Owner == null || !(Owner is TControl) || ((TComponentHelper.get_ComponentState(Owner) & TComponentState.csLoading) == 0));
 			TComponentHelper.SetName(this, NewName);
 			if (LChangeText)
 				SetText(NewName);
@@ -1677,7 +1677,7 @@ namespace Elrevia.Vcl
 		}
 
 		[TMethodAttribute(4u)]
-		public static string ClassName(TControl.ControlBase Self)
+		public static string ClassName(TControl.MetaClass Self)
 		{
 			return TObjectHelper.ClassName(Self);
 		}
@@ -2183,7 +2183,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Browsable(false)]
-		public TWinControl.ControlFactory FloatingDockSiteClass
+		public TWinControl.MetaClass FloatingDockSiteClass
 		{
 			get
 			{
@@ -2455,17 +2455,17 @@ namespace Elrevia.Vcl
 		/// <summary>The class reference of TControl: creates controls for an owner.</summary>
 		[CLSCompliant(false)]
 		[ComVisible(false)]
-		public class ControlBase : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static TControl.ControlBase bgw;
+			public static TControl.MetaClass Instance;
 
-			static ControlBase()
+			static MetaClass()
 			{
-				bgw = new TControl.ControlBase();
+				Instance = new TControl.MetaClass();
 				RuntimeHelpers.RunClassConstructor(typeof(TControl).TypeHandle);
 			}
 
-			public ControlBase()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TControl).TypeHandle;
 			}

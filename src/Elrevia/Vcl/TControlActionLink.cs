@@ -26,11 +26,11 @@ namespace Elrevia.Vcl
 		}
 
 		[ComVisible(false), CLSCompliant(false)]
-		public class ActionLinkClass : TBasicActionLink.BasicActionLinkClass
+		public class MetaClass : TBasicActionLink.MetaClass
 		{
-			public static new TControlActionLink.ActionLinkClass Instance = new TControlActionLink.ActionLinkClass();
+			public static new TControlActionLink.MetaClass Instance = new TControlActionLink.MetaClass();
 
-			public ActionLinkClass()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TControlActionLink).TypeHandle;
 			}
@@ -46,11 +46,11 @@ namespace Elrevia.Vcl
 		}
 
 		[ComVisible(false), CLSCompliant(false)]
-		public class WinControlActionLinks : TControlActionLink.ActionLinkClass
+		public class MetaClass : TControlActionLink.MetaClass
 		{
-			public static TWinControlActionLink.WinControlActionLinks bnc = new TWinControlActionLink.WinControlActionLinks();
+			public static TWinControlActionLink.MetaClass Instance = new TWinControlActionLink.MetaClass();
 
-			public WinControlActionLinks()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TWinControlActionLink).TypeHandle;
 			}

@@ -68,11 +68,11 @@ namespace Elrevia.Vcl
 			if (AColumn > -1 && ARow > -1)
 			{
 				if (AColumn >= LGridPanel.FColumnCollection.Count)
-					throw EGridPanelException.CreateFmt(EGridPanelException.GridPanelErrors.geIndexError,
+					throw EGridPanelException.CreateFmt(EGridPanelException.MetaClass.Instance,
 						Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:sInvalidColumnIndex"),
 						new object[] { AColumn });
 				if (ARow >= LGridPanel.FRowCollection.Count)
-					throw EGridPanelException.CreateFmt(EGridPanelException.GridPanelErrors.geIndexError,
+					throw EGridPanelException.CreateFmt(EGridPanelException.MetaClass.Instance,
 						Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:sInvalidRowIndex"),
 						new object[] { ARow });
 			}
@@ -217,7 +217,7 @@ namespace Elrevia.Vcl
 		}
 
 		public TControlCollection(MarshalByRefObject AOwner)
-			: base(AOwner, (TCollectionItem.lh) Elrevia.Delphi.Units.System.cac(typeof(TControlItem).TypeHandle))
+			: base(AOwner, (TCollectionItem.MetaClass) Elrevia.Delphi.Units.System.ClassRefOfType(typeof(TControlItem).TypeHandle))
 		{
 		}
 

@@ -84,32 +84,32 @@ namespace Elrevia.Vcl
 			}
 		}
 
-		/// <summary>The class reference of TCustomControl; CreateInstance makes the control through bby.</summary>
+		/// <summary>The class reference of TCustomControl; CreateInstance makes the control through Create.</summary>
 		[CLSCompliant(false)]
 		[ComVisible(false)]
-		public class pu : TWinControl.ControlFactory
+		public class MetaClass : TWinControl.MetaClass
 		{
-			public static TCustomControl.pu bih;
+			public static TCustomControl.MetaClass Instance;
 
-			static pu()
+			static MetaClass()
 			{
-				bih = new TCustomControl.pu();
+				Instance = new TCustomControl.MetaClass();
 				RuntimeHelpers.RunClassConstructor(typeof(TCustomControl).TypeHandle);
 			}
 
-			public pu()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TCustomControl).TypeHandle;
-				FClassParent = TWinControl.ControlFactory.Instance;
+				FClassParent = TWinControl.MetaClass.Instance;
 			}
 
 			public override object CreateInstance(Component AOwner)
 			{
-				object Result = bby(AOwner);
+				object Result = Create(AOwner);
 				return Result;
 			}
 
-			public virtual object bby(Component AOwner)
+			public virtual object Create(Component AOwner)
 			{
 				object Result = new TCustomControl(AOwner);
 				return Result;

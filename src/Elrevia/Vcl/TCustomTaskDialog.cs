@@ -65,7 +65,7 @@ namespace Elrevia.Vcl
             // The component must be registered with its owner before its sub-objects are made, so
             // the owner-based lifetime covers this instance.
             TComponentHelper.Create(this, AOwner);
-            this.FButtons = new TTaskDialogButtons(this, TTaskDialogButtonItem.aei.bwr);
+            this.FButtons = new TTaskDialogButtons(this, TTaskDialogButtonItem.MetaClass.Instance);
             this.FCommonButtons = TTaskDialogCommonButtons.tcbOk | TTaskDialogCommonButtons.tcbCancel;
             this.FCustomFooterIcon = new TIcon();
             this.FCustomMainIcon = new TIcon();

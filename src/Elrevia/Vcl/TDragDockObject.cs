@@ -210,17 +210,17 @@ namespace Elrevia.Vcl
 
 		/// <summary>The class reference the dock sites make their default dock manager from.</summary>
 		[CLSCompliant(false)]
-		public class DockTreeClass : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static TDockTree.DockTreeClass Instance;
+			public static TDockTree.MetaClass Instance;
 
-			static DockTreeClass()
+			static MetaClass()
 			{
-				Instance = new TDockTree.DockTreeClass();
+				Instance = new TDockTree.MetaClass();
 				RuntimeHelpers.RunClassConstructor(typeof(TDockTree).TypeHandle);
 			}
 
-			public DockTreeClass()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TDockTree).TypeHandle;
 			}

@@ -19,12 +19,12 @@ namespace Elrevia.Vcl
 			RuntimeHelpers.RunClassConstructor(typeof(Elrevia.Vcl.Units.Forms).TypeHandle);
 		}
 
-		public TForm(Component AOwner, [Optional, DefaultParameterValue(0)] int Dummy, [In, Optional, DefaultParameterValue(TCustomForm.agf.byh)] TCustomForm.agf b) : base(AOwner, Dummy, b)
+		public TForm(Component AOwner, [Optional, DefaultParameterValue(0)] int Dummy, [In, Optional, DefaultParameterValue(TCustomForm.CreateNewMarker.Default)] TCustomForm.CreateNewMarker Marker) : base(AOwner, Dummy, Marker)
 		{
 			DoCreate();
 		}
 
-		public TForm(Component AOwner) : this(AOwner, 0, TCustomForm.agf.byh)
+		public TForm(Component AOwner) : this(AOwner, 0, TCustomForm.CreateNewMarker.Default)
 		{
 		}
 
@@ -390,7 +390,7 @@ namespace Elrevia.Vcl
 		}
 
 		[ComVisible(false), CLSCompliant(false)]
-		public class MetaClass : TCustomForm.op
+		public class MetaClass : TCustomForm.MetaClass
 		{
 			public static TForm.MetaClass Instance;
 
@@ -403,18 +403,18 @@ namespace Elrevia.Vcl
 			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TForm).TypeHandle;
-				FClassParent = TCustomForm.op.bhe;
+				FClassParent = TCustomForm.MetaClass.Instance;
 			}
 
-			public override object bby(Component AOwner)
+			public override object Create(Component AOwner)
 			{
 				object Result = new TForm(AOwner);
 				return Result;
 			}
 
-			public override object bhd(Component AOwner, [Optional, DefaultParameterValue(0)] int Dummy, [In, Optional, DefaultParameterValue(TCustomForm.agf.byh)] TCustomForm.agf b)
+			public override object CreateNew(Component AOwner, [Optional, DefaultParameterValue(0)] int Dummy, [In, Optional, DefaultParameterValue(TCustomForm.CreateNewMarker.Default)] TCustomForm.CreateNewMarker Marker)
 			{
-				object Result = new TForm(AOwner, Dummy, b);
+				object Result = new TForm(AOwner, Dummy, Marker);
 				return Result;
 			}
 		}

@@ -13,24 +13,24 @@ namespace Elrevia.Vcl
 	[TUnitName("Elrevia.Vcl.Graphics")]
 	public abstract class TGraphic : MarshalByRefObject, IPersistStream
 	{
-		/// <summary>The class reference of the image classes; bby makes an image of the class.</summary>
+		/// <summary>The class reference of the image classes; Create makes an image of the class.</summary>
 		[CLSCompliant(false), ComVisible(false)]
-		public class ms : TMetaClass
+		public class MetaClass : TMetaClass
 		{
-			public static TGraphic.ms bfi = new TGraphic.ms();
+			public static TGraphic.MetaClass Instance = new TGraphic.MetaClass();
 
-			public ms() : base()
+			public MetaClass() : base()
 			{
 				this.FInstanceTypeHandle = typeof(TGraphic).TypeHandle;
 			}
 
 			/// <summary>TGraphic itself is abstract: only the class references of its descendants make images.</summary>
-			public virtual object bby()
+			public virtual object Create()
 			{
 				throw new EInvalidGraphic(TObjectHelper.ClassName(this));
 			}
 
-			static ms()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(TGraphic).TypeHandle);
 			}

@@ -17,23 +17,23 @@ namespace Elrevia.Vcl
 	public class TIcon : TGraphic, IDisposable
 	{
 		[CLSCompliant(false), ComVisible(false)]
-		public class IconClass : TGraphic.ms
+		public class MetaClass : TGraphic.MetaClass
 		{
-			public static TIcon.IconClass Instance = new TIcon.IconClass();
+			public static TIcon.MetaClass Instance = new TIcon.MetaClass();
 
-			public IconClass() : base()
+			public MetaClass() : base()
 			{
 				this.FInstanceTypeHandle = typeof(TIcon).TypeHandle;
-				this.FClassParent = TGraphic.ms.bfi;
+				this.FClassParent = TGraphic.MetaClass.Instance;
 			}
 
-			public override object bby()
+			public override object Create()
 			{
 				object Result = new TIcon();
 				return Result;
 			}
 
-			static IconClass()
+			static MetaClass()
 			{
 				RuntimeHelpers.RunClassConstructor(typeof(TIcon).TypeHandle);
 			}

@@ -52,7 +52,7 @@ namespace Elrevia.Vcl
 			TGraphic NewGraphic = null;
 			if (Value != null)
 			{
-				NewGraphic = (TGraphic) ((TGraphic.ms) Elrevia.Delphi.Units.System.cad(Value)).bby();
+				NewGraphic = (TGraphic) ((TGraphic.MetaClass) Elrevia.Delphi.Units.System.ClassRefOf(Value)).Create();
 				NewGraphic.Assign(Value);
 			}
 			this.FGraphic.Free();

@@ -238,29 +238,29 @@ namespace Elrevia.Vcl
 		}
 
 		[ComVisible(false), CLSCompliant(false)]
-		public class oq : TWinControl.ControlFactory
+		public class MetaClass : TWinControl.MetaClass
 		{
-			public static TScrollingWinControl.oq bhf;
+			public static TScrollingWinControl.MetaClass Instance;
 
-			static oq()
+			static MetaClass()
 			{
-				TScrollingWinControl.oq.bhf = new TScrollingWinControl.oq();
+				TScrollingWinControl.MetaClass.Instance = new TScrollingWinControl.MetaClass();
 				RuntimeHelpers.RunClassConstructor(typeof(TScrollingWinControl).TypeHandle);
 			}
 
-			public oq()
+			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TScrollingWinControl).TypeHandle;
-				FClassParent = TWinControl.ControlFactory.Instance;
+				FClassParent = TWinControl.MetaClass.Instance;
 			}
 
 			public override object CreateInstance(Component AOwner)
 			{
-				object Result = bby(AOwner);
+				object Result = Create(AOwner);
 				return Result;
 			}
 
-			public virtual object bby(Component AOwner)
+			public virtual object Create(Component AOwner)
 			{
 				object Result = new TScrollingWinControl(AOwner);
 				return Result;

@@ -14,20 +14,20 @@ namespace Elrevia.Vcl
     {
         [System.Runtime.InteropServices.ComVisible(false)]
         [System.CLSCompliant(false)]
-        public class aej : TCollectionItem.lh
+        public class MetaClass : TCollectionItem.MetaClass
         {
-            public static aej bws = new aej();
-            public aej() 
+            public static MetaClass Instance = new MetaClass();
+            public MetaClass() 
             {
                 FInstanceTypeHandle = typeof(TTaskDialogBaseButtonItem).TypeHandle;
-                FClassParent = TCollectionItem.lh.beb;
+                FClassParent = TCollectionItem.MetaClass.Instance;
             }
             
-            static aej()
+            static MetaClass()
             {
                 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TTaskDialogBaseButtonItem).TypeHandle);
             }
-            public override object bby(TCollection Collection) 
+            public override object Create(TCollection Collection) 
             {
                 object Result;
                 Result = new TTaskDialogBaseButtonItem(Collection);
@@ -84,11 +84,11 @@ namespace Elrevia.Vcl
         /// </summary>
         internal void SetCaption([System.Runtime.InteropServices.In] string Value)
         {
-            if (Elrevia.Delphi.Units.System.cbq(Value, FCaption) != 0)
+            if (Elrevia.Delphi.Units.System.CompareStrings(Value, FCaption) != 0)
             {
-                if (Elrevia.Delphi.Units.System.cbq(Value, "") == 0)
+                if (Elrevia.Delphi.Units.System.CompareStrings(Value, "") == 0)
                 {
-                    throw ExceptionHelper.CreateRes(Elrevia.Delphi.Units.System.cac(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SInvalidTaskDlgButtonCaption"));
+                    throw ExceptionHelper.CreateRes(Elrevia.Delphi.Units.System.ClassRefOfType(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SInvalidTaskDlgButtonCaption"));
                 }
                 FCaption = Value;
             }
@@ -167,7 +167,7 @@ namespace Elrevia.Vcl
         {
             string Result;
             Result = FCaption;
-            if (Elrevia.Delphi.Units.System.cbq(Result, "") == 0)
+            if (Elrevia.Delphi.Units.System.CompareStrings(Result, "") == 0)
             {
                 Result = base.GetDisplayName();
             }

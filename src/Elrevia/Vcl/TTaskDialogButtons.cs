@@ -14,20 +14,20 @@ namespace Elrevia.Vcl
     {
         [System.CLSCompliant(false)]
         [System.Runtime.InteropServices.ComVisible(false)]
-        public class aek : TOwnedCollection.ym
+        public class MetaClass : TOwnedCollection.MetaClass
         {
-            public static aek bwt = new aek();
-            public aek() 
+            public static MetaClass Instance = new MetaClass();
+            public MetaClass() 
             {
                 FInstanceTypeHandle = typeof(TTaskDialogButtons).TypeHandle;
-                FClassParent = TOwnedCollection.ym.bqt;
+                FClassParent = TOwnedCollection.MetaClass.Instance;
             }
             
-            static aek()
+            static MetaClass()
             {
                 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TTaskDialogButtons).TypeHandle);
             }
-            public virtual object bby(System.MarshalByRefObject AOwner, [TAliasType(typeof(TCollectionItem.lh))] TCollectionItem.lh ItemClass) 
+            public virtual object Create(System.MarshalByRefObject AOwner, [TAliasType(typeof(TCollectionItem.MetaClass))] TCollectionItem.MetaClass ItemClass) 
             {
                 object Result;
                 Result = new TTaskDialogButtons(AOwner, ItemClass);
@@ -115,7 +115,7 @@ namespace Elrevia.Vcl
             }
         }
         
-        public TTaskDialogButtons(System.MarshalByRefObject AOwner, [TAliasType(typeof(TCollectionItem.lh))] TCollectionItem.lh ItemClass) : base(AOwner, ItemClass)
+        public TTaskDialogButtons(System.MarshalByRefObject AOwner, [TAliasType(typeof(TCollectionItem.MetaClass))] TCollectionItem.MetaClass ItemClass) : base(AOwner, ItemClass)
         {
         }
         public TTaskDialogBaseButtonItem Add()

@@ -12,19 +12,19 @@ namespace Elrevia.Vcl
     {
         [System.CLSCompliant(false)]
         [System.Runtime.InteropServices.ComVisible(false)]
-        public class ael : Elrevia.Delphi.TMetaClass
+        public class MetaClass : Elrevia.Delphi.TMetaClass
         {
-            public static ael bwu = new ael();
-            public ael() 
+            public static MetaClass Instance = new MetaClass();
+            public MetaClass() 
             {
                 FInstanceTypeHandle = typeof(TTaskDialogButtonsEnumerator).TypeHandle;
             }
             
-            static ael()
+            static MetaClass()
             {
                 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TTaskDialogButtonsEnumerator).TypeHandle);
             }
-            public virtual object bby(TTaskDialogButtons ACollection) 
+            public virtual object Create(TTaskDialogButtons ACollection) 
             {
                 object Result;
                 Result = new TTaskDialogButtonsEnumerator(ACollection);
@@ -96,7 +96,7 @@ namespace Elrevia.Vcl
 
         #region ClassName
         [TMethod((System.UInt32) (4))]
-        public static System.String ClassName(ael Self)
+        public static System.String ClassName(MetaClass Self)
         {
             return TObjectHelper.ClassName(Self);
         }
@@ -104,7 +104,7 @@ namespace Elrevia.Vcl
 
         #region ClassNameIs
         [TMethod((System.UInt32) (4))]
-        public static System.Boolean ClassNameIs(ael Self, [System.Runtime.InteropServices.In] System.String Name)
+        public static System.Boolean ClassNameIs(MetaClass Self, [System.Runtime.InteropServices.In] System.String Name)
         {
             return TObjectHelper.ClassNameIs(Self, Name);
         }
@@ -113,7 +113,7 @@ namespace Elrevia.Vcl
         #region ClassParent
         [TMethod((System.UInt32) (4))]
         [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
-        public static Elrevia.Delphi.TMetaClass ClassParent(ael Self)
+        public static Elrevia.Delphi.TMetaClass ClassParent(MetaClass Self)
         {
             return TObjectHelper.ClassParent(Self);
         }
@@ -121,7 +121,7 @@ namespace Elrevia.Vcl
 
         #region ClassInfo
         [TMethod((System.UInt32) (4))]
-        public static System.Type ClassInfo(ael Self)
+        public static System.Type ClassInfo(MetaClass Self)
         {
             return TObjectHelper.ClassInfo(Self);
         }
@@ -129,7 +129,7 @@ namespace Elrevia.Vcl
 
         #region InheritsFrom
         [TMethod((System.UInt32) (4))]
-        public static System.Boolean InheritsFrom(ael Self, Elrevia.Delphi.TMetaClass AClass)
+        public static System.Boolean InheritsFrom(MetaClass Self, Elrevia.Delphi.TMetaClass AClass)
         {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }
@@ -137,7 +137,7 @@ namespace Elrevia.Vcl
 
         #region MethodAddress
         [TMethod((System.UInt32) (4))]
-        public static System.Reflection.MemberInfo MethodAddress(ael Self, [System.Runtime.InteropServices.In] System.String AName)
+        public static System.Reflection.MemberInfo MethodAddress(MetaClass Self, [System.Runtime.InteropServices.In] System.String AName)
         {
             return TObjectHelper.MethodAddress(Self, AName);
         }
@@ -145,7 +145,7 @@ namespace Elrevia.Vcl
 
         #region MethodName
         [TMethod((System.UInt32) (4))]
-        public static System.String MethodName(ael Self, System.Reflection.MemberInfo ACode)
+        public static System.String MethodName(MetaClass Self, System.Reflection.MemberInfo ACode)
         {
             return TObjectHelper.MethodName(Self, ACode);
         }

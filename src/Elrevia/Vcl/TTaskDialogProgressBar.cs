@@ -14,19 +14,19 @@ namespace Elrevia.Vcl
     {
         [System.Runtime.InteropServices.ComVisible(false)]
         [System.CLSCompliant(false)]
-        public class aem : Elrevia.Delphi.TMetaClass
+        public class MetaClass : Elrevia.Delphi.TMetaClass
         {
-            public static aem bwv = new aem();
-            public aem() 
+            public static MetaClass Instance = new MetaClass();
+            public MetaClass() 
             {
                 FInstanceTypeHandle = typeof(TTaskDialogProgressBar).TypeHandle;
             }
             
-            static aem()
+            static MetaClass()
             {
                 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TTaskDialogProgressBar).TypeHandle);
             }
-            public virtual object bby(TCustomTaskDialog AClient) 
+            public virtual object Create(TCustomTaskDialog AClient) 
             {
                 object Result;
                 Result = new TTaskDialogProgressBar(AClient);
@@ -73,8 +73,8 @@ namespace Elrevia.Vcl
 
                 if (Value < FMin)
                 {
-                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
-                        ClassName((object) Elrevia.Delphi.Units.System.cad(this) as TTaskDialogProgressBar.aem)
+                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
+                        ClassName((object) Elrevia.Delphi.Units.System.ClassRefOf(this) as TTaskDialogProgressBar.MetaClass)
                     });
                 }
                 FMax = Value;
@@ -105,8 +105,8 @@ namespace Elrevia.Vcl
 
                 if (Value > FMax)
                 {
-                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
-                        ClassName((object) Elrevia.Delphi.Units.System.cad(this) as TTaskDialogProgressBar.aem)
+                    throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
+                        ClassName((object) Elrevia.Delphi.Units.System.ClassRefOf(this) as TTaskDialogProgressBar.MetaClass)
                     });
                 }
                 FMin = Value;
@@ -132,7 +132,7 @@ namespace Elrevia.Vcl
             {
                 if (Value < 0 || Value > 65535)
                 {
-                    throw ExceptionHelper.CreateResFmt(Elrevia.Delphi.Units.System.cac(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SOutOfRange"), new System.Object[] {
+                    throw ExceptionHelper.CreateResFmt(Elrevia.Delphi.Units.System.ClassRefOfType(typeof(System.Exception).TypeHandle), Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SOutOfRange"), new System.Object[] {
                         (System.Byte) (0),
                         (System.UInt16) (65535)
                     });
@@ -350,7 +350,7 @@ namespace Elrevia.Vcl
 
         #region ClassName
         [TMethod((System.UInt32) (4))]
-        public static System.String ClassName(aem Self)
+        public static System.String ClassName(MetaClass Self)
         {
             return TObjectHelper.ClassName(Self);
         }
@@ -358,7 +358,7 @@ namespace Elrevia.Vcl
 
         #region ClassNameIs
         [TMethod((System.UInt32) (4))]
-        public static System.Boolean ClassNameIs(aem Self, [System.Runtime.InteropServices.In] System.String Name)
+        public static System.Boolean ClassNameIs(MetaClass Self, [System.Runtime.InteropServices.In] System.String Name)
         {
             return TObjectHelper.ClassNameIs(Self, Name);
         }
@@ -367,7 +367,7 @@ namespace Elrevia.Vcl
         #region ClassParent
         [TMethod((System.UInt32) (4))]
         [return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
-        public static Elrevia.Delphi.TMetaClass ClassParent(aem Self)
+        public static Elrevia.Delphi.TMetaClass ClassParent(MetaClass Self)
         {
             return TObjectHelper.ClassParent(Self);
         }
@@ -375,7 +375,7 @@ namespace Elrevia.Vcl
 
         #region ClassInfo
         [TMethod((System.UInt32) (4))]
-        public static System.Type ClassInfo(aem Self)
+        public static System.Type ClassInfo(MetaClass Self)
         {
             return TObjectHelper.ClassInfo(Self);
         }
@@ -383,7 +383,7 @@ namespace Elrevia.Vcl
 
         #region InheritsFrom
         [TMethod((System.UInt32) (4))]
-        public static System.Boolean InheritsFrom(aem Self, Elrevia.Delphi.TMetaClass AClass)
+        public static System.Boolean InheritsFrom(MetaClass Self, Elrevia.Delphi.TMetaClass AClass)
         {
             return TObjectHelper.InheritsFrom(Self, AClass);
         }
@@ -391,7 +391,7 @@ namespace Elrevia.Vcl
 
         #region MethodAddress
         [TMethod((System.UInt32) (4))]
-        public static System.Reflection.MemberInfo MethodAddress(aem Self, [System.Runtime.InteropServices.In] System.String AName)
+        public static System.Reflection.MemberInfo MethodAddress(MetaClass Self, [System.Runtime.InteropServices.In] System.String AName)
         {
             return TObjectHelper.MethodAddress(Self, AName);
         }
@@ -399,7 +399,7 @@ namespace Elrevia.Vcl
 
         #region MethodName
         [TMethod((System.UInt32) (4))]
-        public static System.String MethodName(aem Self, System.Reflection.MemberInfo ACode)
+        public static System.String MethodName(MetaClass Self, System.Reflection.MemberInfo ACode)
         {
             return TObjectHelper.MethodName(Self, ACode);
         }

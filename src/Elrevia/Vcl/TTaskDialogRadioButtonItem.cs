@@ -14,14 +14,14 @@ namespace Elrevia.Vcl
 	{
 		[CLSCompliant(false)]
 		[ComVisible(false)]
-		public class MetaClass : TTaskDialogBaseButtonItem.aej
+		public class MetaClass : TTaskDialogBaseButtonItem.MetaClass
 		{
 			public static MetaClass Instance = new MetaClass();
 
 			public MetaClass()
 			{
 				FInstanceTypeHandle = typeof(TTaskDialogRadioButtonItem).TypeHandle;
-				FClassParent = TTaskDialogBaseButtonItem.aej.bws;
+				FClassParent = TTaskDialogBaseButtonItem.MetaClass.Instance;
 			}
 
 			static MetaClass()
@@ -29,7 +29,7 @@ namespace Elrevia.Vcl
 				RuntimeHelpers.RunClassConstructor(typeof(TTaskDialogRadioButtonItem).TypeHandle);
 			}
 
-			public override object bby(TCollection Collection)
+			public override object Create(TCollection Collection)
 			{
 				object Result = new TTaskDialogRadioButtonItem(Collection);
 				return Result;

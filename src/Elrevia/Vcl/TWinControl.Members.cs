@@ -3,7 +3,7 @@ using Elrevia.Delphi;
 
 namespace Elrevia.Vcl
 {
-	// The members of TWinControl that TWinControl.cs uses and does not declare.
+	// TWinControl's alignment, window teardown, painting, non-client messages and IME byte checks.
 	public partial class TWinControl
 	{
 		/// <summary>

@@ -413,7 +413,7 @@ namespace Elrevia.Vcl
 			switch(HelpType)
 			{
 			case THelpType.htKeyword:
-				if (Elrevia.Delphi.Units.System.cbq(HelpKeyword, "") != 0)
+				if (Elrevia.Delphi.Units.System.CompareStrings(HelpKeyword, "") != 0)
 				{
 					Elrevia.Vcl.Units.Forms.Application.HelpKeyword(HelpKeyword);
 					return;
@@ -1241,7 +1241,7 @@ namespace Elrevia.Vcl
 		[Elrevia.Delphi.MessageMethod(2)]
 		public virtual void WMDestroy(ref TWMNoParams Message)
 		{
-			if (Elrevia.Delphi.Units.System.cbq(FText, null) == 0)
+			if (Elrevia.Delphi.Units.System.CompareStrings(FText, null) == 0)
 				FText = GetText();
 			object LMessage = Message;
 			DefaultHandler(ref LMessage);
@@ -1600,10 +1600,10 @@ namespace Elrevia.Vcl
 			{
 				if (UseRightToLeftReading())
 				{
-					if (Elrevia.Delphi.Units.System.cbq(Elrevia.Vcl.Units.Forms.Application.BiDiKeyboard, "") != 0)
+					if (Elrevia.Delphi.Units.System.CompareStrings(Elrevia.Vcl.Units.Forms.Application.BiDiKeyboard, "") != 0)
 						Elrevia.Vcl.Units.Windows.LoadKeyboardLayout(Elrevia.Vcl.Units.Forms.Application.BiDiKeyboard, 1u);
 				}
-				else if (Elrevia.Delphi.Units.System.cbq(Elrevia.Vcl.Units.Forms.Application.NonBiDiKeyboard, "") != 0)
+				else if (Elrevia.Delphi.Units.System.CompareStrings(Elrevia.Vcl.Units.Forms.Application.NonBiDiKeyboard, "") != 0)
 					Elrevia.Vcl.Units.Windows.LoadKeyboardLayout(Elrevia.Vcl.Units.Forms.Application.NonBiDiKeyboard, 1u);
 			}
 			DoEnter();
@@ -1944,7 +1944,7 @@ namespace Elrevia.Vcl
 		/// </summary>
 		public override void SetText([System.Runtime.InteropServices.In] [TCaption] string Value)
 		{
-			if (Elrevia.Delphi.Units.System.cbq(GetText(), Value) != 0)
+			if (Elrevia.Delphi.Units.System.CompareStrings(GetText(), Value) != 0)
 			{
 				if (WindowHandle != System.IntPtr.Zero)
 					Perform(12u, System.IntPtr.Zero, Value);
@@ -2262,7 +2262,7 @@ namespace Elrevia.Vcl
 			Params.WindowClass.hInstance = Elrevia.Vcl.Units.WinUtils.HInstance();
 			Params.WindowClass.hIcon = System.IntPtr.Zero;
 			Params.WndProc = Elrevia.Vcl.Units.Controls.WindowProcDelegate;
-			Params.WinClassName = TControl.ClassName((object) Elrevia.Delphi.Units.System.cad(this) as TWinControl.ControlFactory);
+			Params.WinClassName = TControl.ClassName((object) Elrevia.Delphi.Units.System.ClassRefOf(this) as TWinControl.MetaClass);
 		}
 		void IWinControl.CreateParams(ref TCreateParams Params)
 		{
@@ -2297,7 +2297,7 @@ namespace Elrevia.Vcl
 				if (LOwner != null && ((ushort) TComponentHelper.get_ComponentState(LOwner) & 2) != 0 && (object) LOwner is TWinControl)
 					LParams.WndParent = ((object) LOwner as TWinControl).Handle;
 				else
-					throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
+					throw EInvalidOperation.CreateFmt(EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
 			}
 			// Subclassed controls clear WndProc in CreateSubClass, so the class's own procedure
 			// becomes the default one.
@@ -2388,7 +2388,7 @@ namespace Elrevia.Vcl
 		/// </summary>
 		protected internal virtual void DestroyWnd()
 		{
-			if (Elrevia.Delphi.Units.System.cbq(FText, null) == 0)
+			if (Elrevia.Delphi.Units.System.CompareStrings(FText, null) == 0)
 				FText = GetText();
 			Elrevia.Vcl.Units.Controls.FreeDeviceContexts();
 			DestroyWindowHandle();
@@ -2643,10 +2643,10 @@ namespace Elrevia.Vcl
 			}
 		}
 
-		[return: Elrevia.Delphi.TAliasType(typeof(TControlActionLink.ActionLinkClass))]
-		protected internal override TControlActionLink.ActionLinkClass GetActionLinkClass()
+		[return: Elrevia.Delphi.TAliasType(typeof(TControlActionLink.MetaClass))]
+		protected internal override TControlActionLink.MetaClass GetActionLinkClass()
 		{
-			TControlActionLink.ActionLinkClass Result = TWinControlActionLink.WinControlActionLinks.bnc;
+			TControlActionLink.MetaClass Result = TWinControlActionLink.MetaClass.Instance;
 			return Result;
 		}
 
@@ -3043,7 +3043,7 @@ namespace Elrevia.Vcl
 		{
 			if (Elrevia.Vcl.Units.SysUtils.SysLocale.FarEast)
 			{
-				if (Elrevia.Delphi.Units.System.cbq(FImeName, "") != 0)
+				if (Elrevia.Delphi.Units.System.CompareStrings(FImeName, "") != 0)
 				{
 					int LRet = Elrevia.Vcl.Units.SysUtils.WideCompareText(FImeName, Elrevia.Vcl.Units.Forms.Screen.DefaultIme);
 					if (LRet != 0)
@@ -3122,7 +3122,7 @@ namespace Elrevia.Vcl
 		{
 			if (Elrevia.Vcl.Units.SysUtils.SysLocale.FarEast)
 			{
-				if (Elrevia.Delphi.Units.System.cbq(FImeName, "") != 0)
+				if (Elrevia.Delphi.Units.System.CompareStrings(FImeName, "") != 0)
 				{
 					int LRet = Elrevia.Vcl.Units.SysUtils.WideCompareText(FImeName, Elrevia.Vcl.Units.Forms.Screen.DefaultIme);
 					if (LRet != 0 && Elrevia.Vcl.Units.Forms.Screen.Imes.Count != 0)
@@ -3546,7 +3546,7 @@ namespace Elrevia.Vcl
 		/// </summary>
 		protected internal void CreateSubClass(ref TCreateParams Params, string ControlClassName)
 		{
-			if (Elrevia.Delphi.Units.System.cbq(ControlClassName, null) != 0)
+			if (Elrevia.Delphi.Units.System.CompareStrings(ControlClassName, null) != 0)
 			{
 				System.IntPtr SaveInstance = Params.WindowClass.hInstance;
 				if ((int) Elrevia.Vcl.Units.Windows.GetClassInfo(Elrevia.Vcl.Units.WinUtils.HInstance(), ControlClassName, out Params.WindowClass) == 0 && (int) Elrevia.Vcl.Units.Windows.GetClassInfo(System.IntPtr.Zero, ControlClassName, out Params.WindowClass) == 0)
@@ -3580,7 +3580,7 @@ namespace Elrevia.Vcl
 			else
 				Result = Elrevia.Vcl.Units.Windows.GetDC(Handle);
 			if (Result == System.IntPtr.Zero)
-				throw EOutOfResources.CreateRes(EOutOfResources.OutOfResourcesKind.bge, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SWindowDCError"));
+				throw EOutOfResources.CreateRes(EOutOfResources.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SWindowDCError"));
 			WindowHandle = FHandle;
 			return Result;
 		}
@@ -4110,7 +4110,7 @@ namespace Elrevia.Vcl
 		/// constructions leave it as it was.
 		/// </summary>
 		[Elrevia.Delphi.TMethodAttribute(4u)]
-		public static TWinControl CreateParented(TWinControl.ControlFactory Self, [THandle] System.IntPtr AParentWindow)
+		public static TWinControl CreateParented(TWinControl.MetaClass Self, [THandle] System.IntPtr AParentWindow)
 		{
 			TWinControl Result;
 			System.IntPtr SaveValue = FPendingParentWindow;
@@ -4127,7 +4127,7 @@ namespace Elrevia.Vcl
 		}
 
 		[Elrevia.Delphi.TMethodAttribute(4u)]
-		public static TWinControl CreateParentedControl(TWinControl.ControlFactory Self, [THandle] System.IntPtr ParentWindow)
+		public static TWinControl CreateParentedControl(TWinControl.MetaClass Self, [THandle] System.IntPtr ParentWindow)
 		{
 			TWinControl Result = CreateParented(Self, ParentWindow);
 			return Result;
@@ -5255,19 +5255,19 @@ namespace Elrevia.Vcl
 		/// </summary>
 		[System.CLSCompliant(false)]
 		[System.Runtime.InteropServices.ComVisible(false)]
-		public class ControlFactory : TControl.ControlBase
+		public class MetaClass : TControl.MetaClass
 		{
-			public static TWinControl.ControlFactory Instance;
+			public static TWinControl.MetaClass Instance;
 
-			public ControlFactory() : base()
+			public MetaClass() : base()
 			{
 				FInstanceTypeHandle = typeof(TWinControl).TypeHandle;
-				FClassParent = TControl.ControlBase.bgw;
+				FClassParent = TControl.MetaClass.Instance;
 			}
 
-			static ControlFactory()
+			static MetaClass()
 			{
-				Instance = new TWinControl.ControlFactory();
+				Instance = new TWinControl.MetaClass();
 				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TWinControl).TypeHandle);
 			}
 

@@ -57,7 +57,7 @@ namespace Elrevia.Vcl.Units
 			TCustomForm Result = GetParentForm(Control, TopForm);
 			if (Result == null)
 			{
-				throw EInvalidOperation.CreateFmt(EInvalidOperation.InvalidOperationKind.bfn, Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { TComponentHelper.GetName(Control) });
+				throw EInvalidOperation.CreateFmt(EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { TComponentHelper.GetName(Control) });
 			}
 			return Result;
 		}

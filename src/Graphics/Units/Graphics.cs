@@ -17,7 +17,7 @@ namespace Elrevia.Vcl.Units
 		/// <summary>Guards the reference counts of shared bitmap images.</summary>
 		public static readonly object BitmapImageLock = new object();
 		/// <summary>The bitmap canvases that hold a memory DC.</summary>
-		internal static readonly List<aw> BitmapCanvasList = new List<aw>();
+		internal static readonly List<TBitmapCanvas> BitmapCanvasList = new List<TBitmapCanvas>();
 
 		static Graphics()
 		{
@@ -102,7 +102,7 @@ namespace Elrevia.Vcl.Units
 			}
 			lock (BitmapCanvasList)
 			{
-				foreach (aw Canvas in BitmapCanvasList.ToArray())
+				foreach (TBitmapCanvas Canvas in BitmapCanvasList.ToArray())
 				{
 					if (Canvas.FSelected == Handle)
 					{
@@ -117,7 +117,7 @@ namespace Elrevia.Vcl.Units
 		{
 			lock (BitmapCanvasList)
 			{
-				foreach (aw Canvas in BitmapCanvasList.ToArray())
+				foreach (TBitmapCanvas Canvas in BitmapCanvasList.ToArray())
 				{
 					if (Canvas.LockCount == 0)
 					{
@@ -324,7 +324,7 @@ namespace Elrevia.Vcl.Units
 					Windows.SetBkColor(NewImageDC, 0xFFFFFF);
 					IntPtr SourceDC;
 					IntPtr OldSource = IntPtr.Zero;
-					bool OwnDC = !(Canvas is aw && ((aw) Canvas).FSelected == Handle && Canvas.FHandle != IntPtr.Zero);
+					bool OwnDC = !(Canvas is TBitmapCanvas && ((TBitmapCanvas) Canvas).FSelected == Handle && Canvas.FHandle != IntPtr.Zero);
 					if (OwnDC)
 					{
 						DeselectBitmap(Handle);

@@ -26,7 +26,7 @@ namespace Elrevia.Delphi.Units
 		/// The class reference of a type: the shared instance of the class reference the type
 		/// declares, else one made for it.
 		/// </summary>
-		public static TMetaClass cac(RuntimeTypeHandle ATypeHandle)
+		public static TMetaClass ClassRefOfType(RuntimeTypeHandle ATypeHandle)
 		{
 			lock (FClassRefs)
 			{
@@ -61,7 +61,7 @@ namespace Elrevia.Delphi.Units
 					Type RefType = typeof(TMetaClass);
 					if (AType.BaseType != null)
 					{
-						TMetaClass Parent = cac(AType.BaseType.TypeHandle);
+						TMetaClass Parent = ClassRefOfType(AType.BaseType.TypeHandle);
 						RefType = Parent.GetType();
 						if (RefType.IsAbstract || RefType.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) == null)
 						{
@@ -82,9 +82,9 @@ namespace Elrevia.Delphi.Units
 		}
 
 		/// <summary>The class reference of an object's type; null for a null object.</summary>
-		public static TMetaClass cad(object AObject)
+		public static TMetaClass ClassRefOf(object AObject)
 		{
-			TMetaClass Result = AObject == null ? null : cac(AObject.GetType().TypeHandle);
+			TMetaClass Result = AObject == null ? null : ClassRefOfType(AObject.GetType().TypeHandle);
 			return Result;
 		}
 
@@ -106,13 +106,13 @@ namespace Elrevia.Delphi.Units
 		}
 
 		/// <summary>Compares two strings ordinally: less than 0, 0 or more than 0; null is empty.</summary>
-		public static int cbq(string S1, string S2)
+		public static int CompareStrings(string S1, string S2)
 		{
 			int Result = string.CompareOrdinal(S1 ?? "", S2 ?? "");
 			return Result;
 		}
 
-		/// <summary>Lets a class helper say how an object is served through it (see caa).</summary>
+		/// <summary>Lets a class helper say how an object is served through it (see ServedByHelper).</summary>
 		public static void RegisterClassHelper(Type AHelper, Func<object, object> AServe)
 		{
 			lock (FClassHelpers)
@@ -126,7 +126,7 @@ namespace Elrevia.Delphi.Units
 		/// the object itself when the object implements the helper's methods and otherwise a stand-in
 		/// that runs the helper's defaults. With no registered helper, the object itself.
 		/// </summary>
-		public static object caa(object AObject, Type AHelper)
+		public static object ServedByHelper(object AObject, Type AHelper)
 		{
 			RuntimeHelpers.RunClassConstructor(AHelper.TypeHandle);
 			Func<object, object> Serve;
@@ -142,7 +142,7 @@ namespace Elrevia.Delphi.Units
 		/// Converts a set from one layout to another: ASet holds elements from ASrcLow in ASrcSize
 		/// bytes; the result holds them from ADstLow in ADstSize bytes, dropping those that do not fit.
 		/// </summary>
-		public static ulong cas(ulong ASet, int ASrcSize, int ASrcLow, int ADstSize, int ADstLow)
+		public static ulong ConvertSet(ulong ASet, int ASrcSize, int ASrcLow, int ADstSize, int ADstLow)
 		{
 			ulong Result = 0;
 			int Bits = ASrcSize * 8;

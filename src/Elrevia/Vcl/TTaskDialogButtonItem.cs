@@ -13,20 +13,20 @@ namespace Elrevia.Vcl
     {
         [System.CLSCompliant(false)]
         [System.Runtime.InteropServices.ComVisible(false)]
-        public class aei : TTaskDialogBaseButtonItem.aej
+        public class MetaClass : TTaskDialogBaseButtonItem.MetaClass
         {
             /// <summary>
             /// Shared class-reference instance; its constructor links this item type to the base
             /// item's class reference as its parent.
             /// </summary>
-            public static aei bwr = new aei();
-            public aei() 
+            public static MetaClass Instance = new MetaClass();
+            public MetaClass() 
             {
                 FInstanceTypeHandle = typeof(TTaskDialogButtonItem).TypeHandle;
-                FClassParent = TTaskDialogBaseButtonItem.aej.bws;
+                FClassParent = TTaskDialogBaseButtonItem.MetaClass.Instance;
             }
             
-            static aei()
+            static MetaClass()
             {
                 // Forces the item's static constructor to run, so the dialogs unit is initialized
                 // before any instance is made through this reference.
@@ -36,7 +36,7 @@ namespace Elrevia.Vcl
             /// Factory used when a collection creates items from this class reference; each call
             /// builds a new item bound to that collection.
             /// </summary>
-            public override object bby(TCollection Collection) 
+            public override object Create(TCollection Collection) 
             {
                 object Result;
                 Result = new TTaskDialogButtonItem(Collection);
@@ -84,7 +84,7 @@ namespace Elrevia.Vcl
         protected override string GetButtonText()
         {
             string Result;
-            if (Elrevia.Delphi.Units.System.cbq(FCommandLinkHint, "") != 0)
+            if (Elrevia.Delphi.Units.System.CompareStrings(FCommandLinkHint, "") != 0)
             {
                 if ((Client.Flags & TTaskDialogFlags.tfUseCommandLinks) != 0 || (Client.Flags & TTaskDialogFlags.tfUseCommandLinksNoIcon) != 0)
                 {

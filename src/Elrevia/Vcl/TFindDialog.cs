@@ -536,20 +536,20 @@ namespace Elrevia.Vcl
 		}
 		[CLSCompliant(false)]
 		[ComVisible(false)]
-		public class Meta : TCommonDialog.aby
+		public class MetaClass : TCommonDialog.MetaClass
 		{
-			public static Meta Instance;
-			public Meta() : base()
+			public static MetaClass Instance;
+			public MetaClass() : base()
 			{
 				FInstanceTypeHandle = typeof(TFindDialog).TypeHandle;
-				FClassParent = TCommonDialog.aby.bui;
+				FClassParent = TCommonDialog.MetaClass.Instance;
 			}
-			static Meta()
+			static MetaClass()
 			{
-				Instance = new Meta();
+				Instance = new MetaClass();
 				RuntimeHelpers.RunClassConstructor(typeof(TFindDialog).TypeHandle);
 			}
-			public override object bby(Component AOwner)
+			public override object Create(Component AOwner)
 			{
 				object Result = new TFindDialog(AOwner);
 				return Result;
@@ -576,38 +576,38 @@ namespace Elrevia.Vcl
 			return TObjectHelper.ClassType(this);
 		}
 		 [TMethodAttribute((ushort)4)]
-		public static string ClassName(Meta Self)
+		public static string ClassName(MetaClass Self)
 		{
 			return TObjectHelper.ClassName(Self);
 		}
 		 [TMethodAttribute((ushort)4)]
-		public static bool ClassNameIs(Meta Self, [In]string Name)
+		public static bool ClassNameIs(MetaClass Self, [In]string Name)
 		{
 			return TObjectHelper.ClassNameIs(Self, Name);
 		}
 		 [TMethodAttribute((ushort)4)]
 		[return: TAliasType(typeof(Elrevia.Delphi.TMetaClass))]
-		public static Elrevia.Delphi.TMetaClass ClassParent(Meta Self)
+		public static Elrevia.Delphi.TMetaClass ClassParent(MetaClass Self)
 		{
 			return TObjectHelper.ClassParent(Self);
 		}
 		 [TMethodAttribute((ushort)4)]
-		public static Type ClassInfo(Meta Self)
+		public static Type ClassInfo(MetaClass Self)
 		{
 			return TObjectHelper.ClassInfo(Self);
 		}
 		 [TMethodAttribute((ushort)4)]
-		public static bool InheritsFrom(Meta Self, Elrevia.Delphi.TMetaClass AClass)
+		public static bool InheritsFrom(MetaClass Self, Elrevia.Delphi.TMetaClass AClass)
 		{
 			return TObjectHelper.InheritsFrom(Self, AClass);
 		}
 		 [TMethodAttribute((ushort)4)]
-		public static System.Reflection.MemberInfo MethodAddress(Meta Self, [In]string AName)
+		public static System.Reflection.MemberInfo MethodAddress(MetaClass Self, [In]string AName)
 		{
 			return TObjectHelper.MethodAddress(Self, AName);
 		}
 		 [TMethodAttribute((ushort)4)]
-		public static string MethodName(Meta Self, System.Reflection.MemberInfo ACode)
+		public static string MethodName(MetaClass Self, System.Reflection.MemberInfo ACode)
 		{
 			return TObjectHelper.MethodName(Self, ACode);
 		}
@@ -625,16 +625,16 @@ namespace Elrevia.Vcl
 		}
 		[CLSCompliant(false)]
 		[ComVisible(false)]
-		public class Meta : Elrevia.Delphi.TMetaClass
+		public class MetaClass : Elrevia.Delphi.TMetaClass
 		{
-			public static Meta Instance;
-			public Meta() : base()
+			public static MetaClass Instance;
+			public MetaClass() : base()
 			{
 				FInstanceTypeHandle = typeof(TFindDlgResources).TypeHandle;
 			}
-			static Meta()
+			static MetaClass()
 			{
-				Instance = new Meta();
+				Instance = new MetaClass();
 				RuntimeHelpers.RunClassConstructor(typeof(TFindDlgResources).TypeHandle);
 			}
 			public virtual object CreateInstance()

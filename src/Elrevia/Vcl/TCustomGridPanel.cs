@@ -613,7 +613,7 @@ namespace Elrevia.Vcl
                 Result = true;
             }
             else
-                throw EGridPanelException.CreateFmt(EGridPanelException.GridPanelErrors.geIndexError,
+                throw EGridPanelException.CreateFmt(EGridPanelException.MetaClass.Instance,
                     Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:sInvalidColumnIndex"),
                     new object[] { AColumn });
             return Result;
@@ -633,7 +633,7 @@ namespace Elrevia.Vcl
                 Result = true;
             }
             else
-                throw EGridPanelException.CreateFmt(EGridPanelException.GridPanelErrors.geIndexError,
+                throw EGridPanelException.CreateFmt(EGridPanelException.MetaClass.Instance,
                     Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:sInvalidRowIndex"),
                     new object[] { ARow });
             return Result;

@@ -66,7 +66,7 @@ namespace Elrevia.Vcl
 			if (HelpContext != 0)
 			{
 				// An empty FHelpFile falls back to the application's help file.
-				if (Elrevia.Delphi.Units.System.cbq(FHelpFile, "") == 0)
+				if (Elrevia.Delphi.Units.System.CompareStrings(FHelpFile, "") == 0)
 				{
 					HelpFileName = Elrevia.Vcl.Units.Forms.Application.HelpFile;
 				} else
@@ -137,17 +137,17 @@ namespace Elrevia.Vcl
 		}
 		[ComVisible(false)]
 		[CLSCompliant(false)]
-		public class Meta : TCustomTaskDialog.MetaClass
+		public class MetaClass : TCustomTaskDialog.MetaClass
 		{
-			public static Meta Instance;
-			public Meta() : base()
+			public static MetaClass Instance;
+			public MetaClass() : base()
 			{
 				FInstanceTypeHandle = typeof(TPositionedTaskDialog).TypeHandle;
 				FClassParent = TCustomTaskDialog.MetaClass.Instance;
 			}
-			static Meta()
+			static MetaClass()
 			{
-				Instance = new Meta();
+				Instance = new MetaClass();
 				RuntimeHelpers.RunClassConstructor(typeof(TPositionedTaskDialog).TypeHandle);
 			}
 			public override object Create(Component AOwner)
