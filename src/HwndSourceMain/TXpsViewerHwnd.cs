@@ -83,9 +83,9 @@ namespace HwndSourceMain
         /// <returns>Number of pages.</returns>
         public int PageCount()
         {
-            int __result;
-            __result = FPageCount;
-            return __result;
+            int Result;
+            Result = FPageCount;
+            return Result;
         }
 
         /// <summary>
@@ -135,16 +135,16 @@ namespace HwndSourceMain
 				// always fits inside the requested box. For a 1056 x 816 page asked for at 800 x
 				// 800, the page ratio is 1.294 and the requested ratio is 1, so Height becomes
 				// round(800 / 1.294) = 618.
-				double uar_req = (double) Width / Height;
-				double uar_pg = page.Size.Width / page.Size.Height;
+				double RequestedRatio = (double) Width / Height;
+				double PageRatio = page.Size.Width / page.Size.Height;
 				
-				if (uar_pg > uar_req)
+				if (PageRatio > RequestedRatio)
 				{
-					Height = (int) Math.Round(Width / uar_pg);
+					Height = (int) Math.Round(Width / PageRatio);
 				}
                 else
                 {
-					Width = (int) Math.Round(Height * uar_pg);
+					Width = (int) Math.Round(Height * PageRatio);
 				}
 				
 				// Page sizes are in 1/96-inch units, so this dpi scales the page visual to fill
@@ -215,9 +215,9 @@ namespace HwndSourceMain
         /// <returns>The current page number.</returns>
         public int GetPage()
         {
-            int __result;
-            __result = FPageView.PageNumber;
-            return __result;
+            int Result;
+            Result = FPageView.PageNumber;
+            return Result;
         }
 
         /// <summary>
@@ -226,14 +226,9 @@ namespace HwndSourceMain
         /// <param name="Value">Specifies whether the window is to be shown or not.</param>
         public void SetVisible(bool Value)
         {
-            bool True = true;
-
             if (Value)
             {
-                if (Value == True)
-                {
-                    FPageView.Visibility = Visibility.Visible;
-                }
+                FPageView.Visibility = Visibility.Visible;
             } else {
                 // Hidden keeps the view's layout space, unlike Collapsed. GetVisible then reports
                 // false.
@@ -247,9 +242,9 @@ namespace HwndSourceMain
         /// <returns>Whether the viewer window is visible.</returns>
         public bool GetVisible()
         {
-            bool __result;
-            __result = FPageView.Visibility == Visibility.Visible;
-            return __result;
+            bool Result;
+            Result = FPageView.Visibility == Visibility.Visible;
+            return Result;
         }
 
         public void Free()
@@ -329,9 +324,9 @@ namespace HwndSourceMain
 
             public virtual object CreateInstance()
             {
-                object __result;
-                __result = new TXpsViewerHwnd();
-                return __result;
+                object Result;
+                Result = new TXpsViewerHwnd();
+                return Result;
             }
 
             /// <summary>

@@ -20,18 +20,18 @@ namespace Elrevia.Delphi
       /// </summary>
       public virtual object Create()
       {
-        object b = new ERangeError();
-        return b;
+        object Result = new ERangeError();
+        return Result;
       }
       public virtual object Create(string message)
       {
-        object b = new ERangeError(message);
-        return b;
+        object Result = new ERangeError(message);
+        return Result;
       }
       public virtual object Create(string message, Exception innerException)
       {
-        object b = new ERangeError(message, innerException);
-        return b;
+        object Result = new ERangeError(message, innerException);
+        return Result;
       }
       public MetaClass()
       {

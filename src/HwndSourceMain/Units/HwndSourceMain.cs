@@ -38,9 +38,9 @@ namespace HwndSourceMain.Units
         /// </summary>
         public static void GetXPSViewerHwnd([MarshalAs(UnmanagedType.LPStruct)] System.Guid IID, out IXpsViewer Viewer)
         {
-            System.Guid W = WPFUtil.Units.WPFUtil.GetInterfaceIID(typeof(IXpsViewer));
+            System.Guid ViewerIID = WPFUtil.Units.WPFUtil.GetInterfaceIID(typeof(IXpsViewer));
 
-            if (IID.Equals(W))
+            if (IID.Equals(ViewerIID))
             {
                 Viewer = new TXpsViewerHwnd();
 

@@ -21,8 +21,8 @@ namespace WPFUtil.Units
             // If X has no GuidAttribute this is null and reading Value throws
             // NullReferenceException, so X must declare a Guid.
             System.Attribute xAttribute = Attribute.GetCustomAttribute(X, typeof(GuidAttribute));
-            System.Guid R = new System.Guid(((GuidAttribute)xAttribute).Value);
-            return R;
+            System.Guid Result = new System.Guid(((GuidAttribute)xAttribute).Value);
+            return Result;
         }
 
         public static void Initialize()
