@@ -60,7 +60,7 @@ public partial class TCustomControlBar : TCustomControl
 	/// Returns true when any ancestor was changed, false when there is no parent or nothing
 	/// differs.
 	/// </summary>
-	private static bool PropagateToParents(ref TCustomControlBar.AlignControlsLocals b, TDockPos DockPos, TPoint Pos, int Width)
+	private static bool PropagateToParents(ref TCustomControlBar.AlignControlsLocals Locals, TDockPos DockPos, TPoint Pos, int Width)
 	{
 		bool Result;
 		if (DockPos.Parent != null)
@@ -74,7 +74,7 @@ public partial class TCustomControlBar : TCustomControl
 				do {
 					DockPos.TempPos.X = Pos.X;
 					DockPos.TempWidth = Width;
-					b.Redo = DockPos;
+					Locals.Redo = DockPos;
 					DockPos = DockPos.Parent;
 				} while (DockPos != null);
 				Result = true;
@@ -94,22 +94,15 @@ public partial class TCustomControlBar : TCustomControl
 		TControl TopControl;
 		bool LAdded;
 		LAdded = false;
+		int Last = List.Count - 1;
+		for (i = 0; i <= Last; i++)
 		{
-			i = 0;
-			int stop = List.Count - 1;
-			if (stop >= i)
+			TopControl = (TControl)List[i];
+			if (Control.Top < TopControl.Top || Control.Top == TopControl.Top && Control.Left < TopControl.Left)
 			{
-				stop++;
-				do {
-					TopControl = (TControl)List[i];
-					if (Control.Top < TopControl.Top || Control.Top == TopControl.Top && Control.Left < TopControl.Left)
-					{
-						List.Insert(i, Control);
-						LAdded = true;
-						break;
-					}
-					i = i + 1;
-				} while (i != stop);
+				List.Insert(i, Control);
+				LAdded = true;
+				break;
 			}
 		}
 		if (!LAdded)
@@ -167,23 +160,23 @@ public partial class TCustomControlBar : TCustomControl
 			EnableAlign();
 		}
 	}
-	private static void InsertDockPos(ref int[] SizeList, ref int[] IndexList, ref bool[] BreakList, TCustomControlBar Self, ref TCustomControlBar.DockControlLocals b)
+	private static void InsertDockPos(ref int[] SizeList, ref int[] IndexList, ref bool[] BreakList, TCustomControlBar Self, ref TCustomControlBar.DockControlLocals Locals)
 	{
 		TDockPos LInsPos;
 		int LRowSize;
 		// Inserting at the head always starts a new row, because nothing can precede it on a row.
-		if (b.InsPos == 0)
+		if (Locals.InsPos == 0)
 		{
-			b.DockBreak = true;
+			Locals.DockBreak = true;
 		}
 		// A break forced on the item now at the insert position is undone when the inserted band
 		// joins that row instead of opening a new one.
-		if (b.PrevIndex != b.InsPos || b.ChangedPriorBreak)
+		if (Locals.PrevIndex != Locals.InsPos || Locals.ChangedPriorBreak)
 		{
-			if (b.DockBreak && b.InsPos < Self.FItems.Count)
+			if (Locals.DockBreak && Locals.InsPos < Self.FItems.Count)
 			{
-				LInsPos = (TDockPos)Self.FItems[b.InsPos];
-				if (!b.NewLine && LInsPos.Break)
+				LInsPos = (TDockPos)Self.FItems[Locals.InsPos];
+				if (!Locals.NewLine && LInsPos.Break)
 				{
 					LInsPos.Break = false;
 					LInsPos.TempBreak = false;
@@ -196,22 +189,22 @@ public partial class TCustomControlBar : TCustomControl
 		}
 		else
 		{
-			LRowSize = b.NewControlRect.Bottom - b.NewControlRect.Top;
+			LRowSize = Locals.NewControlRect.Bottom - Locals.NewControlRect.Top;
 		}
-		LInsPos = ExtCtrls.CreateDockPos(b.AControl, b.DockBreak, b.IsVisible, b.NewControlRect.TopLeft, b.NewControlRect.Right - b.NewControlRect.Left, LRowSize, b.Parent, b.Insets, b.RowCount);
-		if (b.Parent != null)
+		LInsPos = ExtCtrls.CreateDockPos(Locals.AControl, Locals.DockBreak, Locals.IsVisible, Locals.NewControlRect.TopLeft, Locals.NewControlRect.Right - Locals.NewControlRect.Left, LRowSize, Locals.Parent, Locals.Insets, Locals.RowCount);
+		if (Locals.Parent != null)
 		{
-			b.Parent.SubItem = LInsPos;
+			Locals.Parent.SubItem = LInsPos;
 		}
-		Self.FItems.Insert(b.InsPos, LInsPos);
+		Self.FItems.Insert(Locals.InsPos, LInsPos);
 		// Multi-row bands are inserted one row at a time. Each extra row is a child item one
 		// RowSize lower, linked through SubItem. For example, RowCount 3 with RowSize 26 at Top 10
 		// gives rows at 10, 36 and 62.
-		if (b.RowCount > 1)
+		if (Locals.RowCount > 1)
 		{
-			b.RowCount = b.RowCount - 1;
-			b.NewControlRect.Top = b.NewControlRect.Top + (int)Self.RowSize;
-			Self.DockControl(b.AControl, b.NewControlRect, ref BreakList, ref IndexList, ref SizeList, LInsPos, false, b.Insets, b.PreferredSize, b.RowCount, false);
+			Locals.RowCount = Locals.RowCount - 1;
+			Locals.NewControlRect.Top = Locals.NewControlRect.Top + (int)Self.RowSize;
+			Self.DockControl(Locals.AControl, Locals.NewControlRect, ref BreakList, ref IndexList, ref SizeList, LInsPos, false, Locals.Insets, Locals.PreferredSize, Locals.RowCount, false);
 		}
 	}
 	internal void PictureChanged(object Sender)
@@ -232,16 +225,16 @@ public partial class TCustomControlBar : TCustomControl
 	{
 		FPicture.Assign(Value);
 	}
-	private static void DrawFrameGrabber(ref TCustomControlBar.PaintControlFrameLocals b)
+	private static void DrawFrameGrabber(ref TCustomControlBar.PaintControlFrameLocals Locals)
 	{
-		b.Canvas.Pen.Color = TColor.clBtnHighlight;
-		b.Canvas.MoveTo(b.R.Left + 2, b.R.Top);
-		b.Canvas.LineTo(b.R.Left, b.R.Top);
-		b.Canvas.LineTo(b.R.Left, b.R.Bottom + 1);
-		b.Canvas.Pen.Color = TColor.clBtnShadow;
-		b.Canvas.MoveTo(b.R.Right, b.R.Top);
-		b.Canvas.LineTo(b.R.Right, b.R.Bottom);
-		b.Canvas.LineTo(b.R.Left, b.R.Bottom);
+		Locals.Canvas.Pen.Color = TColor.clBtnHighlight;
+		Locals.Canvas.MoveTo(Locals.R.Left + 2, Locals.R.Top);
+		Locals.Canvas.LineTo(Locals.R.Left, Locals.R.Top);
+		Locals.Canvas.LineTo(Locals.R.Left, Locals.R.Bottom + 1);
+		Locals.Canvas.Pen.Color = TColor.clBtnShadow;
+		Locals.Canvas.MoveTo(Locals.R.Right, Locals.R.Top);
+		Locals.Canvas.LineTo(Locals.R.Right, Locals.R.Bottom);
+		Locals.Canvas.LineTo(Locals.R.Left, Locals.R.Bottom);
 	}
 	internal void SetRowSize(TRowSize Value)
 	{
@@ -267,25 +260,18 @@ public partial class TCustomControlBar : TCustomControl
 		TDockPos LDockPos;
 		int i;
 		FDockingControl = AControl;
+		int Last = FItems.Count - 1;
+		for (i = 0; i <= Last; i++)
 		{
-			i = 0;
-			int stop = FItems.Count - 1;
-			if (stop >= i)
+			LDockPos = (TDockPos)FItems[i];
+			if (object.Equals(LDockPos.Control, AControl))
 			{
-				stop++;
-				do {
-					LDockPos = (TDockPos)FItems[i];
-					if (object.Equals(LDockPos.Control, AControl))
-					{
-						if (LDockPos.Break && i < FItems.Count - 1)
-						{
-							((TDockPos)FItems[i + 1]).Break = true;
-						}
-						ExtCtrls.FreeDockPos(FItems, LDockPos);
-						break;
-					}
-					i = i + 1;
-				} while (i != stop);
+				if (LDockPos.Break && i < FItems.Count - 1)
+				{
+					((TDockPos)FItems[i + 1]).Break = true;
+				}
+				ExtCtrls.FreeDockPos(FItems, LDockPos);
+				break;
 			}
 		}
 	}
@@ -441,16 +427,9 @@ public partial class TCustomControlBar : TCustomControl
 	/// </summary>
 	private static void ClearItems(TCustomControlBar Self)
 	{
-		int i;
+		for (int i = Self.FItems.Count - 1; i >= 0; i--)
 		{
-			i = Self.FItems.Count - 1;
-			if (i >= 0)
-			{
-				do {
-					((TDockPos)Self.FItems[i]).Free();
-					i = i - 1;
-				} while (i != - 1);
-			}
+			((TDockPos)Self.FItems[i]).Free();
 		}
 		Self.FItems.Clear();
 		Self.FDragControl = null;
@@ -461,22 +440,13 @@ public partial class TCustomControlBar : TCustomControl
 	{
 		TDockPos Result;
 		TDockPos LDockPos;
-		int i;
+		for (int i = 0; i <= FItems.Count - 1; i++)
 		{
-			i = 0;
-			int stop = FItems.Count - 1;
-			if (stop >= i)
+			LDockPos = (TDockPos)FItems[i];
+			if (LDockPos.Parent == null && object.Equals(LDockPos.Control, AControl))
 			{
-				stop++;
-				do {
-					LDockPos = (TDockPos)FItems[i];
-					if (LDockPos.Parent == null && object.Equals(LDockPos.Control, AControl))
-					{
-						Result = (TDockPos)FItems[i];
-						return Result;
-					}
-					i = i + 1;
-				} while (i != stop);
+				Result = (TDockPos)FItems[i];
+				return Result;
 			}
 		}
 		Result = null;
@@ -485,10 +455,7 @@ public partial class TCustomControlBar : TCustomControl
 	[Elrevia.Delphi.MessageMethod(45084)]
 	public override void CMDesignHitTest(ref TWMMouse Message)
 	{
-		TWMMouse LMessage;
-		LMessage = Message;
-		// LMessage is a view of the same message record, so the result reaches the caller.
-		LMessage.Result = unchecked((IntPtr)((FDragControl != null || HitTest(Message.XPos, Message.YPos) != null) ? 1 : 0));
+		Message.Result = unchecked((IntPtr)((FDragControl != null || HitTest(Message.XPos, Message.YPos) != null) ? 1 : 0));
 	}
 	[Elrevia.Delphi.MessageMethod(48384)]
 	public override void CNKeyDown(ref TWMKey Message)
@@ -512,22 +479,14 @@ public partial class TCustomControlBar : TCustomControl
 	[Elrevia.Delphi.MessageMethod(45108)]
 	public override void CMInvalidate(ref TMessage Message)
 	{
-		int i;
 		// A zero WParam marks an invalidate of this control only, so children are invalidated too
 		// because they sit over the painted background.
 		if (object.Equals(Message.WParam, unchecked((IntPtr)0)))
 		{
+			int Last = ControlCount - 1;
+			for (int i = 0; i <= Last; i++)
 			{
-				i = 0;
-				int stop = ControlCount - 1;
-				if (stop >= i)
-				{
-					stop++;
-					do {
-						get_Controls(i).Invalidate();
-						i = i + 1;
-					} while (i != stop);
-				}
+				get_Controls(i).Invalidate();
 			}
 		}
 		base.CMInvalidate(ref Message);
@@ -552,31 +511,17 @@ public partial class TCustomControlBar : TCustomControl
 				FDrawing = true;
 				try
 				{
+					// Tiles the picture from the origin. Counts are divided down and then one
+					// more tile is drawn, so partial tiles reach the right and bottom edges.
+					// For example, a width of 250 with a 100-pixel picture draws tiles at 0,
+					// 100 and 200. A picture with zero width or height would divide by zero.
+					int LastX = (LRect.Right - LRect.Left) / Picture.Width;
+					for (x = 0; x <= LastX; x++)
 					{
-						x = 0;
-						// Tiles the picture from the origin. Counts are divided down and then one
-						// more tile is drawn, so partial tiles reach the right and bottom edges.
-						// For example, a width of 250 with a 100-pixel picture draws tiles at 0,
-						// 100 and 200. A picture with zero width or height would divide by zero.
-						int stop = (LRect.Right - LRect.Left) / Picture.Width;
-						if (stop >= x)
+						int LastY = (LRect.Bottom - LRect.Top) / Picture.Height;
+						for (y = 0; y <= LastY; y++)
 						{
-							stop++;
-							do {
-								{
-									y = 0;
-									int stop_M = (LRect.Bottom - LRect.Top) / Picture.Height;
-									if (stop_M >= y)
-									{
-										stop_M++;
-										do {
-											Canvas.Draw(x * Picture.Width, y * Picture.Height, Picture.Graphic);
-											y = y + 1;
-										} while (y != stop_M);
-									}
-								}
-								x = x + 1;
-							} while (x != stop);
+							Canvas.Draw(x * Picture.Width, y * Picture.Height, Picture.Graphic);
 						}
 					}
 				}
@@ -930,10 +875,10 @@ public partial class TCustomControlBar : TCustomControl
 				LDockPos.TempWidth = LDockPos.Control.Width + LDockPos.Insets.Left + LDockPos.Insets.Right;
 				if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0 && AutoDrag)
 				{
-					int LBounds = LDockPos.Control.Height;
+					int LHeight = LDockPos.Control.Height;
 					// Dragging more than one control height past any client edge turns the move
 					// into a drag-out. The rest of the move is then skipped.
-					if ((LDockPos.Pos.X < -(LBounds) || LDockPos.Pos.Y < -(LBounds) || LDockPos.Pos.X > ClientWidth + LBounds || LDockPos.Pos.Y > ClientHeight + LBounds) && DragControl(LDockPos.Control, X, Y, true))
+					if ((LDockPos.Pos.X < -LHeight || LDockPos.Pos.Y < -LHeight || LDockPos.Pos.X > ClientWidth + LHeight || LDockPos.Pos.Y > ClientHeight + LHeight) && DragControl(LDockPos.Control, X, Y, true))
 					{
 						return ;
 					}
@@ -1056,22 +1001,13 @@ public partial class TCustomControlBar : TCustomControl
 	}
 	public override void Dispose()
 	{
-		int i;
 		if (!Disposed_)
 		{
+			for (int i = 0; i <= FItems.Count - 1; i++)
 			{
-				i = 0;
-				int stop = FItems.Count - 1;
-				if (stop >= i)
+				if (FItems[i] != null)
 				{
-					stop++;
-					do {
-						if (FItems[i] != null)
-						{
-							((TDockPos)FItems[i]).Free();
-						}
-						i = i + 1;
-					} while (i != stop);
+					((TDockPos)FItems[i]).Free();
 				}
 			}
 			FItems.Free();
@@ -1089,35 +1025,26 @@ public partial class TCustomControlBar : TCustomControl
 	public virtual void StickControls()
 	{
 		TDockPos LDockPos;
-		int i;
+		for (int i = 0; i <= FItems.Count - 1; i++)
 		{
-			i = 0;
-			int stop = FItems.Count - 1;
-			if (stop >= i)
+			if (FItems[i] != null)
 			{
-				stop++;
-				do {
-					if (FItems[i] != null)
-					{
-						LDockPos = (TDockPos)FItems[i];
-						if (LDockPos.Parent != null)
-						{
-							// Child rows sit directly under their parent row. Top-level items take
-							// their control's position minus the insets, and the temporary break
-							// is committed.
-							LDockPos.Pos = new TPoint(LDockPos.Parent.Pos.X, LDockPos.Parent.Pos.Y + LDockPos.Parent.Height);
-						}
-						else
-						{
-							LDockPos.Pos = LDockPos.Control.BoundsRect.TopLeft;
-							LDockPos.Pos.X = LDockPos.Pos.X - LDockPos.Insets.Left;
-							LDockPos.Pos.Y = LDockPos.Pos.Y - LDockPos.Insets.Top;
-						}
-						LDockPos.Width = LDockPos.Control.Width + LDockPos.Insets.Left + LDockPos.Insets.Right;
-						LDockPos.Break = LDockPos.TempBreak;
-					}
-					i = i + 1;
-				} while (i != stop);
+				LDockPos = (TDockPos)FItems[i];
+				if (LDockPos.Parent != null)
+				{
+					// Child rows sit directly under their parent row. Top-level items take
+					// their control's position minus the insets, and the temporary break
+					// is committed.
+					LDockPos.Pos = new TPoint(LDockPos.Parent.Pos.X, LDockPos.Parent.Pos.Y + LDockPos.Parent.Height);
+				}
+				else
+				{
+					LDockPos.Pos = LDockPos.Control.BoundsRect.TopLeft;
+					LDockPos.Pos.X = LDockPos.Pos.X - LDockPos.Insets.Left;
+					LDockPos.Pos.Y = LDockPos.Pos.Y - LDockPos.Insets.Top;
+				}
+				LDockPos.Width = LDockPos.Control.Width + LDockPos.Insets.Left + LDockPos.Insets.Right;
+				LDockPos.Break = LDockPos.TempBreak;
 			}
 		}
 	}

@@ -86,7 +86,7 @@ namespace Elrevia.Vcl
         private static void ArrangeControl(TCustomGridPanel Self, TControl AControl, TRect CellRect, TAlignInfo AlignInfo)
         {
             TAnchors Anchors = new TAnchors();
-            int l, w, z;
+            int CellSize, ExplicitSize, FitSize;
             TRect R = new TRect();
 
             // An aligned control fills the cell through the inherited alignment code. The cell
@@ -108,10 +108,10 @@ namespace Elrevia.Vcl
                     R.Left = System.Math.Max(CellRect.Left, CellRect.Left + ((CellRect.Right - CellRect.Left) - AControl.Margins.ControlWidth) / 2);
                 // The width is the smaller of the cell width and the control's explicit width, so
                 // a control never grows past its cell.
-                l = CellRect.Right - CellRect.Left;
-                w = AControl.Margins.ExplicitWidth;
-                z = l < w ? l : w;
-                R.Right = R.Left + z;
+                CellSize = CellRect.Right - CellRect.Left;
+                ExplicitSize = AControl.Margins.ExplicitWidth;
+                FitSize = CellSize < ExplicitSize ? CellSize : ExplicitSize;
+                R.Right = R.Left + FitSize;
                 // The vertical placement follows the same rules, using akTop and akBottom.
                 Anchors = AControl.Anchors & (TAnchors.akTop | TAnchors.akBottom);
                 if (Anchors == TAnchors.akTop)
@@ -120,10 +120,10 @@ namespace Elrevia.Vcl
                     R.Top = System.Math.Max(CellRect.Top, CellRect.Bottom - AControl.Margins.ExplicitHeight);
                 else
                     R.Top = System.Math.Max(CellRect.Top, CellRect.Top + ((CellRect.Bottom - CellRect.Top) - AControl.Margins.ControlHeight) / 2);
-                l = CellRect.Bottom - CellRect.Top;
-                w = AControl.Margins.ExplicitHeight;
-                z = l < w ? l : w;
-                R.Bottom = R.Top + z;
+                CellSize = CellRect.Bottom - CellRect.Top;
+                ExplicitSize = AControl.Margins.ExplicitHeight;
+                FitSize = CellSize < ExplicitSize ? CellSize : ExplicitSize;
+                R.Bottom = R.Top + FitSize;
                 AControl.Margins.SetControlBounds(R, true);
             }
         }
@@ -415,9 +415,8 @@ namespace Elrevia.Vcl
             {
                 while (enumerator.MoveNext())
                 {
-                    TCollectionItem Item = enumerator.Current;
-                    TControlItem item = Item as TControlItem;
-                    (Item as TControlItem).InternalSetLocation(item.Column, item.Row, false, true);
+                    TControlItem Item = enumerator.Current as TControlItem;
+                    Item.InternalSetLocation(Item.Column, Item.Row, false, true);
                 }
             }
             finally
