@@ -79,7 +79,7 @@ namespace Elrevia.Vcl
             bool VerificationFlagChecked;
             try
             {
-                Result = CommCtrl.TaskDialogIndirect(ref Config, out Button, out RadioButton, out VerificationFlagChecked) == 0;
+                Result = CommCtrl.TaskDialogIndirect(ref Config, out Button, out RadioButton, out VerificationFlagChecked) == CommCtrl.S_OK;
             }
             finally
             {

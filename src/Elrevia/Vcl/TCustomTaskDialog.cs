@@ -85,7 +85,7 @@ namespace Elrevia.Vcl
         /// </summary>
         internal void SetButtons([In] TTaskDialogButtons Value)
         {
-            if (!object.Equals((object) Value, (object) this.FButtons))
+            if (!object.Equals(Value, this.FButtons))
             {
                 this.FButtons.Assign(Value);
             }
@@ -103,10 +103,10 @@ namespace Elrevia.Vcl
                 this.FExpandedText = Value;
                 if (this.FHandle != IntPtr.Zero)
                 {
-                    // 0x472 is TDM_UPDATE_ELEMENT_TEXT. wParam chooses the element: 0 content, 1
+                    // wParam chooses the element: 0 content, 1
                     // expanded information, 2 footer, 3 main instruction. Updating the text does
                     // not change the layout, so it is only sent while the dialog is open.
-                    Messages.SendTextMessage(this.FHandle, 0x472, (IntPtr) 1, this.FExpandedText);
+                    Messages.SendTextMessage(this.FHandle, CommCtrl.TDM_UPDATE_ELEMENT_TEXT, (IntPtr) 1, this.FExpandedText);
                 }
             }
         }
@@ -121,9 +121,9 @@ namespace Elrevia.Vcl
                     // The enum value is used directly as an index into CTaskDlgIcons. The order of
                     // TTaskDialogIcon must therefore match that table entry for entry.
                     IntPtr lParam = (IntPtr) Elrevia.Vcl.Units.Dialogs.CTaskDlgIcons[(int) this.FFooterIcon];
-                    // 0x474 is TDM_UPDATE_ICON. wParam 1 picks the footer icon and 0 picks the
+                    // wParam 1 picks the footer icon and 0 picks the
                     // main icon.
-                    Windows.SendMessage(this.FHandle, 0x474, (IntPtr) 1, lParam);
+                    Windows.SendMessage(this.FHandle, CommCtrl.TDM_UPDATE_ICON, (IntPtr) 1, lParam);
                 }
             }
         }
@@ -135,14 +135,14 @@ namespace Elrevia.Vcl
                 this.FFooterText = Value;
                 if (this.FHandle != IntPtr.Zero)
                 {
-                    Messages.SendTextMessage(this.FHandle, 0x472, (IntPtr) 2, this.FFooterText);
+                    Messages.SendTextMessage(this.FHandle, CommCtrl.TDM_UPDATE_ELEMENT_TEXT, (IntPtr) 2, this.FFooterText);
                 }
             }
         }
 
         /// <summary>
         /// Keeps the verification check box of an open dialog in line with
-        /// tfVerificationFlagChecked. 0x471 is TDM_CLICK_VERIFICATION. Its wParam of -1 (TRUE)
+        /// tfVerificationFlagChecked through TDM_CLICK_VERIFICATION. Its wParam of -1 (TRUE)
         /// ticks the box and 0 clears it, and lParam 0 leaves the focus where it is.
         /// </summary>
         internal void SetFlags([In] TTaskDialogFlags Value)
@@ -156,7 +156,7 @@ namespace Elrevia.Vcl
                 if (wasChecked != isChecked)
                 {
                     IntPtr wParam = Value.HasFlag(TTaskDialogFlags.tfVerificationFlagChecked) ? (IntPtr) (-1) : IntPtr.Zero;
-                    Windows.SendMessage(this.FHandle, 0x471, wParam, IntPtr.Zero);
+                    Windows.SendMessage(this.FHandle, CommCtrl.TDM_CLICK_VERIFICATION, wParam, IntPtr.Zero);
                 }
                 this.FFlags = Value;
             }
@@ -170,14 +170,14 @@ namespace Elrevia.Vcl
                 if (this.FHandle != IntPtr.Zero)
                 {
                     IntPtr lParam = (IntPtr) Elrevia.Vcl.Units.Dialogs.CTaskDlgIcons[(int) this.FMainIcon];
-                    Windows.SendMessage(this.FHandle, 0x474, IntPtr.Zero, lParam);
+                    Windows.SendMessage(this.FHandle, CommCtrl.TDM_UPDATE_ICON, IntPtr.Zero, lParam);
                 }
             }
         }
 
         internal void SetRadioButtons([In] TTaskDialogButtons Value)
         {
-            if (!object.Equals((object) Value, (object) this.FRadioButtons))
+            if (!object.Equals(Value, this.FRadioButtons))
             {
                 this.FRadioButtons.Assign(Value);
             }
@@ -190,7 +190,7 @@ namespace Elrevia.Vcl
                 this.FText = Value;
                 if (this.FHandle != IntPtr.Zero)
                 {
-                    Messages.SendTextMessage(this.FHandle, 0x472, IntPtr.Zero, this.FText);
+                    Messages.SendTextMessage(this.FHandle, CommCtrl.TDM_UPDATE_ELEMENT_TEXT, IntPtr.Zero, this.FText);
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace Elrevia.Vcl
                 this.FTitle = Value;
                 if (this.FHandle != IntPtr.Zero)
                 {
-                    Messages.SendTextMessage(this.FHandle, 0x472, (IntPtr) 3, this.FTitle);
+                    Messages.SendTextMessage(this.FHandle, CommCtrl.TDM_UPDATE_ELEMENT_TEXT, (IntPtr) 3, this.FTitle);
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace Elrevia.Vcl
         /// </summary>
         internal void SetCustomFooterIcon([In] TIcon Value)
         {
-            if (!object.Equals((object) Value, (object) this.FCustomFooterIcon))
+            if (!object.Equals(Value, this.FCustomFooterIcon))
             {
                 this.FCustomFooterIcon.Assign(Value);
             }
@@ -221,7 +221,7 @@ namespace Elrevia.Vcl
 
         internal void SetCustomMainIcon([In] TIcon Value)
         {
-            if (!object.Equals((object) Value, (object) this.FCustomMainIcon))
+            if (!object.Equals(Value, this.FCustomMainIcon))
             {
                 this.FCustomMainIcon.Assign(Value);
             }
@@ -360,7 +360,7 @@ namespace Elrevia.Vcl
             // every inner message is empty, the outer message is kept.
             string message = E.Message;
             Exception inner = E.GetBaseException();
-            while (!object.Equals((object) inner, (object) E))
+            while (!object.Equals(inner, E))
             {
                 E = inner;
                 if (!string.IsNullOrEmpty(E.Message))
@@ -425,15 +425,15 @@ namespace Elrevia.Vcl
             int result = 0;
             switch (msg)
             {
-                case 0:
+                case CommCtrl.TDN_CREATED:
                     this.DoOnDialogCreated();
                     break;
 
-                case 1:
+                case CommCtrl.TDN_NAVIGATED:
                     this.DoOnNavigated();
                     break;
 
-                case 2:
+                case CommCtrl.TDN_BUTTON_CLICKED:
                     // A click closes the dialog unless the handler clears canClose. Returning 1
                     // (S_FALSE) tells the dialog to stay open.
                     bool canClose = true;
@@ -444,13 +444,13 @@ namespace Elrevia.Vcl
                     }
                     break;
 
-                case 3:
+                case CommCtrl.TDN_HYPERLINK_CLICKED:
                     // For a hyperlink notification, lParam points to a zero-terminated UTF-16
                     // string holding the link's href.
                     this.DoOnHyperlinkClicked(Marshal.PtrToStringUni(lParam));
                     break;
 
-                case 4:
+                case CommCtrl.TDN_TIMER:
                     // For a timer tick, wParam is the number of milliseconds since the dialog was
                     // created or since the last reset. Returning 1 restarts that count from zero.
                     bool reset = false;
@@ -461,11 +461,11 @@ namespace Elrevia.Vcl
                     }
                     break;
 
-                case 5:
+                case CommCtrl.TDN_DESTROYED:
                     this.DoOnDialogDestroyed();
                     break;
 
-                case 6:
+                case CommCtrl.TDN_RADIO_BUTTON_CLICKED:
                     this.DoOnRadioButtonClicked((int) wParam.ToInt64());
                     break;
 
@@ -473,7 +473,7 @@ namespace Elrevia.Vcl
                 // send live updates only while FHandle is nonzero, so the button, radio and
                 // progress bar initialisation, and a handler that changes Text or icons, can reach
                 // the open window.
-                case 7:
+                case CommCtrl.TDN_DIALOG_CONSTRUCTED:
                     this.FHandle = hwnd;
                     this.FButtons.SetInitialState();
                     this.FRadioButtons.SetInitialState();
@@ -481,17 +481,17 @@ namespace Elrevia.Vcl
                     this.DoOnDialogContructed();
                     break;
 
-                case 8:
+                case CommCtrl.TDN_VERIFICATION_CLICKED:
                     // wParam is 1 when the verification check box has just been ticked and 0 when
                     // it has been cleared.
                     this.DoOnVerificationClicked(wParam == (IntPtr) 1);
                     break;
 
-                case 9:
+                case CommCtrl.TDN_HELP:
                     this.DoOnHelp();
                     break;
 
-                case 10:
+                case CommCtrl.TDN_EXPANDO_BUTTON_CLICKED:
                     // A nonzero wParam means the expanded area is now shown.
                     this.DoOnExpandButtonClicked(((int) wParam.ToInt64()) != 0);
                     break;

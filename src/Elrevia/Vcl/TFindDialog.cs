@@ -29,7 +29,7 @@ namespace Elrevia.Vcl
 			// Runs the unit's class constructor first so unit-level state exists before the
 			// message is registered.
 			RuntimeHelpers.RunClassConstructor(typeof(Elrevia.Vcl.Units.Dialogs).TypeHandle);
-			FFindMsg = Elrevia.Vcl.Units.Windows.RegisterWindowMessage("commdlg_FindReplace");
+			FFindMsg = Elrevia.Vcl.Units.Windows.RegisterWindowMessage(Elrevia.Vcl.Units.CommDlg.FINDMSGSTRING);
 		}
 		internal string GetFindText()
 		{
@@ -198,8 +198,7 @@ namespace Elrevia.Vcl
 				FindReplace.lStructSize = (uint)Marshal.SizeOf(typeof(tagFINDREPLACE));
 				FindReplace.hwndOwner = ParentWnd;
 				FindReplace.hInstance = Elrevia.Vcl.Units.WinUtils.HInstance();
-				// 0x100 is FR_ENABLEHOOK.
-				FindReplace.Flags = Elrevia.Vcl.Units.Dialogs.FindOptionsToFlags(FOptions) | 0x100U;
+				FindReplace.Flags = Elrevia.Vcl.Units.Dialogs.FindOptionsToFlags(FOptions) | Elrevia.Vcl.Units.CommDlg.FR_ENABLEHOOK;
 				FindReplace.lpstrFindWhat = AllocFindBuffer(FFindText, BufferSize);
 				FindReplace.wFindWhatLen = (ushort)BufferSize;
 				FindReplace.lpstrReplaceWith = AllocFindBuffer(FReplaceText, BufferSize);
@@ -250,14 +249,13 @@ namespace Elrevia.Vcl
 				FFindText = Marshal.PtrToStringAuto(FindReplace.lpstrFindWhat);
 				FReplaceText = Marshal.PtrToStringAuto(FindReplace.lpstrReplaceWith);
 				FOptions = Elrevia.Vcl.Units.Dialogs.FlagsToFindOptions(FindReplace.Flags);
-				// 0x8 FR_FINDNEXT, 0x10 FR_REPLACE, 0x20 FR_REPLACEALL, 0x40 FR_DIALOGTERM.
-				if ((FindReplace.Flags & 0x8U) != 0)
+				if ((FindReplace.Flags & Elrevia.Vcl.Units.CommDlg.FR_FINDNEXT) != 0)
 				{
 					Find();
-				} else if ((FindReplace.Flags & (0x10U | 0x20U)) != 0)
+				} else if ((FindReplace.Flags & (Elrevia.Vcl.Units.CommDlg.FR_REPLACE | Elrevia.Vcl.Units.CommDlg.FR_REPLACEALL)) != 0)
 				{
 					Replace();
-				} else if ((FindReplace.Flags & 0x40U) != 0)
+				} else if ((FindReplace.Flags & Elrevia.Vcl.Units.CommDlg.FR_DIALOGTERM) != 0)
 				{
 					UnhookOwner();
 				}
@@ -322,9 +320,9 @@ namespace Elrevia.Vcl
 						FObjectInstance = null;
 					}
 					GC.SuppressFinalize(FResources);
-					object _obj = FResources;
-					Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref _obj);
-					FResources = _obj as TFindDlgResources;
+					object Resources = FResources;
+					Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref Resources);
+					FResources = Resources as TFindDlgResources;
 				}
 				base.Dispose();
 				Disposed_ = true;
@@ -428,9 +426,9 @@ namespace Elrevia.Vcl
 						FResources.FFindReplacePtr = IntPtr.Zero;
 					}
 					GC.SuppressFinalize(FResources);
-					object _obj = FResources;
-					Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref _obj);
-					FResources = _obj as TFindDlgResources;
+					object Resources = FResources;
+					Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref Resources);
+					FResources = Resources as TFindDlgResources;
 					// Returns here so FOldWindowLong, now cleared, is never called again at the
 					// bottom.
 					return Result;

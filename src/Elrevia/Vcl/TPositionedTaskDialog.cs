@@ -32,13 +32,11 @@ namespace Elrevia.Vcl
 			TRect R;
 			IntPtr Monitor;
 			tagMONITORINFO Info = new tagMONITORINFO();
-			TPoint P;
-			P = Position;
-			X = P.X;
+			X = Position.X;
 			Y = Position.Y;
-			// Flag 2 picks the nearest monitor, so a parent window that is off-screen or zero
+			// The nearest monitor is picked, so a parent window that is off-screen or zero
 			// still yields a monitor.
-			Monitor = Elrevia.Vcl.Units.MultiMon.MonitorFromWindow(FParentWnd, 2);
+			Monitor = Elrevia.Vcl.Units.MultiMon.MonitorFromWindow(FParentWnd, Elrevia.Vcl.Units.MultiMon.MONITOR_DEFAULTTONEAREST);
 			Info.cbSize = (uint)Marshal.SizeOf(typeof(tagMONITORINFO));
 			if (Elrevia.Vcl.Units.MultiMon.GetMonitorInfo(Monitor, ref Info))
 			{
@@ -60,7 +58,6 @@ namespace Elrevia.Vcl
 		}
 		protected override void DoOnHelp()
 		{
-			Exception E;
 			string HelpFileName;
 			IHelpSystem HelpSystem;
 			if (HelpContext != 0)
@@ -86,8 +83,7 @@ namespace Elrevia.Vcl
 						// cleared afterwards, so help failures are shown rather than passed on to
 						// the caller.
 						Elrevia.Delphi.Units.System.CurrentException = Ex;
-						E = Ex;
-						ShowHelpException(E);
+						ShowHelpException(Ex);
 						Elrevia.Delphi.Units.System.CurrentException = null;
 					}
 				}

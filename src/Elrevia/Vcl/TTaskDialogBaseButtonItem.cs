@@ -51,7 +51,7 @@ namespace Elrevia.Vcl
         internal bool GetDefault()
         {
             bool Result;
-            Result = object.Equals((object) ((object) Collection as TTaskDialogButtons).DefaultButton, (object) this);
+            Result = object.Equals((Collection as TTaskDialogButtons).DefaultButton, this);
             return Result;
         }
         
@@ -69,9 +69,7 @@ namespace Elrevia.Vcl
             S = GetButtonText();
             if (FTextWStr != System.IntPtr.Zero)
             {
-                IntPtr OldText;
-                OldText = FTextWStr;
-                System.Runtime.InteropServices.Marshal.FreeCoTaskMem(OldText);
+                System.Runtime.InteropServices.Marshal.FreeCoTaskMem(FTextWStr);
             }
             FTextWStr = Elrevia.Vcl.Units.Dialogs.AllocCoTaskMemStr(S);
             Result = FTextWStr;
@@ -101,11 +99,11 @@ namespace Elrevia.Vcl
         {
             if (Value)
             {
-                ((object) Collection as TTaskDialogButtons).DefaultButton = this;
+                (Collection as TTaskDialogButtons).DefaultButton = this;
             }
-            else if (((object) Collection as TTaskDialogButtons).DefaultButton == this)
+            else if ((Collection as TTaskDialogButtons).DefaultButton == this)
             {
-                ((object) Collection as TTaskDialogButtons).DefaultButton = null;
+                (Collection as TTaskDialogButtons).DefaultButton = null;
             }
         }
         
@@ -126,7 +124,7 @@ namespace Elrevia.Vcl
         {
             if (THandleHelper.op_Inequality(FClient.Handle, 0L))
             {
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1126u, THandleHelper.op_Implicit((int) FModalResult), System.IntPtr.Zero);
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_CLICK_BUTTON, THandleHelper.op_Implicit((int) FModalResult), System.IntPtr.Zero);
             }
         }
         
@@ -138,7 +136,7 @@ namespace Elrevia.Vcl
         {
             if (THandleHelper.op_Inequality(FClient.Handle, 0L))
             {
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1135u, THandleHelper.op_Implicit((int) FModalResult), THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  (FEnabled != false ? 1 : 0))));
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_ENABLE_BUTTON, THandleHelper.op_Implicit((int) FModalResult), THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  (FEnabled != false ? 1 : 0))));
             }
         }
         
@@ -257,7 +255,7 @@ namespace Elrevia.Vcl
         public TTaskDialogBaseButtonItem(TCollection Collection) : base(Collection)
         {
             FCaption = "";
-            FClient = (object) Collection.Owner() as TCustomTaskDialog;
+            FClient = Collection.Owner() as TCustomTaskDialog;
             FEnabled = true;
             // Default result code is ID + 100, so item ID 0 gets 100 and ID 3 gets 103.
             FModalResult = ((TModalResult) (ID + 100));
@@ -272,9 +270,7 @@ namespace Elrevia.Vcl
             {
                 if (FTextWStr != System.IntPtr.Zero)
                 {
-                    IntPtr OldText;
-                    OldText = FTextWStr;
-                    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(OldText);
+                    System.Runtime.InteropServices.Marshal.FreeCoTaskMem(FTextWStr);
                 }
                 base.Dispose();
                 Disposed_ = true;

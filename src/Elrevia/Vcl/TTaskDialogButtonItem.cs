@@ -60,7 +60,7 @@ namespace Elrevia.Vcl
             if (THandleHelper.op_Inequality(Client.Handle, 0L))
             {
                 // The LongBool is built by negation, so true is sent as -1 and false as 0.
-                Elrevia.Vcl.Units.Windows.SendMessage(Client.Handle, 1139u, THandleHelper.op_Implicit((int) ModalResult), THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  (FElevationRequired != false ? 1 : 0))));
+                Elrevia.Vcl.Units.Windows.SendMessage(Client.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_BUTTON_ELEVATION_REQUIRED_STATE, THandleHelper.op_Implicit((int) ModalResult), THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  (FElevationRequired != false ? 1 : 0))));
             }
         }
         

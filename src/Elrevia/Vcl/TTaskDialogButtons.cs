@@ -45,7 +45,7 @@ namespace Elrevia.Vcl
         internal TTaskDialogBaseButtonItem GetItem(int Index)
         {
             TTaskDialogBaseButtonItem Result;
-            Result = (object) base.GetItem(Index) as TTaskDialogBaseButtonItem;
+            Result = base.GetItem(Index) as TTaskDialogBaseButtonItem;
             return Result;
         }
         
@@ -54,7 +54,7 @@ namespace Elrevia.Vcl
         /// </summary>
         internal void SetDefaultButton([System.Runtime.InteropServices.In] TTaskDialogBaseButtonItem Value)
         {
-            if (!object.Equals((object) Value, (object) FDefaultButton))
+            if (!object.Equals(Value, FDefaultButton))
             {
                 FDefaultButton = Value;
             }
@@ -121,7 +121,7 @@ namespace Elrevia.Vcl
         public TTaskDialogBaseButtonItem Add()
         {
             TTaskDialogBaseButtonItem Result;
-            Result = (object) base.Add() as TTaskDialogBaseButtonItem;
+            Result = base.Add() as TTaskDialogBaseButtonItem;
             return Result;
         }
         /// <summary>
@@ -132,23 +132,16 @@ namespace Elrevia.Vcl
         public IntPtr Buttons()
         {
             IntPtr Result;
-            int i;
             int Limit;
             // Max guards against a negative count when resizing.
             System.Array.Resize(ref FButtonList, System.Math.Max(0, Count));
-            i = 0;
             Limit = Count - 1;
-            if (i <= Limit)
+            for (int i = 0; i <= Limit; i++)
             {
-                Limit++;
-                do
-                {
-                    FButtonList[i].nButtonID = (int) (this[i].ModalResult);
-                    // Reading TextWStr reallocates each item's text, so pointers in any older
-                    // array are stale after this.
-                    FButtonList[i].pszButtonText = this[i].TextWStr;
-                    i++;
-                } while (i != Limit);
+                FButtonList[i].nButtonID = (int) (this[i].ModalResult);
+                // Reading TextWStr reallocates each item's text, so pointers in any older
+                // array are stale after this.
+                FButtonList[i].pszButtonText = this[i].TextWStr;
             }
             if (FButtonListPtr != System.IntPtr.Zero)
             {
@@ -181,7 +174,7 @@ namespace Elrevia.Vcl
                     break;
                 }
             }
-            } finally { System.IDisposable Disposable = (object) Enumerator as System.IDisposable; if (Disposable != null) Disposable.Dispose(); };
+            } finally { System.IDisposable Disposable = Enumerator as System.IDisposable; if (Disposable != null) Disposable.Dispose(); };
             return Result;
         }
         public TTaskDialogButtonsEnumerator GetEnumerator()
@@ -204,7 +197,7 @@ namespace Elrevia.Vcl
                 Button = Enumerator.Current;
                 Button.SetInitialState();
             }
-            } finally { System.IDisposable Disposable = (object) Enumerator as System.IDisposable; if (Disposable != null) Disposable.Dispose(); };
+            } finally { System.IDisposable Disposable = Enumerator as System.IDisposable; if (Disposable != null) Disposable.Dispose(); };
         }
     }
 }

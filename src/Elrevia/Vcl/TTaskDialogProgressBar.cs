@@ -7,7 +7,7 @@ namespace Elrevia.Vcl
 {
     /// <summary>
     /// Progress bar of the task dialog. Values are kept locally and forwarded to the open dialog;
-    /// the 1024 flag bit picks which settings are forwarded.
+    /// the marquee flag (tfShowMarqueeProgressBar) picks which settings are forwarded.
     /// </summary>
     [Elrevia.Delphi.TUnitName("Elrevia.Vcl.Dialogs")]
     public class TTaskDialogProgressBar : System.MarshalByRefObject, IPersistStream
@@ -45,7 +45,7 @@ namespace Elrevia.Vcl
         internal int      FPosition;
         internal TProgressBarState      FState;
         /// <summary>
-        /// Speed is forwarded only when the 1024 flag bit is set and a handle exists. Otherwise it
+        /// Speed is forwarded only when the marquee flag is set and a handle exists. Otherwise it
         /// is kept for Initialize.
         /// </summary>
         internal void SetMarqueeSpeed([System.Runtime.InteropServices.In] uint Value)
@@ -53,9 +53,9 @@ namespace Elrevia.Vcl
             if (Value != FMarqueeSpeed)
             {
                 FMarqueeSpeed = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && (((ushort) (FClient.Flags) & 1024) != 0))
+                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && (((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0))
                 {
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1131u, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-1)), THandleHelper.op_Implicit(FMarqueeSpeed));
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_MARQUEE, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-1)), THandleHelper.op_Implicit(FMarqueeSpeed));
                 }
             }
         }
@@ -74,11 +74,11 @@ namespace Elrevia.Vcl
                 if (Value < FMin)
                 {
                     throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
-                        ClassName((object) Elrevia.Delphi.Units.System.ClassRefOf(this) as TTaskDialogProgressBar.MetaClass)
+                        ClassName(Elrevia.Delphi.Units.System.ClassRefOf(this) as TTaskDialogProgressBar.MetaClass)
                     });
                 }
                 FMax = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & 1024) == 0)
+                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
                 {
                     // Both ends are truncated to 16 bits and packed as Min low, Max high. Example:
                     // Min 0, Max 100 gives 100 << 16 = 6553600. Values above 65535 wrap, so 70000
@@ -86,7 +86,7 @@ namespace Elrevia.Vcl
                     LowWord = (ushort) (FMin);
                     HighWord = (ushort) (FMax);
                     Range = THandleHelper.op_Implicit(LowWord | HighWord << 16);
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1129u, System.IntPtr.Zero, Range);
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_RANGE, System.IntPtr.Zero, Range);
                 }
             }
         }
@@ -106,18 +106,18 @@ namespace Elrevia.Vcl
                 if (Value > FMax)
                 {
                     throw EInvalidOperation.CreateFmt(Elrevia.Vcl.EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SPropertyOutOfRange"), new System.Object[] {
-                        ClassName((object) Elrevia.Delphi.Units.System.ClassRefOf(this) as TTaskDialogProgressBar.MetaClass)
+                        ClassName(Elrevia.Delphi.Units.System.ClassRefOf(this) as TTaskDialogProgressBar.MetaClass)
                     });
                 }
                 FMin = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & 1024) == 0)
+                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
                 {
                     // Packing matches SetMax; negative Min becomes its low 16 bits, so -1 is sent
                     // as 65535.
                     LowWord = (ushort) (FMin);
                     HighWord = (ushort) (FMax);
                     Range = THandleHelper.op_Implicit(LowWord | HighWord << 16);
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1129u, System.IntPtr.Zero, Range);
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_RANGE, System.IntPtr.Zero, Range);
                 }
             }
         }
@@ -138,9 +138,9 @@ namespace Elrevia.Vcl
                     });
                 }
                 FPosition = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & 1024) == 0)
+                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
                 {
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1130u, THandleHelper.op_Implicit(FPosition), System.IntPtr.Zero);
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_POS, THandleHelper.op_Implicit(FPosition), System.IntPtr.Zero);
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace Elrevia.Vcl
                 FState = Value;
                 if (THandleHelper.op_Inequality(FClient.Handle, 0L))
                 {
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1128u, THandleHelper.op_Implicit(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_STATE, THandleHelper.op_Implicit(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
                 }
             }
         }
@@ -312,14 +312,14 @@ namespace Elrevia.Vcl
         /// </summary>
         public void Initialize()
         {
-            // The first message carries whether the 1024 bit is set, as -1 or 0, before range or
+            // The first message carries whether the marquee flag is set, as -1 or 0, before range or
             // speed is sent.
-            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1127u, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  ((((ushort) (FClient.Flags) & 1024) != 0) != false ? 1 : 0))), System.IntPtr.Zero);
-            // With the bit set, only the speed is sent; otherwise range and then position, so the
+            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_MARQUEE_PROGRESS_BAR, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  ((((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0) != false ? 1 : 0))), System.IntPtr.Zero);
+            // With the flag set, only the speed is sent; otherwise range and then position, so the
             // position falls inside the new range.
-            if ((((ushort) (FClient.Flags) & 1024) != 0))
+            if ((((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0))
             {
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1131u, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-1)), THandleHelper.op_Implicit(FMarqueeSpeed));
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_MARQUEE, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-1)), THandleHelper.op_Implicit(FMarqueeSpeed));
             }
             else
             {
@@ -329,11 +329,11 @@ namespace Elrevia.Vcl
                 LowWord = (ushort) (FMin);
                 HighWord = (ushort) (FMax);
                 Range = THandleHelper.op_Implicit(LowWord | HighWord << 16);
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1129u, System.IntPtr.Zero, Range);
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1130u, THandleHelper.op_Implicit(FPosition), System.IntPtr.Zero);
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_RANGE, System.IntPtr.Zero, Range);
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_POS, THandleHelper.op_Implicit(FPosition), System.IntPtr.Zero);
             }
             // State goes last in both branches.
-            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, 1128u, THandleHelper.op_Implicit(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
+            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_STATE, THandleHelper.op_Implicit(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
         }
         public void Free()
         {
