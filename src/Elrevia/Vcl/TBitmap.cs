@@ -58,9 +58,9 @@ namespace Elrevia.Vcl
 			// table.
 			this.FImage.FDIB.dsBmih.biClrUsed = 0;
 			this.FImage.FDIB.dsBmih.biClrImportant = 0;
-			System.Object tempAux = this.FImage.FSaveStream;
-			Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref tempAux);
-			this.FImage.FSaveStream = tempAux as Elrevia.Vcl.TMemoryStream;
+			System.Object SaveStream = this.FImage.FSaveStream;
+			Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref SaveStream);
+			this.FImage.FSaveStream = SaveStream as Elrevia.Vcl.TMemoryStream;
 		}
 		
 		/// <summary>
@@ -92,8 +92,7 @@ namespace Elrevia.Vcl
 			}
 			catch (System.Exception E)
 			{
-				object tempAux = E;
-				Elrevia.Delphi.Units.System.CurrentException = tempAux;
+				Elrevia.Delphi.Units.System.CurrentException = E;
 				Elrevia.Vcl.Units.Graphics.InternalDeletePalette(NewPalette);
 				if (! Handle.Equals((System.IntPtr) (0)))
 				{
@@ -146,7 +145,7 @@ namespace Elrevia.Vcl
 			Elrevia.Vcl.TBitmapImage Image = this.FImage;
 			// A separate FHandle that differs from the DIB handle means a device bitmap. When
 			// there are no handles at all, biSize decides the type.
-			if (Image.FHandle.Equals((System.IntPtr) (0)) || (System.IntPtr) Image.FHandle == Image.FDIBHandle)
+			if (Image.FHandle.Equals((System.IntPtr) (0)) || Image.FHandle == Image.FDIBHandle)
 			{
 				if (Image.FDIBHandle.Equals((System.IntPtr) (0)))
 				{
@@ -203,11 +202,11 @@ namespace Elrevia.Vcl
 			TColor result = default(Elrevia.Vcl.TColor);
 			// The sentinel value means automatic mode. Monochrome images then take the fixed
 			// colour shown here, and others take the pixel at the bottom-left corner.
-			if (this.FTransparentColor.Equals((TColor) (536870912)))
+			if (this.FTransparentColor.Equals(TColor.clDefault))
 			{
 				if (this.Monochrome)
 				{
-					result = (TColor) (16777215);
+					result = TColor.clWhite;
 				}
 				else
 				{
@@ -264,7 +263,7 @@ namespace Elrevia.Vcl
 				this.FreeContext();
 				if (! Value.Equals((System.IntPtr) (0)))
 				{
-					Elrevia.Vcl.Units.Windows.GetObject(Value, System.Runtime.InteropServices.Marshal.SizeOf(((System.Object) DIB).GetType()), out DIB);
+					Elrevia.Vcl.Units.Windows.GetObject(Value, System.Runtime.InteropServices.Marshal.SizeOf(DIB.GetType()), out DIB);
 				}
 				System.IntPtr NewPalette = default(System.IntPtr);
 				// When this bitmap is the only user of its image, the palette is moved to the new
@@ -276,7 +275,7 @@ namespace Elrevia.Vcl
 				}
 				else
 				{
-					if ((System.IntPtr) Image.FPalette == Elrevia.Vcl.Units.Graphics.SystemPalette16.Handle)
+					if (Image.FPalette == Elrevia.Vcl.Units.Graphics.SystemPalette16.Handle)
 					{
 						NewPalette = Elrevia.Vcl.Units.Graphics.SystemPalette16.Handle;
 					}
@@ -291,8 +290,7 @@ namespace Elrevia.Vcl
 				}
 				catch (System.Exception E)
 				{
-					object tempAux = E;
-					Elrevia.Delphi.Units.System.CurrentException = tempAux;
+					Elrevia.Delphi.Units.System.CurrentException = E;
 					// If building the new image fails, only the palette that was handed over is
 					// deleted. The Value handle stays with the caller.
 					Elrevia.Vcl.Units.Graphics.InternalDeletePalette(NewPalette);
@@ -335,7 +333,7 @@ namespace Elrevia.Vcl
 						{
 							// The handle already is the DIB section, so there is nothing to
 							// convert.
-							if (Image.FDIBHandle.Equals((System.IntPtr) (0)) == false && (System.IntPtr) Image.FDIBHandle == Image.FHandle)
+							if (Image.FDIBHandle.Equals((System.IntPtr) (0)) == false && Image.FDIBHandle == Image.FHandle)
 							{
 								return;
 							}
@@ -364,7 +362,7 @@ namespace Elrevia.Vcl
 						{
 							// The target is already a separate DDB, so there is nothing to
 							// convert.
-							if (Image.FHandle.Equals((System.IntPtr) (0)) == false && (System.IntPtr) Image.FHandle != Image.FDIBHandle)
+							if (Image.FHandle.Equals((System.IntPtr) (0)) == false && Image.FHandle != Image.FDIBHandle)
 							{
 								return;
 							}
@@ -417,7 +415,7 @@ namespace Elrevia.Vcl
 		{
 			if (Value != this.FTransparentColor)
 			{
-				if (Value.Equals((TColor) (536870912)))
+				if (Value.Equals(TColor.clDefault))
 				{
 					this.FTransparentMode = Elrevia.Vcl.TTransparentMode.tmAuto;
 				}
@@ -444,7 +442,7 @@ namespace Elrevia.Vcl
 			{
 				if (Value == Elrevia.Vcl.TTransparentMode.tmAuto)
 				{
-					this.SetTransparentColor((TColor) (536870912));
+					this.SetTransparentColor(TColor.clDefault);
 				}
 				else
 				{
@@ -587,9 +585,9 @@ namespace Elrevia.Vcl
 			if (! System.Object.Equals(Value, Image.FImageFormat))
 			{
 				Image.FImageFormat = Value;
-				System.Object tempAux = this.FImage.FSaveStream;
-				Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref tempAux);
-				this.FImage.FSaveStream = tempAux as Elrevia.Vcl.TMemoryStream;
+				System.Object SaveStream = this.FImage.FSaveStream;
+				Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref SaveStream);
+				this.FImage.FSaveStream = SaveStream as Elrevia.Vcl.TMemoryStream;
 			}
 		}
 		
@@ -608,7 +606,6 @@ namespace Elrevia.Vcl
 			this.PaletteNeeded();
 			bool OldPal = false;
 			System.IntPtr APalette = System.IntPtr.Zero;
-			OldPal = false;
 			if (Image.FPalette.Equals((System.IntPtr) (0)) == false)
 			{
 				APalette = Elrevia.Vcl.Units.Windows.SelectPalette(ACanvas.FHandle, Image.FPalette, (LongBool) (-1));
@@ -622,10 +619,10 @@ namespace Elrevia.Vcl
 			bool StretchBltMode = ! (ScreenDepth > 8 || ScreenDepth >= (Image.FDIB.dsBm.bmBitsPixel * Image.FDIB.dsBm.bmPlanes));
 			if (StretchBltMode)
 			{
-				Elrevia.Vcl.TPoint p;
-				Elrevia.Vcl.Units.Windows.GetBrushOrgEx(ACanvas.FHandle, out p);
+				Elrevia.Vcl.TPoint BrushOrigin;
+				Elrevia.Vcl.Units.Windows.GetBrushOrgEx(ACanvas.FHandle, out BrushOrigin);
 				Elrevia.Vcl.Units.Windows.SetStretchBltMode(ACanvas.FHandle, 4);
-				Elrevia.Vcl.Units.Windows.SetBrushOrgEx(ACanvas.FHandle, p.X, p.Y, out p);
+				Elrevia.Vcl.Units.Windows.SetBrushOrgEx(ACanvas.FHandle, BrushOrigin.X, BrushOrigin.Y, out BrushOrigin);
 			}
 			else
 			{
@@ -644,27 +641,26 @@ namespace Elrevia.Vcl
 				this.Canvas.RequiredState(Elrevia.Vcl.TCanvasState.csHandleValid | Elrevia.Vcl.TCanvasState.csFontValid | Elrevia.Vcl.TCanvasState.csPenValid | Elrevia.Vcl.TCanvasState.csBrushValid);
 				if (this.Transparent)
 				{
-					System.IntPtr MemoryBitmap = default(System.IntPtr);
+					System.IntPtr MaskDC = System.IntPtr.Zero;
 					System.IntPtr OldBitmap = System.IntPtr.Zero;
-					MemoryBitmap = System.IntPtr.Zero;
 					try
 					{
-						MemoryBitmap = new System.IntPtr((int) (Elrevia.Vcl.Units.Graphics.GDICheck((int) (Elrevia.Vcl.Units.Windows.CreateCompatibleDC(System.IntPtr.Zero)))));
+						MaskDC = new System.IntPtr((int) (Elrevia.Vcl.Units.Graphics.GDICheck((int) (Elrevia.Vcl.Units.Windows.CreateCompatibleDC(System.IntPtr.Zero)))));
 						// The mask is selected into a temporary memory DC for
 						// TransparentStretchBlt. The finally block restores the old bitmap and
 						// deletes the DC even when drawing throws.
-						OldBitmap = Elrevia.Vcl.Units.Windows.SelectObject(MemoryBitmap, Image.FMaskHandle);
-						Elrevia.Vcl.Units.Graphics.TransparentStretchBlt(ACanvas.FHandle, Rect.Left, Rect.Top, Rect.Right - Rect.Left, Rect.Bottom - Rect.Top, Canvas.FHandle, 0, 0, Image.FDIB.dsBm.bmWidth, Image.FDIB.dsBm.bmHeight, MemoryBitmap, 0, 0);
+						OldBitmap = Elrevia.Vcl.Units.Windows.SelectObject(MaskDC, Image.FMaskHandle);
+						Elrevia.Vcl.Units.Graphics.TransparentStretchBlt(ACanvas.FHandle, Rect.Left, Rect.Top, Rect.Right - Rect.Left, Rect.Bottom - Rect.Top, Canvas.FHandle, 0, 0, Image.FDIB.dsBm.bmWidth, Image.FDIB.dsBm.bmHeight, MaskDC, 0, 0);
 					}
 					finally
 					{
 						if (! OldBitmap.Equals((System.IntPtr) (0)))
 						{
-							Elrevia.Vcl.Units.Windows.SelectObject(MemoryBitmap, OldBitmap);
+							Elrevia.Vcl.Units.Windows.SelectObject(MaskDC, OldBitmap);
 						}
-						if (! MemoryBitmap.Equals((System.IntPtr) (0)))
+						if (! MaskDC.Equals((System.IntPtr) (0)))
 						{
-							Elrevia.Vcl.Units.Windows.DeleteDC(MemoryBitmap);
+							Elrevia.Vcl.Units.Windows.DeleteDC(MaskDC);
 						}
 					}
 					
@@ -762,10 +758,9 @@ namespace Elrevia.Vcl
 				Elrevia.Vcl.TBitmapImage OldImage = this.FImage;
 				if (OldImage.FMaskHandle.Equals((System.IntPtr) (0)) == false)
 				{
-					Elrevia.Vcl.TBitmapImage Image = OldImage;
-					Elrevia.Vcl.Units.Graphics.DeselectBitmap(Image.FMaskHandle);
-					Elrevia.Vcl.Units.Windows.DeleteObject(Image.FMaskHandle);
-					Image.FMaskHandle = System.IntPtr.Zero;
+					Elrevia.Vcl.Units.Graphics.DeselectBitmap(OldImage.FMaskHandle);
+					Elrevia.Vcl.Units.Windows.DeleteObject(OldImage.FMaskHandle);
+					OldImage.FMaskHandle = System.IntPtr.Zero;
 				}
 				this.FreeContext();
 				this.HandleNeeded();
@@ -788,33 +783,31 @@ namespace Elrevia.Vcl
 			{
 				// The DIB section is deselected from the canvas DC before its colour table is
 				// read.
-				if ((System.IntPtr) Image.FHandle == Image.FDIBHandle)
+				if (Image.FHandle == Image.FDIBHandle)
 				{
 					Elrevia.Vcl.Units.Graphics.DeselectBitmap(Image.FDIBHandle);
 				}
-				Elrevia.Vcl.TBitmapImage TempImage = Image;
 				System.IntPtr DIBHandle = Image.FDIBHandle;
 				uint[] ColorTable = new uint[0];
 				// The colour count is 2 to the power biBitCount. For example, 8 bits gives 256
 				// entries.
-				TempImage.FPalette = Elrevia.Vcl.Units.Graphics.PaletteFromDIBColorTable(DIBHandle, ColorTable, 1 << Image.FDIB.dsBmih.biBitCount);
+				Image.FPalette = Elrevia.Vcl.Units.Graphics.PaletteFromDIBColorTable(DIBHandle, ColorTable, 1 << Image.FDIB.dsBmih.biBitCount);
 				if (! Image.FPalette.Equals((System.IntPtr) (0)))
 				{
 				}
 				else
 				{
 					System.IntPtr ScreenDC = new System.IntPtr((int) (Elrevia.Vcl.Units.Graphics.GDICheck((int) (Elrevia.Vcl.Units.Windows.GetDC(System.IntPtr.Zero)))));
-					Elrevia.Vcl.TBitmapImage HalftoneImage = Image;
 					// A halftone palette is used when the image was already halftoned or when the
 					// screen depth is below the image depth. If no palette comes out,
 					// IgnorePalette is set so that the work is not retried.
 					if (! Image.FHalftone && Elrevia.Vcl.Units.Windows.GetDeviceCaps(ScreenDC, 12) * Elrevia.Vcl.Units.Windows.GetDeviceCaps(ScreenDC, 14) >= ((Image.FDIB.dsBm.bmBitsPixel) * (Image.FDIB.dsBm.bmPlanes)))
 					{
-						HalftoneImage.FHalftone = false;
+						Image.FHalftone = false;
 					}
 					else
 					{
-						HalftoneImage.FHalftone = true;
+						Image.FHalftone = true;
 					}
 					if (Image.FHalftone)
 					{
@@ -869,8 +862,7 @@ namespace Elrevia.Vcl
 					}
 					catch (System.Exception E)
 					{
-						object tempAux = E;
-						Elrevia.Delphi.Units.System.CurrentException = tempAux;
+						Elrevia.Delphi.Units.System.CurrentException = E;
 						Elrevia.Vcl.Units.Windows.DeleteObject(Handle);
 						throw;
 					}
@@ -896,7 +888,7 @@ namespace Elrevia.Vcl
 		
 		public TBitmap() : base()
 		{
-			this.FTransparentColor = (TColor) (536870912);
+			this.FTransparentColor = TColor.clDefault;
 			this.FImage =  new Elrevia.Vcl.TBitmapImage();
 			// The new image starts with one reference, which belongs to this bitmap.
 			this.FImage.Reference();
@@ -977,14 +969,14 @@ namespace Elrevia.Vcl
 			Elrevia.Vcl.TMemoryStream Stream = new Elrevia.Vcl.TMemoryStream();
 			SaveToStream(Stream);
 			Stream.Size = Stream.Size;
-			tagDIBSECTION DIB = DIB = this.FImage.FDIB;
+			tagDIBSECTION DIB = this.FImage.FDIB;
 			DIB.UnshareBitfields();
 			// The bits pointer would dangle once the handles are freed, so it is cleared.
 			DIB.dsBm.bmBits = System.IntPtr.Zero;
 			this.FreeContext();
-			System.Object tempAux = this.FCanvas;
-			Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref tempAux);
-			FCanvas = tempAux as Elrevia.Vcl.TCanvas;
+			System.Object OldCanvas = this.FCanvas;
+			Elrevia.Vcl.Units.SysUtils.FreeAndNil(ref OldCanvas);
+			FCanvas = OldCanvas as Elrevia.Vcl.TCanvas;
 			NewImage(System.IntPtr.Zero, System.IntPtr.Zero, DIB, this.FImage.FImageFormat, Stream);
 		}
 		
@@ -1011,7 +1003,7 @@ namespace Elrevia.Vcl
 			{
 				// An unshared image with a separate DDB drops its DIB section. Failure to delete
 				// it raises a GDI error.
-				if (Image.FHandle.Equals((System.IntPtr) (0)) == false && (System.IntPtr) Image.FHandle != Image.FDIBHandle)
+				if (Image.FHandle.Equals((System.IntPtr) (0)) == false && Image.FHandle != Image.FDIBHandle)
 				{
 					if (! Image.FDIBHandle.Equals((System.IntPtr) (0)) && (int) Elrevia.Vcl.Units.Windows.DeleteObject(Image.FDIBHandle) == 0)
 					{
@@ -1048,7 +1040,7 @@ namespace Elrevia.Vcl
 				Elrevia.Vcl.Units.Graphics.InvalidGraphic(Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SUnknownClipboardFormat"));
 			}
 			this.FreeContext();
-			Elrevia.Vcl.Units.Windows.GetObject(AData, System.Runtime.InteropServices.Marshal.SizeOf(((System.Object) DIB).GetType()), out DIB);
+			Elrevia.Vcl.Units.Windows.GetObject(AData, System.Runtime.InteropServices.Marshal.SizeOf(DIB.GetType()), out DIB);
 			// A handle without bits cannot be read as a DIB, so biSize is cleared to copy the
 			// image as a DDB.
 			if (DIB.dsBm.bmBits == System.IntPtr.Zero)
@@ -1067,17 +1059,15 @@ namespace Elrevia.Vcl
 		
 		public void Mask(Elrevia.Vcl.TColor TransparentColor)
 		{
-			System.IntPtr Copy = default(System.IntPtr), Palette = default(System.IntPtr);
+			System.IntPtr Copy = System.IntPtr.Zero, Palette = System.IntPtr.Zero;
 			tagDIBSECTION DIB = default(tagDIBSECTION);
-			Copy = System.IntPtr.Zero;
-			Palette = System.IntPtr.Zero;
 			try
 			{
 				this.FreeContext();
 				this.HandleNeeded();
 				Copy = Elrevia.Vcl.Units.Graphics.CopyBitmapAsMask(this.FImage.FHandle, this.FImage.FPalette, (uint) (Elrevia.Vcl.Units.Graphics.ColorToRGB(TransparentColor)));
-				Elrevia.Vcl.Units.Windows.GetObject(Copy, System.Runtime.InteropServices.Marshal.SizeOf(((System.Object) DIB).GetType()), out DIB);
-				if ((System.IntPtr) this.FImage.FPalette == Elrevia.Vcl.Units.Graphics.SystemPalette16.Handle)
+				Elrevia.Vcl.Units.Windows.GetObject(Copy, System.Runtime.InteropServices.Marshal.SizeOf(DIB.GetType()), out DIB);
+				if (this.FImage.FPalette == Elrevia.Vcl.Units.Graphics.SystemPalette16.Handle)
 				{
 					Palette = this.FImage.FPalette;
 				}
@@ -1089,8 +1079,7 @@ namespace Elrevia.Vcl
 			}
 			catch (System.Exception E)
 			{
-				object tempAux = E;
-				Elrevia.Delphi.Units.System.CurrentException = tempAux;
+				Elrevia.Delphi.Units.System.CurrentException = E;
 				Elrevia.Vcl.Units.Graphics.InternalDeletePalette(Palette);
 				if (! Copy.Equals((System.IntPtr) (0)))
 				{
@@ -1113,7 +1102,7 @@ namespace Elrevia.Vcl
 			result = Image.FHandle;
 			// When FHandle is the DIB section, the DIB fields are cleared as well, so that the
 			// caller becomes the sole owner and nothing else frees or touches the bits.
-			if ((System.IntPtr) Image.FHandle == Image.FDIBHandle)
+			if (Image.FHandle == Image.FDIBHandle)
 			{
 				Image.FDIBHandle = System.IntPtr.Zero;
 				Image.FDIB.dsBm.bmBits = System.IntPtr.Zero;
@@ -1165,8 +1154,7 @@ namespace Elrevia.Vcl
 			}
 			catch (System.Exception E)
 			{
-				object tempAux = E;
-				Elrevia.Delphi.Units.System.CurrentException = tempAux;
+				Elrevia.Delphi.Units.System.CurrentException = E;
 				Elrevia.Vcl.Units.Windows.DeleteObject(Data);
 				throw;
 			}
@@ -1186,7 +1174,7 @@ namespace Elrevia.Vcl
 			if (Image.FDIB.dsBm.bmWidth != AWidth || Image.FDIB.dsBm.bmHeight != AHeight)
 			{
 				this.HandleNeeded();
-				tagDIBSECTION DIB = DIB = Image.FDIB;
+				tagDIBSECTION DIB = Image.FDIB;
 				DIB.UnshareBitfields();
 				DIB.dsBm.bmWidth = AWidth;
 				DIB.dsBm.bmHeight = AHeight;
@@ -1242,7 +1230,7 @@ namespace Elrevia.Vcl
 			// Loads a bitmap resource with fixed flags and no palette. The header is read back
 			// with GetObject.
 			System.IntPtr Handle = Elrevia.Vcl.Units.Windows.LoadImage(Instance, ResName, 0, 0, 0, 8256);
-			Elrevia.Vcl.Units.Windows.GetObject(Handle, System.Runtime.InteropServices.Marshal.SizeOf(((System.Object) DIB).GetType()), out DIB);
+			Elrevia.Vcl.Units.Windows.GetObject(Handle, System.Runtime.InteropServices.Marshal.SizeOf(DIB.GetType()), out DIB);
 			NewImage(Handle, System.IntPtr.Zero, DIB, null, null);
 			this.Changed(this);
 		}
@@ -1251,7 +1239,7 @@ namespace Elrevia.Vcl
 		{
 			tagDIBSECTION DIB = default(tagDIBSECTION);
 			System.IntPtr Handle = Elrevia.Vcl.Units.Windows.LoadImage(Instance, ResID, 0, 0, 0, 8256);
-			Elrevia.Vcl.Units.Windows.GetObject(Handle, System.Runtime.InteropServices.Marshal.SizeOf(((System.Object) DIB).GetType()), out DIB);
+			Elrevia.Vcl.Units.Windows.GetObject(Handle, System.Runtime.InteropServices.Marshal.SizeOf(DIB.GetType()), out DIB);
 			NewImage(Handle, System.IntPtr.Zero, DIB, null, null);
 			this.Changed(this);
 		}

@@ -96,21 +96,17 @@ namespace Elrevia.Vcl
 		/// </summary>
 		protected internal void SetHint([In] string Value)
 		{
-			int num = string.Compare(FHint, Value, false);
-			if (num != 0)
+			if (string.Compare(FHint, Value, false) != 0)
 			{
 				FHint = Value;
 				FData.szTip = Hint;
 				if (Hint?.Length > 0)
 				{
-					ref _NOTIFYICONDATA data = ref FData;
-					data.uFlags |= 4u;
+					FData.uFlags |= ShellAPI.NIF_TIP;
 				}
 				else
 				{
-					ref _NOTIFYICONDATA data = ref FData;
-					// 4294967291 is ~4, which clears only NIF_TIP.
-					data.uFlags &= 4294967291u;
+					FData.uFlags &= ~ShellAPI.NIF_TIP;
 				}
 				Refresh();
 			}
@@ -118,8 +114,7 @@ namespace Elrevia.Vcl
 
 		protected internal uint GetAnimateInterval()
 		{
-			uint interval = FTimer.Interval;
-			return (uint)interval;
+			return FTimer.Interval;
 		}
 
 		protected internal void SetAnimateInterval(uint Value)
@@ -156,8 +151,7 @@ namespace Elrevia.Vcl
 		/// </summary>
 		protected internal void SetBalloonHint([In] string Value)
 		{
-			int num = string.Compare(FBalloonHint, Value, false);
-			if (num != 0)
+			if (string.Compare(FBalloonHint, Value, false) != 0)
 			{
 				FBalloonHint = Value;
 				FData.szInfo = FBalloonHint;
@@ -181,8 +175,7 @@ namespace Elrevia.Vcl
 
 		protected internal void SetBalloonTitle([In] string Value)
 		{
-			int num = string.Compare(FBalloonTitle, Value, false);
-			if (num != 0)
+			if (string.Compare(FBalloonTitle, Value, false) != 0)
 			{
 				FBalloonTitle = Value;
 				FData.szInfoTitle = FBalloonTitle;
@@ -264,7 +257,7 @@ namespace Elrevia.Vcl
 		/// </summary>
 		protected internal void SetIconList(TImageList Value)
 		{
-			if (!object.Equals((object)FIconList, (object)Value))
+			if (!object.Equals(FIconList, Value))
 			{
 				FIconList = Value;
 				if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0)
@@ -310,16 +303,15 @@ namespace Elrevia.Vcl
 					// For the callback message, LParam carries the mouse or balloon message.
 					// Subtracting 512 (WM_MOUSEMOVE) maps move to 0, left down/up/double to 1–3,
 					// right to 4–6, and middle to 7–9.
-					switch ((int)((IntPtr)Message.LParam).ToInt64() - 512)
+					switch ((int)Message.LParam.ToInt64() - 512)
 					{
 						default:
 							// 1027 and 1028 are the balloon hide and timeout notifications. Either
 							// one clears NIF_INFO (16), so a later modify does not show the
 							// balloon again.
-							if ((uint)((int)((IntPtr)Message.LParam).ToInt64() - 1027) < 2u)
+							if ((uint)((int)Message.LParam.ToInt64() - 1027) < 2u)
 							{
-								ref _NOTIFYICONDATA data = ref FData;
-								data.uFlags &= 4294967279u;
+								FData.uFlags &= ~ShellAPI.NIF_INFO;
 							}
 							break;
 						case 0:
@@ -492,16 +484,15 @@ namespace Elrevia.Vcl
 			FData.uID = (uint)FData.Wnd.ToInt64();
 			FData.uTimeout = 3000u;
 			FData.hIcon = FCurrentIcon.Handle;
-			// 3 is NIF_MESSAGE | NIF_ICON: always send callbacks to uCallbackMessage and always
-			// show hIcon. NIF_TIP (4) is added only when there is tooltip text.
-			FData.uFlags = 3u;
+			// Always send callbacks to uCallbackMessage and always show hIcon. NIF_TIP is added
+			// only when there is tooltip text.
+			FData.uFlags = ShellAPI.NIF_MESSAGE | ShellAPI.NIF_ICON;
 			// 1025 is WM_USER + 1. WindowProc must handle this same value, or the mouse
 			// notifications are lost.
 			FData.uCallbackMessage = 1025u;
 			if (Forms.Application.Title?.Length > 0)
 			{
-				ref _NOTIFYICONDATA data = ref FData;
-				data.uFlags |= 4u;
+				FData.uFlags |= ShellAPI.NIF_TIP;
 			}
 			// While FVisible is still false, this only copies the icon handle into FData. Nothing
 			// is sent to the shell until Visible is set.
@@ -568,8 +559,7 @@ namespace Elrevia.Vcl
 		/// </summary>
 		virtual public void ShowBalloonHint()
 		{
-			ref _NOTIFYICONDATA data = ref FData;
-			data.uFlags |= 16u;
+			FData.uFlags |= ShellAPI.NIF_INFO;
 			// Only the low byte of the flags enum is passed as dwInfoFlags.
 			FData.dwInfoFlags = (byte)FBalloonFlags;
 			Refresh(1);
@@ -928,8 +918,7 @@ namespace Elrevia.Vcl
 		[SpecialName]
 		public string get_Name()
 		{
-			string name = GetName();
-			return name;
+			return GetName();
 		}
 
 		protected internal virtual void SetName([In][TComponentName] string NewName)
@@ -966,8 +955,7 @@ namespace Elrevia.Vcl
 			[return: Variant]
 			get
 			{
-				object tag = GetTag();
-				return tag;
+				return GetTag();
 			}
 			[param: Variant]
 			set
@@ -1013,8 +1001,7 @@ namespace Elrevia.Vcl
 
 		Component IVclComponent.GetChildOwner()
 		{
-			Component childOwner = GetChildOwner();
-			return childOwner;
+			return GetChildOwner();
 		}
 
 		protected internal virtual Component GetChildParent()
@@ -1024,8 +1011,7 @@ namespace Elrevia.Vcl
 
 		Component IVclComponent.GetChildParent()
 		{
-			Component childParent = GetChildParent();
-			return childParent;
+			return GetChildParent();
 		}
 
 		protected internal virtual System.MarshalByRefObject GetOwner()
@@ -1035,8 +1021,7 @@ namespace Elrevia.Vcl
 
 		System.MarshalByRefObject IPersistStream.GetOwner()
 		{
-			System.MarshalByRefObject owner = GetOwner();
-			return owner;
+			return GetOwner();
 		}
 
 		protected internal TComponentSite GetSiteObject()
@@ -1369,20 +1354,20 @@ namespace Elrevia.Vcl
 		/// </summary>
 		private static TShiftState GetShiftState()
 		{
-			TShiftState tShiftState = (TShiftState)0;
+			TShiftState Result = (TShiftState)0;
 			if (Windows.GetKeyState(16) < 0)
 			{
-				tShiftState |= TShiftState.ssShift;
+				Result |= TShiftState.ssShift;
 			}
 			if (Windows.GetKeyState(17) < 0)
 			{
-				tShiftState |= TShiftState.ssCtrl;
+				Result |= TShiftState.ssCtrl;
 			}
 			if (Windows.GetKeyState(18) < 0)
 			{
-				tShiftState |= TShiftState.ssAlt;
+				Result |= TShiftState.ssAlt;
 			}
-			return tShiftState;
+			return Result;
 		}
 	}
 }
