@@ -793,8 +793,8 @@ namespace Elrevia.Vcl
 				{
 					// If the showing change fails, FShowing is set back so a later call tries
 					// again instead of believing the change already happened.
-					object TempObject = E is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) E).WrappedException : E;
-					Elrevia.Delphi.Units.System.CurrentException = TempObject;
+					object LException = E is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) E).WrappedException : E;
+					Elrevia.Delphi.Units.System.CurrentException = LException;
 					FShowing = ! LShowing;
 					throw;
 				}
@@ -820,7 +820,7 @@ namespace Elrevia.Vcl
 		/// </summary>
 		internal bool IsMenuKey(ref TWMKey Message)
 		{
-			if (((ushort) TComponentHelper.get_ComponentState(this) & 16) == 0)
+			if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0)
 			{
 				TWinControl LParent;
 				for(LParent = this; LParent != default(TWinControl); LParent = LParent.Parent)
@@ -975,7 +975,7 @@ namespace Elrevia.Vcl
 				else
 					LTheme.DrawParentBackground(Handle, Message.DC, System.IntPtr.Zero, false);
 			}
-			else if (! (FDoubleBuffered) || (System.IntPtr) Message.OriginalMessage.WParam == Message.OriginalMessage.LParam)
+			else if (! (FDoubleBuffered) || Message.OriginalMessage.WParam == Message.OriginalMessage.LParam)
 			{
 				TRect LRect = ClientRect;
 				Elrevia.Vcl.Units.Windows.FillRect(Message.DC, ref LRect, FBrush.Handle);
@@ -1064,12 +1064,12 @@ namespace Elrevia.Vcl
 		public virtual void WMSetCursor(ref TWMSetCursor Message)
 		{
 			TCursor Cursor;
-			if ((System.IntPtr) Message.CursorWnd == WindowHandle)
+			if (Message.CursorWnd == WindowHandle)
 			{
 				switch(Message.HitTest)
 				{
 				case -2:
-					if (Message.MouseMsg == 513 && Elrevia.Vcl.Units.Forms.Application.Handle != System.IntPtr.Zero && (System.IntPtr) Elrevia.Vcl.Units.Windows.GetForegroundWindow() != Elrevia.Vcl.Units.Windows.GetLastActivePopup(Elrevia.Vcl.Units.Forms.Application.Handle))
+					if (Message.MouseMsg == Elrevia.Vcl.Units.Messages.WM_LBUTTONDOWN && Elrevia.Vcl.Units.Forms.Application.Handle != System.IntPtr.Zero && Elrevia.Vcl.Units.Windows.GetForegroundWindow() != Elrevia.Vcl.Units.Windows.GetLastActivePopup(Elrevia.Vcl.Units.Forms.Application.Handle))
 						Elrevia.Vcl.Units.Forms.Application.BringToFront();
 					break;
 				case 1:
@@ -1081,14 +1081,14 @@ namespace Elrevia.Vcl
 						TControl LControl = ControlAtPos(ScreenToClient(LP), false, false, false);
 						if (LControl != default(TControl))
 						{
-							if (((ushort) TComponentHelper.get_ComponentState(LControl) & 16) != 0)
+							if ((TComponentHelper.get_ComponentState(LControl) & TComponentState.csDesigning) != 0)
 								Cursor = (TCursor) (-2);
 							else
 								Cursor = LControl.FCursor;
 						}
 						if ((short) Cursor == 0)
 						{
-							if (((ushort) TComponentHelper.get_ComponentState(this) & 16) != 0)
+							if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0)
 								Cursor = (TCursor) (-2);
 							else
 								Cursor = FCursor;
@@ -1269,7 +1269,7 @@ namespace Elrevia.Vcl
 			object LMessage = Message;
 			DefaultHandler(ref LMessage);
 			Message = LMessage as TWMNoParams;
-			Elrevia.Vcl.Units.Controls.ControlHash[(object) WindowHandle] = (object) null;
+			Elrevia.Vcl.Units.Controls.ControlHash[WindowHandle] = null;
 			WindowHandle = System.IntPtr.Zero;
 			FShowing = false;
 		}
@@ -1277,7 +1277,7 @@ namespace Elrevia.Vcl
 		[Elrevia.Delphi.MessageMethod(132)]
 		public virtual void WMNCHitTest(ref TWMPosition Message)
 		{
-			if (((ushort) TComponentHelper.get_ComponentState(this) & 16) != 0 && FParent != default(TWinControl))
+			if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 && FParent != default(TWinControl))
 				Message.Result = (System.IntPtr) 1;
 			else
 			{
@@ -1694,7 +1694,7 @@ namespace Elrevia.Vcl
 			UpdateUIState(Message.CharCode);
 			if (IsMenuKey(ref Message))
 				return;
-			if (((ushort) TComponentHelper.get_ComponentState(this) & 16) == 0)
+			if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0)
 			{
 				if (Perform(45102u, (System.IntPtr) Message.CharCode, Handle) != System.IntPtr.Zero)
 					return;
@@ -1723,7 +1723,7 @@ namespace Elrevia.Vcl
 		[Elrevia.Delphi.MessageMethod(48385)]
 		public virtual void CNKeyUp(ref TWMKey Message)
 		{
-			if (((ushort) TComponentHelper.get_ComponentState(this) & 16) == 0)
+			if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0)
 			{
 				switch(Message.CharCode)
 				{
@@ -1737,7 +1737,7 @@ namespace Elrevia.Vcl
 		[Elrevia.Delphi.MessageMethod(48386)]
 		public virtual void CNChar(ref TWMKey Message)
 		{
-			if (((ushort) TComponentHelper.get_ComponentState(this) & 16) == 0)
+			if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0)
 			{
 				Message.Result = (System.IntPtr) 1;
 				// A char goes to the form as a dialog char only when the control's dialog-code
@@ -1753,7 +1753,7 @@ namespace Elrevia.Vcl
 			Message.Result = (System.IntPtr) 1;
 			if (! (IsMenuKey(ref Message)))
 			{
-				if (((ushort) TComponentHelper.get_ComponentState(this) & 16) != 0 || Perform(45102u, (System.IntPtr) Message.CharCode, Handle) == System.IntPtr.Zero && Elrevia.Vcl.Units.Forms.GetParentForm(this, true).Perform(45061u, (System.IntPtr) Message.CharCode, Message.KeyData) == System.IntPtr.Zero)
+				if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 || Perform(45102u, (System.IntPtr) Message.CharCode, Handle) == System.IntPtr.Zero && Elrevia.Vcl.Units.Forms.GetParentForm(this, true).Perform(45061u, (System.IntPtr) Message.CharCode, Message.KeyData) == System.IntPtr.Zero)
 					Message.Result = System.IntPtr.Zero;
 			}
 		}
@@ -1761,7 +1761,7 @@ namespace Elrevia.Vcl
 		[Elrevia.Delphi.MessageMethod(48390)]
 		public virtual void CNSysChar(ref TWMKey Message)
 		{
-			if (((ushort) TComponentHelper.get_ComponentState(this) & 16) == 0 && Message.CharCode != 32)
+			if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0 && Message.CharCode != 32)
 				Message.Result = Elrevia.Vcl.Units.Forms.GetParentForm(this, true).Perform(45062u, (System.IntPtr) Message.CharCode, Message.KeyData);
 		}
 
@@ -1929,11 +1929,11 @@ namespace Elrevia.Vcl
 				Result = (int) (long) Perform(14u, System.IntPtr.Zero, System.IntPtr.Zero);
 			else
 			{
-				string s = FText;
-				if (s == default(string))
+				string LText = FText;
+				if (LText == default(string))
 					Result = 0;
 				else
-					Result = s.Length;
+					Result = LText.Length;
 			}
 			return Result;
 		}
@@ -1983,8 +1983,8 @@ namespace Elrevia.Vcl
 		protected internal override void AssignTo(System.MarshalByRefObject Dest)
 		{
 			base.AssignTo(Dest);
-			if ((object) Dest is TCustomAction)
-				((object) Dest as TCustomAction).HelpContext = HelpContext;
+			if (Dest is TCustomAction)
+				(Dest as TCustomAction).HelpContext = HelpContext;
 		}
 
 		protected internal virtual void AdjustClientRect(ref TRect Rect)
@@ -2262,7 +2262,7 @@ namespace Elrevia.Vcl
 			Params.WindowClass.hInstance = Elrevia.Vcl.Units.WinUtils.HInstance();
 			Params.WindowClass.hIcon = System.IntPtr.Zero;
 			Params.WndProc = Elrevia.Vcl.Units.Controls.WindowProcDelegate;
-			Params.WinClassName = TControl.ClassName((object) Elrevia.Delphi.Units.System.ClassRefOf(this) as TWinControl.MetaClass);
+			Params.WinClassName = TControl.ClassName(Elrevia.Delphi.Units.System.ClassRefOf(this) as TWinControl.MetaClass);
 		}
 		void IWinControl.CreateParams(ref TCreateParams Params)
 		{
@@ -2288,14 +2288,14 @@ namespace Elrevia.Vcl
 			CreateParams(ref LParams);
 			// The application domain's hash code is added to the class name, so each domain
 			// registers its own class. For example, a class name of X becomes "X.12345".
-			LParams.WinClassName = Elrevia.Vcl.Units.SysUtils.Format("%s.%d", new object[] { LParams.WinClassName, (object) System.AppDomain.CurrentDomain.GetHashCode() });
+			LParams.WinClassName = Elrevia.Vcl.Units.SysUtils.Format("%s.%d", new object[] { LParams.WinClassName, System.AppDomain.CurrentDomain.GetHashCode() });
 			// A window with this style bit has no parent handle yet. An owner in that component
 			// state lends its handle; otherwise creation is refused with an exception.
 			if (LParams.WndParent == System.IntPtr.Zero && ((LParams.Style & 1073741824u) != 0u))
 			{
 				System.ComponentModel.Component LOwner = TComponentHelper.get_Owner(this);
-				if (LOwner != null && ((ushort) TComponentHelper.get_ComponentState(LOwner) & 2) != 0 && (object) LOwner is TWinControl)
-					LParams.WndParent = ((object) LOwner as TWinControl).Handle;
+				if (LOwner != null && (TComponentHelper.get_ComponentState(LOwner) & TComponentState.csReading) != 0 && LOwner is TWinControl)
+					LParams.WndParent = (LOwner as TWinControl).Handle;
 				else
 					throw EInvalidOperation.CreateFmt(EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Elrevia.Vcl.Units.Consts), "Elrevia.Vcl.Consts:SParentRequired"), new object[] { Name });
 			}
@@ -2377,7 +2377,7 @@ namespace Elrevia.Vcl
 				}
 				ChildDestroyState LState = new ChildDestroyState();
 				LState.FParent = WindowHandle;
-				Elrevia.Vcl.Units.Windows.EnumChildWindows(WindowHandle, new TFNWndEnumProc(LState.DestroyChildWindow), (System.IntPtr) ((((ushort) ControlState & 8192) != 0) ? 1 : 0));
+				Elrevia.Vcl.Units.Windows.EnumChildWindows(WindowHandle, new TFNWndEnumProc(LState.DestroyChildWindow), (System.IntPtr) (((ControlState & TControlState.csRecreating) != 0) ? 1 : 0));
 				DestroyWnd();
 			}
 		}
@@ -2771,7 +2771,7 @@ namespace Elrevia.Vcl
 			TControl LControl;
 			bool Result;
 			TPoint LPos;
-			if ((System.IntPtr) Elrevia.Vcl.Units.Windows.GetCapture() == Handle)
+			if (Elrevia.Vcl.Units.Windows.GetCapture() == Handle)
 			{
 				if (Elrevia.Vcl.Units.Controls.CaptureControl != default(TControl) && object.Equals(Elrevia.Vcl.Units.Controls.CaptureControl.Parent, this))
 					LControl = Elrevia.Vcl.Units.Controls.CaptureControl;
@@ -2898,8 +2898,8 @@ namespace Elrevia.Vcl
 			}
 			catch (System.Exception E)
 			{
-				object TempObject = E is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) E).WrappedException : E;
-				Elrevia.Delphi.Units.System.CurrentException = TempObject;
+				object LException = E is System.Runtime.CompilerServices.RuntimeWrappedException ? ((System.Runtime.CompilerServices.RuntimeWrappedException) E).WrappedException : E;
+				Elrevia.Delphi.Units.System.CurrentException = LException;
 				Elrevia.Vcl.Units.Forms.Application.HandleException(this);
 				Elrevia.Delphi.Units.System.CurrentException = null;
 			}
@@ -2914,8 +2914,7 @@ namespace Elrevia.Vcl
 
 		protected internal void NotifyControls(ushort Msg)
 		{
-			TMessage Mess = new TMessage((uint) Msg, System.IntPtr.Zero, System.IntPtr.Zero);
-			object LMessage = Mess;
+			object LMessage = new TMessage((uint) Msg, System.IntPtr.Zero, System.IntPtr.Zero);
 			Broadcast(ref LMessage);
 		}
 
@@ -3036,7 +3035,7 @@ namespace Elrevia.Vcl
 
 		protected internal virtual void ReloadDockedControl([System.Runtime.InteropServices.In] string AControlName, ref TControl AControl)
 		{
-			AControl = (TControl) (object) TComponentHelper.FindComponent(TComponentHelper.get_Owner(this), AControlName);
+			AControl = (TControl) TComponentHelper.FindComponent(TComponentHelper.get_Owner(this), AControlName);
 		}
 
 		protected internal void ResetIme()
@@ -3045,8 +3044,7 @@ namespace Elrevia.Vcl
 			{
 				if (Elrevia.Delphi.Units.System.CompareStrings(FImeName, "") != 0)
 				{
-					int LRet = Elrevia.Vcl.Units.SysUtils.WideCompareText(FImeName, Elrevia.Vcl.Units.Forms.Screen.DefaultIme);
-					if (LRet != 0)
+					if (Elrevia.Vcl.Units.SysUtils.WideCompareText(FImeName, Elrevia.Vcl.Units.Forms.Screen.DefaultIme) != 0)
 						Elrevia.Vcl.Units.Windows.ActivateKeyboardLayout(Elrevia.Vcl.Units.Forms.Screen.DefaultKbLayout, 1u);
 				}
 				if ((byte) FImeMode == 0)
@@ -3108,10 +3106,10 @@ namespace Elrevia.Vcl
 
 		protected internal override void SetChildOrder(System.ComponentModel.Component Child, int Order)
 		{
-			if ((object) Child is TWinControl)
-				((object) Child as TWinControl).SetZOrderPosition(Order);
-			else if ((object) Child is TControl)
-				((object) Child as TControl).SetZOrderPosition(Order);
+			if (Child is TWinControl)
+				(Child as TWinControl).SetZOrderPosition(Order);
+			else if (Child is TControl)
+				(Child as TControl).SetZOrderPosition(Order);
 		}
 
 		/// <summary>
@@ -3124,8 +3122,7 @@ namespace Elrevia.Vcl
 			{
 				if (Elrevia.Delphi.Units.System.CompareStrings(FImeName, "") != 0)
 				{
-					int LRet = Elrevia.Vcl.Units.SysUtils.WideCompareText(FImeName, Elrevia.Vcl.Units.Forms.Screen.DefaultIme);
-					if (LRet != 0 && Elrevia.Vcl.Units.Forms.Screen.Imes.Count != 0)
+					if (Elrevia.Vcl.Units.SysUtils.WideCompareText(FImeName, Elrevia.Vcl.Units.Forms.Screen.DefaultIme) != 0 && Elrevia.Vcl.Units.Forms.Screen.Imes.Count != 0)
 					{
 						System.IntPtr LKbLayout = Elrevia.Vcl.Units.Forms.Screen.DefaultKbLayout;
 						if ((byte) FImeMode != 0)
@@ -3170,8 +3167,8 @@ namespace Elrevia.Vcl
 		/// </summary>
 		protected internal override void SetParent(TWinControl AParent)
 		{
-			bool LFlag = HandleAllocated() && ((ControlState & TControlState.csRecreating) == 0);
-			if (LFlag)
+			bool LMarkRecreating = HandleAllocated() && ((ControlState & TControlState.csRecreating) == 0);
+			if (LMarkRecreating)
 				UpdateRecreatingFlag(true);
 			try
 			{
@@ -3179,7 +3176,7 @@ namespace Elrevia.Vcl
 			}
 			finally
 			{
-				if (LFlag)
+				if (LMarkRecreating)
 					UpdateRecreatingFlag(false);
 			}
 		}
@@ -3319,15 +3316,15 @@ namespace Elrevia.Vcl
 				LForm = Elrevia.Vcl.Units.Forms.GetParentForm(this, true);
 				// The form may refuse the focus change. The message is then dropped so the window
 				// does not take focus behind the form's back.
-				if (LForm != default(TCustomForm) && ((((ushort) TComponentHelper.get_ComponentState(LForm) & 16) == 0 || LForm.Parent == default(TWinControl)) && !(LForm.SetFocusedControl(this))))
+				if (LForm != default(TCustomForm) && (((TComponentHelper.get_ComponentState(LForm) & TComponentState.csDesigning) == 0 || LForm.Parent == default(TWinControl)) && !(LForm.SetFocusedControl(this))))
 					return;
 				break;
 			case 8:
-				if (((ushort) ControlState & 32) != 0)
+				if ((ControlState & TControlState.csFocusing) != 0)
 					return;
 				break;
 			case 31:
-				if ((System.IntPtr) Elrevia.Vcl.Units.Windows.GetCapture() == Handle && Elrevia.Vcl.Units.Controls.CaptureControl != default(TControl) && object.Equals(Elrevia.Vcl.Units.Controls.CaptureControl.Parent, this))
+				if (Elrevia.Vcl.Units.Windows.GetCapture() == Handle && Elrevia.Vcl.Units.Controls.CaptureControl != default(TControl) && object.Equals(Elrevia.Vcl.Units.Controls.CaptureControl.Parent, this))
 					Elrevia.Vcl.Units.Controls.CaptureControl.Perform(31u, System.IntPtr.Zero, System.IntPtr.Zero);
 				break;
 			case 33:
@@ -3381,7 +3378,7 @@ namespace Elrevia.Vcl
 				}
 				return;
 			case 45134:
-				if (((ushort) TComponentHelper.get_ComponentState(this) & 16) != 0 && Elrevia.Vcl.Units.Themes.ThemeServices().ThemesAvailable)
+				if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 && Elrevia.Vcl.Units.Themes.ThemeServices().ThemesAvailable)
 				{
 					Elrevia.Vcl.Units.UxTheme.SetWindowTheme(Handle, " ", " ");
 					Elrevia.Vcl.Units.Windows.SetWindowPos(Handle, System.IntPtr.Zero, 0, 0, 0, 0, 119u);
@@ -4453,7 +4450,7 @@ namespace Elrevia.Vcl
 
 		public virtual bool Focused()
 		{
-			bool Result = WindowHandle != System.IntPtr.Zero && (System.IntPtr) Elrevia.Vcl.Units.Windows.GetFocus() == WindowHandle;
+			bool Result = WindowHandle != System.IntPtr.Zero && Elrevia.Vcl.Units.Windows.GetFocus() == WindowHandle;
 			return Result;
 		}
 
@@ -4553,7 +4550,7 @@ namespace Elrevia.Vcl
 			int I;
 			int LLast;
 			TRect LRect;
-			FControlState = FControlState | (TControlState) 128;
+			FControlState = FControlState | TControlState.csPaintCopy;
 			SaveIndex = Elrevia.Vcl.Units.Windows.SaveDC(DC);
 			try
 			{
@@ -4613,7 +4610,7 @@ namespace Elrevia.Vcl
 			{
 				Elrevia.Vcl.Units.Windows.RestoreDC(DC, SaveIndex);
 			}
-			FControlState = FControlState & ~(TControlState) 128;
+			FControlState = FControlState & ~TControlState.csPaintCopy;
 		}
 
 		/// <summary>
@@ -5050,18 +5047,18 @@ namespace Elrevia.Vcl
 		/// that triggered the pass is put at the front so it keeps the place the user gave it. The
 		/// others are insertion-sorted with InsertBefore.
 		/// </summary>
-		private static void DoAlign([System.Runtime.InteropServices.In] ref TRect Rect, [System.Runtime.InteropServices.In] TWinControl Self, [System.Runtime.InteropServices.In] ref AlignState A, TAlign AAlign)
+		private static void DoAlign([System.Runtime.InteropServices.In] ref TRect Rect, [System.Runtime.InteropServices.In] TWinControl Self, [System.Runtime.InteropServices.In] ref AlignState State, TAlign AAlign)
 		{
 			int I;
 			int J;
 			int LLast;
-			A.AlignList.Clear();
-			if (A.AControl != default(TControl))
+			State.AlignList.Clear();
+			if (State.AControl != default(TControl))
 			{
-				if (AAlign == TAlign.alNone || A.AControl.Visible || ((TComponentHelper.get_ComponentState(A.AControl) & TComponentState.csDesigning) != 0) && ((A.AControl.ControlStyle & TControlStyle.csNoDesignVisible) == 0))
+				if (AAlign == TAlign.alNone || State.AControl.Visible || ((TComponentHelper.get_ComponentState(State.AControl) & TComponentState.csDesigning) != 0) && ((State.AControl.ControlStyle & TControlStyle.csNoDesignVisible) == 0))
 				{
-					if (A.AControl.Align == AAlign)
-						A.AlignList.Add(A.AControl);
+					if (State.AControl.Align == AAlign)
+						State.AlignList.Add(State.AControl);
 				}
 			}
 			TControl LControl;
@@ -5076,24 +5073,24 @@ namespace Elrevia.Vcl
 					{
 						if (!(LControl is TCustomForm) || ((TComponentHelper.get_ComponentState(LControl) & TComponentState.csDesigning) == 0))
 						{
-							if (!(object.Equals(LControl, A.AControl)))
+							if (!(object.Equals(LControl, State.AControl)))
 							{
 								J = 0;
-								while (J < A.AlignList.Count && !(InsertBefore(Self, LControl, A.AlignList[J] as TControl, AAlign)))
+								while (J < State.AlignList.Count && !(InsertBefore(Self, LControl, State.AlignList[J] as TControl, AAlign)))
 									J++;
-								A.AlignList.Insert(J, LControl);
+								State.AlignList.Insert(J, LControl);
 							}
 						}
 					}
 				}
 			}
 			TAlignInfo LAlignInfo = default(TAlignInfo);
-			for(I = 0, LLast = A.AlignList.Count - 1; I <= LLast; ++I)
+			for(I = 0, LLast = State.AlignList.Count - 1; I <= LLast; ++I)
 			{
-				LAlignInfo.AlignList = A.AlignList;
+				LAlignInfo.AlignList = State.AlignList;
 				LAlignInfo.ControlIndex = I;
 				LAlignInfo.Align = AAlign;
-				DoPosition(ref Rect, Self, A.AlignList[I] as TControl, AAlign, LAlignInfo);
+				DoPosition(ref Rect, Self, State.AlignList[I] as TControl, AAlign, LAlignInfo);
 			}
 		}
 
@@ -5127,7 +5124,7 @@ namespace Elrevia.Vcl
 			int I;
 			int LLast;
 			TControl AControl;
-			if (State.Filer.Ancestor == null || ! (PointsEqual(Self.FDesignSize, ((object) State.Filer.Ancestor as TWinControl).FDesignSize)))
+			if (State.Filer.Ancestor == null || ! (PointsEqual(Self.FDesignSize, (State.Filer.Ancestor as TWinControl).FDesignSize)))
 			{
 				if (Self.FControls != default(TList))
 				{
@@ -5171,16 +5168,16 @@ namespace Elrevia.Vcl
 		/// </summary>
 		private static void DrawThemeBorder([THandle] System.IntPtr DC, ref TRect DrawRect)
 		{
-			int Index = Elrevia.Vcl.Units.Windows.SaveDC(DC);
+			int LSaveIndex = Elrevia.Vcl.Units.Windows.SaveDC(DC);
 			try
 			{
 				Elrevia.Vcl.Units.Windows.ExcludeClipRect(DC, DrawRect.Left + 2, DrawRect.Top + 2, DrawRect.Right - 2, DrawRect.Bottom - 2);
-				TThemedElementDetails LDetails = Elrevia.Vcl.Units.Themes.ThemeServices().GetElementDetails((TThemedEdit) (byte) 2);
+				TThemedElementDetails LDetails = Elrevia.Vcl.Units.Themes.ThemeServices().GetElementDetails(TThemedEdit.teEditTextNormal);
 				Elrevia.Vcl.Units.Themes.ThemeServices().DrawElement(DC, LDetails, DrawRect);
 			}
 			finally
 			{
-				Elrevia.Vcl.Units.Windows.RestoreDC(DC, Index);
+				Elrevia.Vcl.Units.Windows.RestoreDC(DC, LSaveIndex);
 			}
 			Elrevia.Vcl.Units.Windows.InflateRect(ref DrawRect, -2, -2);
 		}
