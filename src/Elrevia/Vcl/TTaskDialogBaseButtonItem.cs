@@ -122,9 +122,9 @@ namespace Elrevia.Vcl
         /// </summary>
         protected virtual void DoButtonClick()
         {
-            if (THandleHelper.op_Inequality(FClient.Handle, 0L))
+            if (FClient.Handle != System.IntPtr.Zero)
             {
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_CLICK_BUTTON, THandleHelper.op_Implicit((int) FModalResult), System.IntPtr.Zero);
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_CLICK_BUTTON, new System.IntPtr((int) FModalResult), System.IntPtr.Zero);
             }
         }
         
@@ -134,9 +134,9 @@ namespace Elrevia.Vcl
         /// </summary>
         protected virtual void DoSetEnabled()
         {
-            if (THandleHelper.op_Inequality(FClient.Handle, 0L))
+            if (FClient.Handle != System.IntPtr.Zero)
             {
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_ENABLE_BUTTON, THandleHelper.op_Implicit((int) FModalResult), THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  (FEnabled != false ? 1 : 0))));
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_ENABLE_BUTTON, new System.IntPtr((int) FModalResult), new System.IntPtr(-  (FEnabled != false ? 1 : 0)));
             }
         }
         

@@ -57,10 +57,10 @@ namespace Elrevia.Vcl
         /// </summary>
         internal void DoSetElevationRequired()
         {
-            if (THandleHelper.op_Inequality(Client.Handle, 0L))
+            if (Client.Handle != System.IntPtr.Zero)
             {
-                // The LongBool is built by negation, so true is sent as -1 and false as 0.
-                Elrevia.Vcl.Units.Windows.SendMessage(Client.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_BUTTON_ELEVATION_REQUIRED_STATE, THandleHelper.op_Implicit((int) ModalResult), THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  (FElevationRequired != false ? 1 : 0))));
+                // True is sent as -1 and false as 0.
+                Elrevia.Vcl.Units.Windows.SendMessage(Client.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_BUTTON_ELEVATION_REQUIRED_STATE, new System.IntPtr((int) ModalResult), new System.IntPtr(-  (FElevationRequired != false ? 1 : 0)));
             }
         }
         

@@ -53,9 +53,9 @@ namespace Elrevia.Vcl
             if (Value != FMarqueeSpeed)
             {
                 FMarqueeSpeed = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && (((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0))
+                if (FClient.Handle != System.IntPtr.Zero && (((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0))
                 {
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_MARQUEE, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-1)), THandleHelper.op_Implicit(FMarqueeSpeed));
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_MARQUEE, new System.IntPtr(-1), new System.IntPtr(FMarqueeSpeed));
                 }
             }
         }
@@ -78,14 +78,14 @@ namespace Elrevia.Vcl
                     });
                 }
                 FMax = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
+                if (FClient.Handle != System.IntPtr.Zero && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
                 {
                     // Both ends are truncated to 16 bits and packed as Min low, Max high. Example:
                     // Min 0, Max 100 gives 100 << 16 = 6553600. Values above 65535 wrap, so 70000
                     // is sent as 4464.
                     LowWord = (ushort) (FMin);
                     HighWord = (ushort) (FMax);
-                    Range = THandleHelper.op_Implicit(LowWord | HighWord << 16);
+                    Range = new System.IntPtr(LowWord | HighWord << 16);
                     Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_RANGE, System.IntPtr.Zero, Range);
                 }
             }
@@ -110,13 +110,13 @@ namespace Elrevia.Vcl
                     });
                 }
                 FMin = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
+                if (FClient.Handle != System.IntPtr.Zero && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
                 {
                     // Packing matches SetMax; negative Min becomes its low 16 bits, so -1 is sent
                     // as 65535.
                     LowWord = (ushort) (FMin);
                     HighWord = (ushort) (FMax);
-                    Range = THandleHelper.op_Implicit(LowWord | HighWord << 16);
+                    Range = new System.IntPtr(LowWord | HighWord << 16);
                     Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_RANGE, System.IntPtr.Zero, Range);
                 }
             }
@@ -138,9 +138,9 @@ namespace Elrevia.Vcl
                     });
                 }
                 FPosition = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L) && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
+                if (FClient.Handle != System.IntPtr.Zero && ((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) == 0)
                 {
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_POS, THandleHelper.op_Implicit(FPosition), System.IntPtr.Zero);
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_POS, new System.IntPtr(FPosition), System.IntPtr.Zero);
                 }
             }
         }
@@ -154,9 +154,9 @@ namespace Elrevia.Vcl
             if (Value != FState)
             {
                 FState = Value;
-                if (THandleHelper.op_Inequality(FClient.Handle, 0L))
+                if (FClient.Handle != System.IntPtr.Zero)
                 {
-                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_STATE, THandleHelper.op_Implicit(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
+                    Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_STATE, new System.IntPtr(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
                 }
             }
         }
@@ -314,12 +314,12 @@ namespace Elrevia.Vcl
         {
             // The first message carries whether the marquee flag is set, as -1 or 0, before range or
             // speed is sent.
-            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_MARQUEE_PROGRESS_BAR, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-  ((((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0) != false ? 1 : 0))), System.IntPtr.Zero);
+            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_MARQUEE_PROGRESS_BAR, new System.IntPtr(-  ((((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0) != false ? 1 : 0)), System.IntPtr.Zero);
             // With the flag set, only the speed is sent; otherwise range and then position, so the
             // position falls inside the new range.
             if ((((ushort) (FClient.Flags) & Elrevia.Vcl.Units.CommCtrl.TDF_SHOW_MARQUEE_PROGRESS_BAR) != 0))
             {
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_MARQUEE, THandleHelper.op_Explicit((Elrevia.Delphi.LongBool) (-1)), THandleHelper.op_Implicit(FMarqueeSpeed));
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_MARQUEE, new System.IntPtr(-1), new System.IntPtr(FMarqueeSpeed));
             }
             else
             {
@@ -328,12 +328,12 @@ namespace Elrevia.Vcl
                 System.UInt16 HighWord;
                 LowWord = (ushort) (FMin);
                 HighWord = (ushort) (FMax);
-                Range = THandleHelper.op_Implicit(LowWord | HighWord << 16);
+                Range = new System.IntPtr(LowWord | HighWord << 16);
                 Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_RANGE, System.IntPtr.Zero, Range);
-                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_POS, THandleHelper.op_Implicit(FPosition), System.IntPtr.Zero);
+                Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_POS, new System.IntPtr(FPosition), System.IntPtr.Zero);
             }
             // State goes last in both branches.
-            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_STATE, THandleHelper.op_Implicit(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
+            Elrevia.Vcl.Units.Windows.SendMessage(FClient.Handle, Elrevia.Vcl.Units.CommCtrl.TDM_SET_PROGRESS_BAR_STATE, new System.IntPtr(Elrevia.Vcl.Units.Dialogs.ProgressBarStates[(int) ((byte) (FState))]), System.IntPtr.Zero);
         }
         public void Free()
         {
