@@ -81,22 +81,21 @@ namespace Elrevia.Vcl
         {
             if ((this.FormStyle == TFormStyle.fsMDIForm) && (this.ClientHandle != IntPtr.Zero))
             {
-                bool flag;
                 IntPtr hMenu = IntPtr.Zero;
                 if (this.Menu != null)
                 {
                     hMenu = this.Menu.Handle;
                 }
-                IntPtr zero = IntPtr.Zero;
+                IntPtr hWindowMenu = IntPtr.Zero;
                 if (this.WindowMenu != null)
                 {
-                    zero = this.WindowMenu.Handle;
+                    hWindowMenu = this.WindowMenu.Handle;
                 }
-                flag = Windows.GetMenu(this.Handle) != hMenu;
+                bool menuChanged = Windows.GetMenu(this.Handle) != hMenu;
                 // Sends the MDI set-menu message: wParam is the frame menu, lParam the window
                 // menu; zero handles are passed when either is missing.
-                Windows.SendMessage(this.ClientHandle, 560, hMenu, zero);
-                if (flag)
+                Windows.SendMessage(this.ClientHandle, 560, hMenu, hWindowMenu);
+                if (menuChanged)
                 {
                     Windows.DrawMenuBar(this.Handle);
                 }
@@ -109,7 +108,7 @@ namespace Elrevia.Vcl
         /// </summary>
         internal void ClientWndProc(ref TMessage Message)
         {
-            IntPtr dC;
+            IntPtr DC;
             tagPAINTSTRUCT ps = new tagPAINTSTRUCT();
             ps.__Initialize__();
             TRect lpRect;
@@ -119,16 +118,16 @@ namespace Elrevia.Vcl
             {
                 case 15:
                     paint = new TWMPaint(Message);
-                    dC = paint.DC;
+                    DC = paint.DC;
                     // A zero DC means the system did not supply one, so this handler owns
                     // BeginPaint and EndPaint; otherwise the caller's DC is used as is.
-                    if (dC == IntPtr.Zero)
+                    if (DC == IntPtr.Zero)
                     {
                         paint.DC = Windows.BeginPaint(this.ClientHandle, out ps);
                     }
                     try
                     {
-                        if (dC == IntPtr.Zero)
+                        if (DC == IntPtr.Zero)
                         {
                             // The origin is shifted by the client window's offset inside the form
                             // so the form's paint code draws in form coordinates.
@@ -140,7 +139,7 @@ namespace Elrevia.Vcl
                     }
                     finally
                     {
-                        if (dC == IntPtr.Zero)
+                        if (DC == IntPtr.Zero)
                         {
                             Windows.EndPaint(this.ClientHandle, ref ps);
                         }
@@ -149,16 +148,15 @@ namespace Elrevia.Vcl
 
                 case 20:
                 {
-                    dC = ((TWMEraseBkgnd) Message).DC;
-                    IntPtr hDC = dC;
+                    DC = ((TWMEraseBkgnd) Message).DC;
                     rect = this.ClientRect;
-                    Windows.FillRect(hDC, ref rect, this.Brush.Handle);
+                    Windows.FillRect(DC, ref rect, this.Brush.Handle);
                     // The MDI client's own area is filled as well, since its rectangle differs
                     // from the form's client rectangle.
                     if ((this.FormStyle == TFormStyle.fsMDIForm) && (this.ClientHandle != IntPtr.Zero))
                     {
                         Windows.GetClientRect(this.ClientHandle, out lpRect);
-                        Windows.FillRect(dC, ref lpRect, this.Brush.Handle);
+                        Windows.FillRect(DC, ref lpRect, this.Brush.Handle);
                     }
                     // Returning nonzero tells the system the background was erased.
                     Message.Result = (IntPtr) 1;
@@ -194,8 +192,7 @@ namespace Elrevia.Vcl
 
         internal TCanvas GetCanvas()
         {
-            TCanvas fCanvas = this.FCanvas;
-            return fCanvas;
+            return this.FCanvas;
         }
 
         [return: THandle]
@@ -215,8 +212,7 @@ namespace Elrevia.Vcl
 
         internal TFormStyle GetFormStyle()
         {
-            TFormStyle fFormStyle = this.FFormStyle;
-            return fFormStyle;
+            return this.FFormStyle;
         }
 
         TFormStyle IMDIForm.GetFormStyle()
@@ -259,29 +255,28 @@ namespace Elrevia.Vcl
         /// </summary>
         internal TMonitor GetMonitor()
         {
-            int num;
             TMonitor monitor = null;
             IntPtr hMonitor = Elrevia.Vcl.Units.MultiMon.MonitorFromWindow(this.Handle, 2);
             if (hMonitor == IntPtr.Zero)
             {
                 SysUtils.RaiseLastWin32Error();
             }
-            int num2 = Forms.Screen.MonitorCount - 1;
-            for (num = 0; num <= num2; num++)
+            int count = Forms.Screen.MonitorCount - 1;
+            for (int i = 0; i <= count; i++)
             {
-                if (Forms.Screen.get_Monitors(num).Handle == hMonitor)
+                if (Forms.Screen.get_Monitors(i).Handle == hMonitor)
                 {
-                    monitor = Forms.Screen.get_Monitors(num);
+                    monitor = Forms.Screen.get_Monitors(i);
                     return monitor;
                 }
             }
             Forms.Screen.GetMonitors();
-            int num3 = Forms.Screen.MonitorCount - 1;
-            for (num = 0; num <= num3; num++)
+            count = Forms.Screen.MonitorCount - 1;
+            for (int i = 0; i <= count; i++)
             {
-                if (Forms.Screen.get_Monitors(num).Handle == hMonitor)
+                if (Forms.Screen.get_Monitors(i).Handle == hMonitor)
                 {
-                    monitor = Forms.Screen.get_Monitors(num);
+                    monitor = Forms.Screen.get_Monitors(i);
                     break;
                 }
             }
@@ -304,8 +299,7 @@ namespace Elrevia.Vcl
             {
                 this.FPopupChildren = new TList();
             }
-            TList fPopupChildren = this.FPopupChildren;
-            return fPopupChildren;
+            return this.FPopupChildren;
         }
 
         internal TList GetRecreateChildren()
@@ -314,20 +308,17 @@ namespace Elrevia.Vcl
             {
                 this.FRecreateChildren = new TList();
             }
-            TList fRecreateChildren = this.FRecreateChildren;
-            return fRecreateChildren;
+            return this.FRecreateChildren;
         }
 
         internal bool GetScaled()
         {
-            bool flag = this.FPixelsPerInch != 0;
-            return flag;
+            return this.FPixelsPerInch != 0;
         }
 
         internal int GetTextHeight()
         {
-            int textHeight = this.Canvas.TextHeight("0");
-            return textHeight;
+            return this.Canvas.TextHeight("0");
         }
 
         internal int GetTop()
@@ -355,59 +346,57 @@ namespace Elrevia.Vcl
             }
             else if ((int) Windows.IsIconic(this.Handle) != 0)
             {
-                ((TWinControl) this).Invalidate();
+                this.Invalidate();
             }
         }
 
         internal bool IsAutoScrollStored()
         {
-            bool flag = false;
+            bool Result = false;
             if (this.IsForm())
             {
                 bool sizeable = (this.BorderStyle == TFormBorderStyle.bsSizeable) || (this.BorderStyle == TFormBorderStyle.bsSizeToolWin);
-                flag = this.AutoScroll != sizeable;
+                Result = this.AutoScroll != sizeable;
             }
-            return flag;
+            return Result;
         }
 
         internal bool IsClientSizeStored()
         {
-            bool flag = !this.IsFormSizeStored();
-            return flag;
+            return !this.IsFormSizeStored();
         }
 
         internal bool IsForm()
         {
-            bool flag = !this.IsControl;
-            return flag;
+            return !this.IsControl;
         }
 
         internal bool IsFormSizeStored()
         {
-            int num;
+            bool Result;
             if ((!this.AutoScroll && (this.HorzScrollBar.Range == 0)) && (this.VertScrollBar.Range == 0))
             {
-                num = 0;
+                Result = false;
             }
             else
             {
-                num = 1;
+                Result = true;
             }
-            return (num != 0);
+            return Result;
         }
 
         internal bool IsIconStored()
         {
-            int num;
+            bool Result;
             if ((this.IsForm() && (this.Icon.Handle != IntPtr.Zero)))
             {
-                num = 1;
+                Result = true;
             }
             else
             {
-                num = 0;
+                Result = false;
             }
-            return (num != 0);
+            return Result;
         }
 
         /// <summary>
@@ -616,13 +605,13 @@ namespace Elrevia.Vcl
                 this.AutoScroll = this.AutoScroll && ((this.FBorderStyle == TFormBorderStyle.bsSizeable) || (this.FBorderStyle == TFormBorderStyle.bsSizeToolWin));
                 if (this.HandleAllocated() && (((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0) || (this.Parent != null)))
                 {
-                    uint ExStyle = (uint) Windows.GetWindowLong(this.Handle, -16);
-                    uint num2 = (uint) Windows.GetWindowLong(this.Handle, -20);
+                    uint Style = (uint) Windows.GetWindowLong(this.Handle, -16);
+                    uint ExStyle = (uint) Windows.GetWindowLong(this.Handle, -20);
                     uint ClassStyle = (uint) Windows.GetClassLong(this.Handle, -26);
-                    this.GetBorderStyles(ref ExStyle, ref num2, ref ClassStyle);
-                    this.GetBorderIconStyles(ref ExStyle, ref num2);
-                    Windows.SetWindowLong(this.Handle, -16, (IntPtr) ExStyle);
-                    Windows.SetWindowLong(this.Handle, -20, (IntPtr) num2);
+                    this.GetBorderStyles(ref Style, ref ExStyle, ref ClassStyle);
+                    this.GetBorderIconStyles(ref Style, ref ExStyle);
+                    Windows.SetWindowLong(this.Handle, -16, (IntPtr) Style);
+                    Windows.SetWindowLong(this.Handle, -20, (IntPtr) ExStyle);
                     Windows.SetClassLong(this.Handle, -26, (IntPtr) ClassStyle);
                     if (this.HandleAllocated())
                     {
@@ -643,7 +632,7 @@ namespace Elrevia.Vcl
                         this.Perform(0x81, IntPtr.Zero, IntPtr.Zero);
                     }
                     Windows.SetWindowPos(this.Handle, IntPtr.Zero, 0, 0, 0, 0, 0x37);
-                    ((TWinControl) this).Invalidate();
+                    this.Invalidate();
                 }
             }
         }
@@ -707,14 +696,14 @@ namespace Elrevia.Vcl
                     {
                         this.Position = TPosition.poDefault;
                     }
-                    bool flag = (TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0;
-                    if (flag)
+                    bool notDesigning = (TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) == 0;
+                    if (notDesigning)
                     {
                         this.UpdateRecreatingFlag(true);
                     }
                     try
                     {
-                        if (flag)
+                        if (notDesigning)
                         {
                             this.DestroyHandle();
                         }
@@ -726,9 +715,9 @@ namespace Elrevia.Vcl
                         {
                             this.Color = this.NormalColor();
                         }
-                        if (flag)
+                        if (notDesigning)
                         {
-                            ((TWinControl) this).UpdateControlState();
+                            this.UpdateControlState();
                         }
                         // An MDI child must be visible; VisibleChanging refuses hiding one that
                         // has no parent.
@@ -739,7 +728,7 @@ namespace Elrevia.Vcl
                     }
                     finally
                     {
-                        if (flag)
+                        if (notDesigning)
                         {
                             this.UpdateRecreatingFlag(false);
                         }
@@ -787,7 +776,7 @@ namespace Elrevia.Vcl
                 else
                 {
                     DwmApi.DwmExtendFrameIntoClientArea(this.Handle, margins);
-                    ((TWinControl) this).Invalidate();
+                    this.Invalidate();
                 }
             }
             else if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0)
@@ -811,12 +800,12 @@ namespace Elrevia.Vcl
             {
                 if ((Forms.SetLayeredWindowAttributes != null) && this.HandleAllocated())
                 {
-                    int num = (int) Windows.GetWindowLong(this.Handle, -20);
+                    int exStyle = (int) Windows.GetWindowLong(this.Handle, -20);
                     if (this.FAlphaBlend || this.FTransparentColor)
                     {
-                        if ((num & 0x80000) == 0)
+                        if ((exStyle & 0x80000) == 0)
                         {
-                            Windows.SetWindowLong(this.Handle, -20, (IntPtr) (num | 0x80000));
+                            Windows.SetWindowLong(this.Handle, -20, (IntPtr) (exStyle | 0x80000));
                         }
                         Forms.SetLayeredWindowAttributes(this.Handle, (uint) this.FTransparentColorValue, this.FAlphaBlendValue, (uint) (LayeredAttribFlags.cUseAlpha[(this.FAlphaBlend == false) ? 0 : 1] | LayeredAttribFlags.cUseColorKey[(this.FTransparentColor == false) ? 0 : 1]));
                     }
@@ -824,7 +813,7 @@ namespace Elrevia.Vcl
                     {
                         // Clearing the layered bit needs a full redraw, else the window keeps its
                         // old layered contents.
-                        Windows.SetWindowLong(this.Handle, -20, (IntPtr) (num & -524289));
+                        Windows.SetWindowLong(this.Handle, -20, (IntPtr) (exStyle & -524289));
                         Windows.RedrawWindow(this.Handle, IntPtr.Zero, IntPtr.Zero, 0x485);
                     }
                 }
@@ -857,11 +846,10 @@ namespace Elrevia.Vcl
         {
             if (Value != null)
             {
-                int num;
-                int num2 = Forms.Screen.FormCount - 1;
-                for (num = 0; num <= num2; num++)
+                int count = Forms.Screen.FormCount - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    if (object.Equals(Forms.Screen.get_Forms(num).Menu, Value) && !object.Equals(Forms.Screen.get_Forms(num), this))
+                    if (object.Equals(Forms.Screen.get_Forms(i).Menu, Value) && !object.Equals(Forms.Screen.get_Forms(i), this))
                     {
                         throw EInvalidOperation.CreateFmt(EInvalidOperation.MetaClass.Instance, Elrevia.Delphi.Units.System.LoadResString(typeof(Consts), "Elrevia.Vcl.Consts:SDuplicateMenus"), new object[] { Value.Name });
                     }
@@ -1015,29 +1003,29 @@ namespace Elrevia.Vcl
         /// </summary>
         internal void SetWindowFocus()
         {
-            TWinControl fActiveControl;
+            TWinControl focusTarget;
             if ((this.FActiveControl != null) && (this.FDesigner == null))
             {
-                fActiveControl = this.FActiveControl;
+                focusTarget = this.FActiveControl;
             }
             else if ((this.Parent != null) && (this.FDesigner == null))
             {
-                fActiveControl = this.FindNextControl(null, true, true, false);
-                if (fActiveControl == null)
+                focusTarget = this.FindNextControl(null, true, true, false);
+                if (focusTarget == null)
                 {
-                    fActiveControl = this;
+                    focusTarget = this;
                 }
             }
             else
             {
-                fActiveControl = this;
+                focusTarget = this;
             }
-            Windows.SetFocus(fActiveControl.Handle);
+            Windows.SetFocus(focusTarget.Handle);
             // The follow-up message is sent only when focus really moved, since SetFocus can be
             // refused.
-            if (Windows.GetFocus() == fActiveControl.Handle)
+            if (Windows.GetFocus() == focusTarget.Handle)
             {
-                fActiveControl.Perform(0xb029, IntPtr.Zero, IntPtr.Zero);
+                focusTarget.Perform(0xb029, IntPtr.Zero, IntPtr.Zero);
             }
         }
 
@@ -1074,42 +1062,39 @@ namespace Elrevia.Vcl
         {
             if ((this.FDefaultMonitor != TDefaultMonitor.dmDesktop) && (Forms.Application.MainForm != null))
             {
-                int num;
-                int num2;
-                int num3;
-                IntPtr zero = IntPtr.Zero;
+                IntPtr targetHandle = IntPtr.Zero;
                 if (this.FDefaultMonitor == TDefaultMonitor.dmMainForm)
                 {
-                    zero = Forms.Application.MainForm.Monitor.Handle;
+                    targetHandle = Forms.Application.MainForm.Monitor.Handle;
                 }
                 else if ((this.FDefaultMonitor == TDefaultMonitor.dmActiveForm) && (Forms.Screen.ActiveCustomForm != null))
                 {
-                    zero = Forms.Screen.ActiveCustomForm.Monitor.Handle;
+                    targetHandle = Forms.Screen.ActiveCustomForm.Monitor.Handle;
                 }
                 else if (this.FDefaultMonitor == TDefaultMonitor.dmPrimary)
                 {
-                    zero = Forms.Screen.PrimaryMonitor.Handle;
+                    targetHandle = Forms.Screen.PrimaryMonitor.Handle;
                 }
-                IntPtr handle = this.Monitor.Handle;
-                int num4 = Forms.Screen.MonitorCount - 1;
-                for (num = 0; num <= num4; num++)
+                IntPtr currentHandle = this.Monitor.Handle;
+                int count = Forms.Screen.MonitorCount - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    TMonitor target = Forms.Screen.get_Monitors(num);
-                    if ((target.Handle == zero) && (zero != handle))
+                    TMonitor target = Forms.Screen.get_Monitors(i);
+                    if ((target.Handle == targetHandle) && (targetHandle != currentHandle))
                     {
-                        num2 = Forms.Screen.MonitorCount - 1;
-                        for (num3 = 0; num3 <= num2; num3++)
+                        int innerCount = Forms.Screen.MonitorCount - 1;
+                        for (int j = 0; j <= innerCount; j++)
                         {
-                            TMonitor current = Forms.Screen.get_Monitors(num3);
-                            if (current.Handle == handle)
+                            TMonitor current = Forms.Screen.get_Monitors(j);
+                            if (current.Handle == currentHandle)
                             {
                                 if (this.FPosition == TPosition.poScreenCenter)
                                 {
-                                    ((TWinControl) this).SetBounds((target.Left + ((target.Width - this.Width) / 2)), (target.Top + ((target.Height - this.Height) / 2)), this.Width, this.Height);
+                                    this.SetBounds((target.Left + ((target.Width - this.Width) / 2)), (target.Top + ((target.Height - this.Height) / 2)), this.Width, this.Height);
                                 }
                                 else if (this.FPosition == TPosition.poMainFormCenter)
                                 {
-                                    ((TWinControl) this).SetBounds((target.Left + ((target.Width - this.Width) / 2)), (target.Top + ((target.Height - this.Height) / 2)), this.Width, this.Height);
+                                    this.SetBounds((target.Left + ((target.Width - this.Width) / 2)), (target.Top + ((target.Height - this.Height) / 2)), this.Width, this.Height);
                                 }
                                 else
                                 {
@@ -1126,7 +1111,7 @@ namespace Elrevia.Vcl
                                     {
                                         top = (target.Top + target.Height) - this.Height;
                                     }
-                                    ((TWinControl) this).SetBounds(left, top, this.Width, this.Height);
+                                    this.SetBounds(left, top, this.Width, this.Height);
                                 }
                             }
                         }
@@ -1569,7 +1554,7 @@ namespace Elrevia.Vcl
                 this.SetActive(active);
                 if (active && ((Forms.Application.MainForm.ControlState & TControlState.csPalette) != 0))
                 {
-                    ((TCustomForm) Forms.Application.MainForm).PaletteChanged(true);
+                    Forms.Application.MainForm.PaletteChanged(true);
                 }
             }
         }
@@ -2010,11 +1995,10 @@ namespace Elrevia.Vcl
 
         private static bool HasMaximizedMDIChild([In] TCustomForm Self)
         {
-            int num;
-            int num2 = Self.MDIChildCount - 1;
-            for (num = 0; num <= num2; num++)
+            int count = Self.MDIChildCount - 1;
+            for (int i = 0; i <= count; i++)
             {
-                if (Self.get_MDIChildren(num).WindowState == TWindowState.wsMaximized)
+                if (Self.get_MDIChildren(i).WindowState == TWindowState.wsMaximized)
                 {
                     return true;
                 }
@@ -2056,14 +2040,10 @@ namespace Elrevia.Vcl
             int context = 0;
             if (Menu != null)
             {
-                TMenu menu = Menu;
-                tagHELPINFO hELPINFO = Message.HelpInfo;
-                context = (int) menu.GetHelpContext(hELPINFO.iCtrlId, true);
+                context = (int) Menu.GetHelpContext(Message.HelpInfo.iCtrlId, true);
                 if (context == 0)
                 {
-                    TMenu menu2 = Menu;
-                    tagHELPINFO helpInfo = Message.HelpInfo;
-                    context = (int) menu2.GetHelpContext((int) helpInfo.hItemHandle, false);
+                    context = (int) Menu.GetHelpContext((int) Message.HelpInfo.hItemHandle, false);
                 }
             }
             return context;
@@ -2071,16 +2051,16 @@ namespace Elrevia.Vcl
 
         private static bool ControlHasHelp([In] TWinControl Control)
         {
-            bool flag = false;
+            bool Result = false;
             if ((Control.HelpType == THelpType.htContext) && ((int) Control.HelpContext != 0))
             {
-                flag = true;
+                Result = true;
             }
             else if ((Control.HelpType == THelpType.htKeyword) && !string.IsNullOrEmpty(Control.HelpKeyword))
             {
-                flag = true;
+                Result = true;
             }
-            return flag;
+            return Result;
         }
 
         private static void GetControlHelp([In] TWinControl Control, ref THelpType HType, ref int ContextID, ref string Keyword)
@@ -2104,7 +2084,7 @@ namespace Elrevia.Vcl
         /// </summary>
         private static void SnapEdge([In] TCustomForm Self, ref int Edge, int SnapToEdge, [Optional, DefaultParameterValue(0)] int SnapDistance)
         {
-            if (System.Math.Abs((int) ((Edge + SnapDistance) - SnapToEdge)) < Self.FSnapBuffer)
+            if (System.Math.Abs((Edge + SnapDistance) - SnapToEdge) < Self.FSnapBuffer)
             {
                 Edge = SnapToEdge - SnapDistance;
             }
@@ -2114,11 +2094,10 @@ namespace Elrevia.Vcl
         {
             if (Container.Showing)
             {
-                int num;
-                int num2 = Container.ControlCount - 1;
-                for (num = 0; num <= num2; num++)
+                int count = Container.ControlCount - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    TControl control = Container.get_Controls(num);
+                    TControl control = Container.get_Controls(i);
                     if (((control.ControlStyle & TControlStyle.csActionClient) != 0) && control.Visible)
                     {
                         control.InitiateAction();
@@ -2133,27 +2112,26 @@ namespace Elrevia.Vcl
 
         private static bool ExecuteControlAction([In] ref ActionExecuteLocals Data, TControl Control)
         {
-            int num;
+            bool Result;
             if ((Control != null) && Control.ExecuteAction(Data.Action))
             {
-                num = 1;
+                Result = true;
             }
             else
             {
-                num = 0;
+                Result = false;
             }
-            return (num != 0);
+            return Result;
         }
 
         private static bool ExecuteChildAction([In] ref ActionExecuteLocals Data, TWinControl Container)
         {
             if (Container.Showing)
             {
-                int num;
-                int num2 = Container.ControlCount - 1;
-                for (num = 0; num <= num2; num++)
+                int count = Container.ControlCount - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    TControl control = Container.get_Controls(num);
+                    TControl control = Container.get_Controls(i);
                     if ((control.Visible && ExecuteControlAction(ref Data, control)) || ((control is TWinControl) && ExecuteChildAction(ref Data, control as TWinControl)))
                     {
                         return true;
@@ -2165,27 +2143,26 @@ namespace Elrevia.Vcl
 
         private static bool UpdateControlAction([In] ref ActionUpdateLocals Data, TControl Control)
         {
-            int num;
+            bool Result;
             if ((Control != null) && Control.UpdateAction(Data.Action))
             {
-                num = 1;
+                Result = true;
             }
             else
             {
-                num = 0;
+                Result = false;
             }
-            return (num != 0);
+            return Result;
         }
 
         private static bool UpdateChildAction([In] ref ActionUpdateLocals Data, TWinControl Container)
         {
             if (Container.Showing)
             {
-                int num;
-                int num2 = Container.ControlCount - 1;
-                for (num = 0; num <= num2; num++)
+                int count = Container.ControlCount - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    TControl control = Container.get_Controls(num);
+                    TControl control = Container.get_Controls(i);
                     if ((control.Visible && UpdateControlAction(ref Data, control)) || ((control is TWinControl) && UpdateChildAction(ref Data, control as TWinControl)))
                     {
                         return true;
@@ -2201,31 +2178,31 @@ namespace Elrevia.Vcl
         private static bool IsActionListShortCut([In] ref TWMKey Message, [In] Component Owner)
         {
             Component component;
-            bool flag = false;
-            int num = 0;
-            int num2 = TComponentHelper.get_ComponentCount(Owner) - 1;
-            while (num <= num2)
+            bool Result = false;
+            int i = 0;
+            int count = TComponentHelper.get_ComponentCount(Owner) - 1;
+            while (i <= count)
             {
-                component = TComponentHelper.get_Components(Owner, num);
+                component = TComponentHelper.get_Components(Owner, i);
                 if (component is TCustomActionList)
                 {
                     if ((component as TCustomActionList).IsShortCut(ref Message))
                     {
-                        flag = true;
+                        Result = true;
                         break;
                     }
                 }
                 else
                 {
-                    flag = IsActionListShortCut(ref Message, component);
-                    if (flag)
+                    Result = IsActionListShortCut(ref Message, component);
+                    if (Result)
                     {
                         break;
                     }
                 }
-                num++;
+                i++;
             }
-            return flag;
+            return Result;
         }
 
         [TIdentifier("CreateNew")]
@@ -2242,12 +2219,12 @@ namespace Elrevia.Vcl
         {
             if (!this.Disposed_)
             {
-                bool flag = false;
+                bool lockTaken = false;
                 // The name-space writer lock is taken only when this call starts destruction, and
                 // is released only in that case.
                 if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDestroying) == 0)
                 {
-                    flag = true;
+                    lockTaken = true;
                     Classes.GlobalNameSpace.AcquireWriterLock(int.MaxValue);
                     this.Destroying();
                 }
@@ -2272,26 +2249,26 @@ namespace Elrevia.Vcl
                         this.DestroyWindowHandle();
                     }
                     Forms.Screen.RemoveForm(this);
-                    object obj2 = this.FCanvas;
-                    SysUtils.FreeAndNil(ref obj2);
-                    this.FCanvas = obj2 as TControlCanvas;
-                    object obj3 = this.FIcon;
-                    SysUtils.FreeAndNil(ref obj3);
-                    this.FIcon = obj3 as TIcon;
-                    object obj4 = this.FPopupChildren;
-                    SysUtils.FreeAndNil(ref obj4);
-                    this.FPopupChildren = obj4 as TList;
-                    object obj5 = this.FRecreateChildren;
-                    SysUtils.FreeAndNil(ref obj5);
-                    this.FRecreateChildren = obj5 as TList;
-                    object obj6 = this.FGlassFrame;
-                    SysUtils.FreeAndNil(ref obj6);
-                    this.FGlassFrame = obj6 as TGlassFrame;
+                    object canvas = this.FCanvas;
+                    SysUtils.FreeAndNil(ref canvas);
+                    this.FCanvas = canvas as TControlCanvas;
+                    object icon = this.FIcon;
+                    SysUtils.FreeAndNil(ref icon);
+                    this.FIcon = icon as TIcon;
+                    object popupChildren = this.FPopupChildren;
+                    SysUtils.FreeAndNil(ref popupChildren);
+                    this.FPopupChildren = popupChildren as TList;
+                    object recreateChildren = this.FRecreateChildren;
+                    SysUtils.FreeAndNil(ref recreateChildren);
+                    this.FRecreateChildren = recreateChildren as TList;
+                    object glassFrame = this.FGlassFrame;
+                    SysUtils.FreeAndNil(ref glassFrame);
+                    this.FGlassFrame = glassFrame as TGlassFrame;
                     base.Dispose();
                 }
                 finally
                 {
-                    if (flag)
+                    if (lockTaken)
                     {
                         Classes.GlobalNameSpace.ReleaseWriterLock();
                     }
@@ -2704,25 +2681,24 @@ namespace Elrevia.Vcl
                         break;
                 }
             }
-            int num;
             // Forms listed while the old handle was destroyed get their windows back now, then the
             // list is emptied so each is rebuilt once.
             if (this.FRecreateChildren != null)
             {
-                int num2 = this.FRecreateChildren.Count - 1;
-                for (num = 0; num <= num2; num++)
+                int count = this.FRecreateChildren.Count - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    (this.FRecreateChildren[num] as TCustomForm).UpdateControlState();
+                    (this.FRecreateChildren[i] as TCustomForm).UpdateControlState();
                 }
                 this.FRecreateChildren.Clear();
             }
             TPopupWnd[] fPopupWnds = this.FPopupWnds;
-            int num4 = ((fPopupWnds == null) ? 0 : fPopupWnds.Length) - 1;
-            for (num = 0; num <= num4; num++)
+            int popupCount = ((fPopupWnds == null) ? 0 : fPopupWnds.Length) - 1;
+            for (int i = 0; i <= popupCount; i++)
             {
                 // Owner windows that recorded a popup of this form during destruction are told its
                 // new handle, then the record is reset.
-                Windows.SendMessage(this.FPopupWnds[num].ControlWnd, 0xb049, (IntPtr) this.FPopupWnds[num].ID, this.WindowHandle);
+                Windows.SendMessage(this.FPopupWnds[i].ControlWnd, 0xb049, (IntPtr) this.FPopupWnds[i].ID, this.WindowHandle);
             }
             this.FPopupWnds = new TPopupWnd[0];
             // Skipped while loading because Loaded applies the glass frame itself.
@@ -2759,28 +2735,27 @@ namespace Elrevia.Vcl
         {
             if (this.WindowHandle != IntPtr.Zero)
             {
-                int num;
                 bool recreating = (this.ControlState & TControlState.csRecreating) != 0;
                 if (this.FPopupChildren != null)
                 {
                     TList recreateChildren = this.GetRecreateChildren();
-                    int num2 = this.FPopupChildren.Count - 1;
-                    for (num = 0; num <= num2; num++)
+                    int count = this.FPopupChildren.Count - 1;
+                    for (int i = 0; i <= count; i++)
                     {
                         if ((this.ControlState & TControlState.csRecreating) != 0)
                         {
-                            (this.FPopupChildren[num] as TCustomForm).UpdateRecreatingFlag(true);
+                            (this.FPopupChildren[i] as TCustomForm).UpdateRecreatingFlag(true);
                         }
                         try
                         {
-                            recreateChildren.Add(this.FPopupChildren[num]);
-                            (this.FPopupChildren[num] as TCustomForm).DestroyHandle();
+                            recreateChildren.Add(this.FPopupChildren[i]);
+                            (this.FPopupChildren[i] as TCustomForm).DestroyHandle();
                         }
                         finally
                         {
                             if ((this.ControlState & TControlState.csRecreating) != 0)
                             {
-                                (this.FPopupChildren[num] as TCustomForm).UpdateRecreatingFlag(false);
+                                (this.FPopupChildren[i] as TCustomForm).UpdateRecreatingFlag(false);
                             }
                         }
                     }
@@ -3026,8 +3001,7 @@ namespace Elrevia.Vcl
 
         protected internal override bool GetFloating()
         {
-            bool flag = (this.HostDockSite == null) && object.Equals(this.FloatingDockSiteClass, this.ClassType());
-            return flag;
+            return (this.HostDockSite == null) && object.Equals(this.FloatingDockSiteClass, this.ClassType());
         }
 
         [return: THandle]
@@ -3115,15 +3089,13 @@ namespace Elrevia.Vcl
         /// </summary>
         public virtual bool CloseQuery()
         {
-            int num;
-            int num2;
             bool canClose;
             if (this.FormStyle == TFormStyle.fsMDIForm)
             {
-                num2 = this.MDIChildCount - 1;
-                for (num = 0; num <= num2; num++)
+                int count = this.MDIChildCount - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    if (!this.get_MDIChildren(num).CloseQuery())
+                    if (!this.get_MDIChildren(i).CloseQuery())
                     {
                         return false;
                     }
@@ -3178,9 +3150,9 @@ namespace Elrevia.Vcl
         [UIPermission(SecurityAction.LinkDemand, Window=UIPermissionWindow.AllWindows)]
         public void FocusControl(TWinControl Control)
         {
-            bool fActive = this.FActive;
+            bool wasActive = this.FActive;
             this.SetActiveControl(Control);
-            if (!fActive)
+            if (!wasActive)
             {
                 this.SetFocus();
             }
@@ -3192,11 +3164,10 @@ namespace Elrevia.Vcl
             base.GetChildren(Proc, Root);
             if (object.Equals(Root, this))
             {
-                int num;
-                int num2 = TComponentHelper.get_ComponentCount(this) - 1;
-                for (num = 0; num <= num2; num++)
+                int count = TComponentHelper.get_ComponentCount(this) - 1;
+                for (int i = 0; i <= count; i++)
                 {
-                    Component comp = TComponentHelper.get_Components(this, num);
+                    Component comp = TComponentHelper.get_Components(this, i);
                     if (!(Elrevia.Delphi.Units.System.ServedByHelper(comp, typeof(TComponentHelper)) as IVclComponent).HasParent())
                     {
                         Proc(comp);
@@ -3212,14 +3183,14 @@ namespace Elrevia.Vcl
         public TBitmap GetFormImage()
         {
             TBitmap bitmap;
-            int num;
+            int offset;
             if (((long) Windows.GetWindowLong(this.Handle, -16) & 0x800000L) != 0L)
             {
-                num = -1;
+                offset = -1;
             }
             else
             {
-                num = 0;
+                offset = 0;
             }
             IntPtr hDC = Windows.GetDC(IntPtr.Zero);
             IntPtr hObject = Windows.CreateCompatibleBitmap(hDC, this.ClientWidth, this.ClientHeight);
@@ -3228,7 +3199,7 @@ namespace Elrevia.Vcl
             IntPtr hGdiObj = Windows.SelectObject(destDC, hObject);
             try
             {
-                this.PaintTo(destDC, num, num);
+                this.PaintTo(destDC, offset, offset);
                 bitmap = new TBitmap();
                 bitmap.Width = this.ClientWidth;
                 bitmap.Height = this.ClientHeight;
@@ -3245,16 +3216,16 @@ namespace Elrevia.Vcl
 
         public override IDesignerNotify GetRootDesigner()
         {
-            IDesignerNotify fDesigner;
+            IDesignerNotify Result;
             if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 && this.FDesigner != null)
             {
-                fDesigner = this.FDesigner;
+                Result = this.FDesigner;
             }
             else
             {
-                fDesigner = null;
+                Result = null;
             }
-            return fDesigner;
+            return Result;
         }
 
         public void Hide()
@@ -3308,7 +3279,7 @@ namespace Elrevia.Vcl
             {
                 top = AMonitor.Top;
             }
-            ((TWinControl) this).SetBounds(left, top, this.Width, this.Height);
+            this.SetBounds(left, top, this.Width, this.Height);
         }
 
         /// <summary>
@@ -3336,7 +3307,7 @@ namespace Elrevia.Vcl
             }
             else
             {
-                ((TWinControl) this).UpdateControlState();
+                this.UpdateControlState();
             }
         }
 
@@ -3345,7 +3316,7 @@ namespace Elrevia.Vcl
         /// </summary>
         public void Release()
         {
-            Windows.PostMessage(this.Handle, (uint) 0xb021, IntPtr.Zero, IntPtr.Zero);
+            Windows.PostMessage(this.Handle, 0xb021, IntPtr.Zero, IntPtr.Zero);
         }
 
         public void SendCancelMode(TControl Sender)
@@ -3355,9 +3326,9 @@ namespace Elrevia.Vcl
                 TCMCancelMode Message = new TCMCancelMode();
                 Message.Sender = Sender;
                 this.ActiveControl.Perform(0xb104, IntPtr.Zero, Message.OriginalMessage.LParam);
-                object obj2 = Message;
-                SysUtils.FreeAndNil(ref obj2);
-                Message = obj2 as TCMCancelMode;
+                object messageObj = Message;
+                SysUtils.FreeAndNil(ref messageObj);
+                Message = messageObj as TCMCancelMode;
             }
             if ((this.FormStyle == TFormStyle.fsMDIForm) && (this.ActiveMDIChild != null))
             {
@@ -3389,7 +3360,7 @@ namespace Elrevia.Vcl
         [UIPermission(SecurityAction.InheritanceDemand, Window=UIPermissionWindow.AllWindows), UIPermission(SecurityAction.LinkDemand, Window=UIPermissionWindow.AllWindows)]
         public virtual bool SetFocusedControl(TWinControl Control)
         {
-            bool flag = false;
+            bool Result = false;
             Forms.FocusCount++;
             if (this.FDesigner == null)
             {
@@ -3507,9 +3478,9 @@ namespace Elrevia.Vcl
                     Control.ControlState &= ~TControlState.csFocusing;
                 }
                 Forms.Screen.UpdateLastActive();
-                flag = true;
+                Result = true;
             }
-            return flag;
+            return Result;
         }
 
         public void Show()
@@ -3520,8 +3491,7 @@ namespace Elrevia.Vcl
 
         public virtual bool WantChildKey(TControl Child, ref TMessage Message)
         {
-            bool flag = false;
-            return flag;
+            return false;
         }
 
         protected internal virtual void UpdateActions()
@@ -3531,11 +3501,10 @@ namespace Elrevia.Vcl
                 this.InitiateAction();
                 if (this.Menu != null)
                 {
-                    int num;
-                    int num2 = this.Menu.Items.Count - 1;
-                    for (num = 0; num <= num2; num++)
+                    int count = this.Menu.Items.Count - 1;
+                    for (int i = 0; i <= count; i++)
                     {
-                        TMenuItem item = this.Menu.Items[num];
+                        TMenuItem item = this.Menu.Items[i];
                         if (item.Visible)
                         {
                             item.InitiateAction();
@@ -3573,8 +3542,7 @@ namespace Elrevia.Vcl
         protected internal virtual bool HandleCreateException()
         {
             Forms.Application.HandleException(this);
-            bool handled = true;
-            return handled;
+            return true;
         }
 
         /// <summary>
@@ -3788,10 +3756,10 @@ namespace Elrevia.Vcl
             TForm activeMDIChild = this.ActiveMDIChild;
             if (activeMDIChild != null)
             {
-                result = (activeMDIChild as TCustomForm).PaletteChanged(Foreground);
+                result = activeMDIChild.PaletteChanged(Foreground);
             }
-            int num = this.MDIChildCount - 1;
-            for (int i = 0; i <= num; i++)
+            int count = this.MDIChildCount - 1;
+            for (int i = 0; i <= count; i++)
             {
                 if (Foreground && result)
                 {
@@ -3800,7 +3768,7 @@ namespace Elrevia.Vcl
                 TForm child = this.get_MDIChildren(i);
                 if (!object.Equals(activeMDIChild, child))
                 {
-                    result = (child as TCustomForm).PaletteChanged(Foreground) | result;
+                    result = child.PaletteChanged(Foreground) | result;
                 }
             }
             if (!(Foreground & result))
@@ -3823,7 +3791,7 @@ namespace Elrevia.Vcl
                 this.FClientWidth = 0;
                 this.FClientHeight = 0;
                 this.FTextHeight = 0;
-                bool flag = false;
+                bool rescaled = false;
                 base.ReadState(Reader);
                 if ((this.FPixelsPerInch != 0) && (this.FTextHeight > 0))
                 {
@@ -3837,7 +3805,7 @@ namespace Elrevia.Vcl
                     int textHeight = this.GetTextHeight();
                     if (this.FTextHeight != textHeight)
                     {
-                        flag = true;
+                        rescaled = true;
                         this.ScaleScrollBars(textHeight, this.FTextHeight);
                         this.ScaleConstraints(textHeight, this.FTextHeight);
                         this.ScaleControls(textHeight, this.FTextHeight);
@@ -3867,7 +3835,7 @@ namespace Elrevia.Vcl
                 this.ScalingFlags = 0;
                 // With no rescale, scale by 1/1 so scroll bars and controls still apply their read
                 // state.
-                if (!flag)
+                if (!rescaled)
                 {
                     this.ScaleScrollBars(1, 1);
                     this.ScaleControls(1, 1);
@@ -3922,8 +3890,8 @@ namespace Elrevia.Vcl
             {
                 Order -= this.ControlCount;
                 int index = -1;
-                int num2 = TComponentHelper.get_ComponentCount(this) - 1;
-                for (int i = 0; i <= num2; i++)
+                int count = TComponentHelper.get_ComponentCount(this) - 1;
+                for (int i = 0; i <= count; i++)
                 {
                     if (!(Elrevia.Delphi.Units.System.ServedByHelper(TComponentHelper.get_Components(this, i), typeof(TComponentHelper)) as IVclComponent).HasParent())
                     {
@@ -3970,14 +3938,14 @@ namespace Elrevia.Vcl
         {
             if (!object.Equals(this.Parent, AParent) && !object.Equals(AParent, this))
             {
-                bool flag = this.Parent == null;
-                if (flag)
+                bool wasTopLevel = this.Parent == null;
+                if (wasTopLevel)
                 {
                     this.UpdateRecreatingFlag(true);
                 }
                 try
                 {
-                    if (flag)
+                    if (wasTopLevel)
                     {
                         this.DestroyHandle();
                     }
@@ -3989,12 +3957,12 @@ namespace Elrevia.Vcl
                     base.SetParent(AParent);
                     if (this.Parent == null)
                     {
-                        ((TWinControl) this).UpdateControlState();
+                        this.UpdateControlState();
                     }
                 }
                 finally
                 {
-                    if (flag)
+                    if (wasTopLevel)
                     {
                         this.UpdateRecreatingFlag(false);
                     }
@@ -4276,8 +4244,8 @@ namespace Elrevia.Vcl
                 int count = 0;
                 if ((this.FormStyle == TFormStyle.fsMDIForm) && (this.ClientHandle != IntPtr.Zero))
                 {
-                    int num = Forms.Screen.FormCount - 1;
-                    for (int i = 0; i <= num; i++)
+                    int last = Forms.Screen.FormCount - 1;
+                    for (int i = 0; i <= last; i++)
                     {
                         if (Forms.Screen.get_Forms(i).FormStyle == TFormStyle.fsMDIChild)
                         {
@@ -4296,8 +4264,8 @@ namespace Elrevia.Vcl
         {
             if ((this.FormStyle == TFormStyle.fsMDIForm) && (this.ClientHandle != IntPtr.Zero))
             {
-                int num = Forms.Screen.FormCount - 1;
-                for (int i = 0; i <= num; i++)
+                int count = Forms.Screen.FormCount - 1;
+                for (int i = 0; i <= count; i++)
                 {
                     TForm form = Forms.Screen.get_Forms(i);
                     if (form.FormStyle == TFormStyle.fsMDIChild)
