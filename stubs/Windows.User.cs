@@ -1061,7 +1061,7 @@ namespace Elrevia.Vcl.Units
 		public static IntPtr BeginPaint(IntPtr hWnd, out tagPAINTSTRUCT lpPaint)
 		{
 			lpPaint = new tagPAINTSTRUCT();
-			lpPaint.__Initialize__();
+			lpPaint.Initialize();
 			TWindowRecord W = User32.Find(hWnd);
 			if (W == null)
 				return IntPtr.Zero;

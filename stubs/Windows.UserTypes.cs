@@ -66,7 +66,7 @@ namespace Elrevia.Vcl
 		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
 		public byte[] rgbReserved;
 
-		public void __Initialize__()
+		public void Initialize()
 		{
 			rgbReserved = new byte[32];
 		}

@@ -110,7 +110,7 @@ namespace Elrevia.Vcl
         {
             IntPtr DC;
             tagPAINTSTRUCT ps = new tagPAINTSTRUCT();
-            ps.__Initialize__();
+            ps.Initialize();
             TRect lpRect;
             TWMPaint paint;
             TRect rect;
@@ -1175,7 +1175,7 @@ namespace Elrevia.Vcl
         public override void WMPaint(ref TWMPaint Message)
         {
             tagPAINTSTRUCT ps = new tagPAINTSTRUCT();
-            ps.__Initialize__();
+            ps.Initialize();
             if ((int) Windows.IsIconic(this.Handle) == 0)
             {
                 this.ControlState |= TControlState.csCustomPaint;

@@ -119,7 +119,7 @@ namespace Elrevia.Vcl
 			else
 			{
 				tagPAINTSTRUCT LPS = default(tagPAINTSTRUCT);
-				LPS.__Initialize__();
+				LPS.Initialize();
 				IntPtr DC = Elrevia.Vcl.Units.Windows.BeginPaint(Handle, out LPS);
 				TRect LRect = ClientRect;
 				IntPtr LMemDC = Elrevia.Vcl.Units.Windows.CreateCompatibleDC(IntPtr.Zero);

@@ -2932,7 +2932,7 @@ namespace Elrevia.Vcl
 			int LSaveIndex;
 			int LRegion;
 			tagPAINTSTRUCT LPS = default(tagPAINTSTRUCT);
-			LPS.__Initialize__();
+			LPS.Initialize();
 			LDC = Message.DC;
 			if (LDC == System.IntPtr.Zero)
 				LDC = Elrevia.Vcl.Units.Windows.BeginPaint(Handle, out LPS);
