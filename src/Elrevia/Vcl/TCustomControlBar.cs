@@ -617,56 +617,40 @@ public partial class TCustomControlBar : TCustomControl
 				{
 					case TAlign.alLeft:	case TAlign.alRight:
 						NewWidth = 0;
+						for (i = 0; i <= FItems.Count - 1; i++)
 						{
-							i = 0;
-							int stop = FItems.Count - 1;
-							if (stop >= i)
+							LItem = (TDockPos)FItems[i];
+							if (LItem.Parent == null)
 							{
-								stop++;
-								do {
-									LItem = (TDockPos)FItems[i];
-									if (LItem.Parent == null)
+								if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 || LItem.Control.Visible)
+								{
+									// Only top-level visible items count. The extent is
+									// the furthest right (or bottom) edge of a band plus
+									// its insets, and the non-client border is then added
+									// back.
+									if (LItem.TempPos.X + LItem.Control.Width + LItem.Insets.Left + LItem.Insets.Right > NewWidth)
 									{
-										if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 || LItem.Control.Visible)
-										{
-											// Only top-level visible items count. The extent is
-											// the furthest right (or bottom) edge of a band plus
-											// its insets, and the non-client border is then added
-											// back.
-											if (LItem.TempPos.X + LItem.Control.Width + LItem.Insets.Left + LItem.Insets.Right > NewWidth)
-											{
-												NewWidth = LItem.TempPos.X + LItem.Control.Width + LItem.Insets.Left + LItem.Insets.Right;
-											}
-										}
+										NewWidth = LItem.TempPos.X + LItem.Control.Width + LItem.Insets.Left + LItem.Insets.Right;
 									}
-									i = i + 1;
-								} while (i != stop);
+								}
 							}
 						}
 						NewWidth = NewWidth + (Width - ClientWidth);
 						break;
 					default:
 						NewHeight = 0;
+						for (i = 0; i <= FItems.Count - 1; i++)
 						{
-							i = 0;
-							int stop_M = FItems.Count - 1;
-							if (stop_M >= i)
+							LItem = (TDockPos)FItems[i];
+							if (LItem.Parent == null)
 							{
-								stop_M++;
-								do {
-									LItem = (TDockPos)FItems[i];
-									if (LItem.Parent == null)
+								if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 || LItem.Control.Visible)
+								{
+									if (LItem.TempPos.Y + LItem.Control.Height + LItem.Insets.Top + LItem.Insets.Bottom > NewHeight)
 									{
-										if ((TComponentHelper.get_ComponentState(this) & TComponentState.csDesigning) != 0 || LItem.Control.Visible)
-										{
-											if (LItem.TempPos.Y + LItem.Control.Height + LItem.Insets.Top + LItem.Insets.Bottom > NewHeight)
-											{
-												NewHeight = LItem.TempPos.Y + LItem.Control.Height + LItem.Insets.Top + LItem.Insets.Bottom;
-											}
-										}
+										NewHeight = LItem.TempPos.Y + LItem.Control.Height + LItem.Insets.Top + LItem.Insets.Bottom;
 									}
-									i = i + 1;
-								} while (i != stop_M);
+								}
 							}
 						}
 						NewHeight = NewHeight + (Height - ClientHeight);
