@@ -127,6 +127,13 @@ namespace XpsViewer.Tests
 				Assert.True(Dragged);
 				Assert.True(C.Dragging());
 				Mouse(C, WM_LBUTTONUP, 0, 0);
+				// The next press moves the band under the cursor, not the one dragged out.
+				TRect Dropped = C.BoundsRect;
+				Mouse(Bar, WM_LBUTTONDOWN, 95, 7);
+				Mouse(Bar, WM_MOUSEMOVE, 135, 7);
+				Mouse(Bar, WM_LBUTTONUP, 135, 7);
+				Assert.Equal(140, B.Left);
+				Assert.Equal(Dropped, C.BoundsRect);
 			}
 			finally
 			{

@@ -758,7 +758,8 @@ public partial class TCustomControlBar : TCustomControl
 		if (Result)
 		{
 			// AControl is dereferenced here even when it is null, because the null check above
-			// only guards the event.
+			// only guards the event. The drag takes the mouse, so a band move ends here.
+			FDragControl = null;
 			AControl.BeginDrag(true, -1);
 		}
 		return Result;
